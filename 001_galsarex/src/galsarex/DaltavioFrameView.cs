@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace galsarex
+{
+    /// <summary>
+    /// Empty ContentView subclass for use in XAML.
+    /// </summary>
+    public class DaltavioFrameView: ContentView
+    {
+        public DaltavioFrameView()
+        {
+        }
+    }
+}

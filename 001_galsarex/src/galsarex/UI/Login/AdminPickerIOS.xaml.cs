@@ -1,0 +1,66 @@
+using System;
+using galsarex.Core;
+using galsarex.translation;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace galsarex.UI.Login
+{
+    public partial class AdminPickerIOS : ContentView
+    {
+        public AdminPickerIOS()
+        {
+            InitializeComponent();
+
+            EditAuthorizationLabel.Text = AppResource.Phone_Login_AdminUser;
+            ViewerOnlyLabel.Text = AppResource.Phone_Login_ViewerUser;
+
+            // Starts from the stored role so the picker reflects the current choice.
+            bool currentAdmin = AdminManager.Instance().IsAdminUser();
+            SetAdminUser(currentAdmin);
+        }
+
+        void OnEditAuthroizationViewTapped(object sender, EventArgs args)
+        {
+            SetAdminUser(true);
+        }
+
+        void OnViewerOnlyViewTapped(object sender, EventArgs args)
+        {
+            SetAdminUser(false);
+        }
+
+        /// <summary>
+        /// Colours the chosen role blue with white text and icon and the other white with blue,
+        /// then stores the choice; the constructor also calls this, so building the view writes the
+        /// current role back.
+        /// </summary>
+        void SetAdminUser(bool isAdmin)
+        {
+            if (isAdmin)
+            {
+                EditAuthorizationView.BackgroundColor = Color.FromHex("#428DFF");
+                EditAuthorizationStackLayout.BackgroundColor = Color.FromHex("#428DFF");
+                ViewerOnlyView.BackgroundColor = Color.White;
+                ViewOnlyStackLayout.BackgroundColor = Color.White;
+                EditAuthorizationLabel.TextColor = Color.White;
+                ViewerOnlyLabel.TextColor = Color.FromHex("#428DFF");
+                EditAuthorizationImage.Source = "Other/other_material_edit_white.png";
+                ViewerOnlyImage.Source = "Other/other_material_eye_blue.png";
+            }
+            else
+            {
+                EditAuthorizationView.BackgroundColor = Color.White;
+                EditAuthorizationStackLayout.BackgroundColor = Color.White;
+                ViewerOnlyView.BackgroundColor = Color.FromHex("#428DFF");
+                ViewOnlyStackLayout.BackgroundColor = Color.FromHex("#428DFF");
+                EditAuthorizationLabel.TextColor = Color.FromHex("#428DFF");
+                ViewerOnlyLabel.TextColor = Color.White;
+                EditAuthorizationImage.Source = "Other/other_material_edit_blue.png";
+                ViewerOnlyImage.Source = "Other/other_material_eye_white.png";
+            }
+
+            AdminManager.Instance().SetAdminUser(isAdmin);
+        }
+    }
+}

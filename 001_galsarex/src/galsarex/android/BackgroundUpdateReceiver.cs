@@ -1,0 +1,52 @@
+using Android.App;
+using Android.Content;
+using System;
+using System.Threading.Tasks;
+
+namespace galsarex.android
+{
+    [BroadcastReceiver]
+    [IntentFilter(new[] { "galsarex.android.backgroundupdate.intent.id" })]
+    public class BackgroundUpdateReceiver : BroadcastReceiver
+    {
+        public static bool UpdateInProgress = false;
+        public static int UpdateCount = 0;
+
+        public override void OnReceive(Context context, Intent intent)
+        {
+            DateTime start = DateTime.Now;
+
+            Console.WriteLine("BackgroundUpdateReceiver - Update started at " + start + ". Update count is " + UpdateCount);
+
+            AndroidSetup.EnsureSetup(global::Android.App.Application.Context);
+
+            Task.Run(async () =>
+            {
+                if (UpdateInProgress == true)
+                {
+                    Console.WriteLine("BackgroundUpdateReceiver - Aborting background update as another is already in the progress");
+
+                    return;
+                }
+
+                UpdateCount++;
+
+                UpdateInProgress = true;
+
+                await OnBackgroundUpdate();
+
+                UpdateInProgress = false;
+
+                Console.WriteLine("BackgroundUpdateReceiver - Finished on background update. Duration was " + (DateTime.Now - start).TotalSeconds + " seconds");
+            });
+        }
+
+        public async Task OnBackgroundUpdate()
+        {
+            await Phone.Instance.WebApiManager.PerformCompleteTimedBackgroundSync(20);
+            Phone.Instance.NotificationManager.SetupNotifications();
+            Phone.Instance.BackgroundUpdateManager.SetupBackgroundUpdates();
+            Phone.Instance.ApplicationStateManager.UpdateUserInterfaceOnEnterForeground = true;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using Android.Content;
+using Java.Nio;
+using galsarex.android.Main.Tools;
+using Xamarin.Forms.Platform.Android;
+
+namespace galsarex.android.Main.CustomViews
+{
+    /// <summary>
+    /// Renderer that gives a view a blue square background drawable.
+    /// </summary>
+    class DaltavioFrameViewAndroid : ViewRenderer
+    {
+        public DaltavioFrameViewAndroid(Context context) : base(context) { }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.View> e)
+        {
+            base.OnElementChanged(e);
+            // Applied only when a new element is attached, not when one is detached.
+            if (e.NewElement != null)
+            {
+                var x = ImageConverter.GetDrawable(Resources, Resource.Drawable.background_square_blue);
+                ViewGroup.SetBackground(x);
+            }
+        }
+    }
+}
