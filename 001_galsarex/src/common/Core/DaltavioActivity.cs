@@ -1,5 +1,4 @@
 using System;
-using common.Devices;
 using common.Tools;
 
 namespace common.Core

@@ -1,8 +1,4 @@
 using System;
-using Org.Json;
-using Plugin.Settings;
-using galsarex.Core;
-using Xamarin.Forms;
 
 
 namespace common.Core

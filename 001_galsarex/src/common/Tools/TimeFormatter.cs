@@ -218,7 +218,7 @@ namespace common.Tools
         /// Formats the actual start and end as "HH:mm - HH:mm", e.g. "08:05 - 09:30". The date is
         /// dropped, so a span crossing midnight reads like "23:00 - 01:00".
         /// </summary>
-        public static string ActivityDurationToString(common.Core.DaltavioActivity activity, common.Core.CurrentDevice device)
+        public static string ActivityDurationToString(common.Core.DaltavioActivity activity, common.CurrentDevice device)
         {
             string returnstring = "";
             DateTime start = activity.GetActualStartTime(device);
@@ -278,7 +278,7 @@ namespace common.Tools
         /// <summary>
         /// Actual start as "HH:mm".
         /// </summary>
-        public static string ActivityBeginToString(common.Core.DaltavioActivity activity, common.Core.CurrentDevice device)
+        public static string ActivityBeginToString(common.Core.DaltavioActivity activity, common.CurrentDevice device)
         {
             string returnstring = "";
             DateTime start = activity.GetActualStartTime(device);
@@ -311,7 +311,7 @@ namespace common.Tools
         /// <summary>
         /// Actual end as "HH:mm".
         /// </summary>
-        public static string ActivitiyEndToString(common.Core.DaltavioActivity activity, common.Core.CurrentDevice device)
+        public static string ActivitiyEndToString(common.Core.DaltavioActivity activity, common.CurrentDevice device)
         {
             string returnstring = "";
             DateTime end = activity.GetActualEndTime(device);
@@ -345,7 +345,7 @@ namespace common.Tools
         /// Gives the elapsed fraction of the activity: below 0 before start, above 1 after end. A
         /// zero-length activity divides by zero and yields infinity or NaN.
         /// </summary>
-        public static float ProgressForActivity(common.Core.DaltavioActivity activity, common.Core.CurrentDevice device)
+        public static float ProgressForActivity(common.Core.DaltavioActivity activity, common.CurrentDevice device)
         {
             DateTime start = activity.GetActualStartTime(device);
             DateTime end = activity.GetActualEndTime(device);

@@ -3,10 +3,8 @@ using System.Threading.Tasks;
 using common.Core;
 using System.Net.Http;
 using System.Collections.Generic;
-using Java.Nio.Channels;
 using common.Tools;
 using Timer = System.Threading.Timer;
-using Android.Net;
 
 namespace common.WebSync.ApiCalls
 {
