@@ -5,6 +5,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace System.Json
@@ -25,7 +27,8 @@ namespace System.Json
 
         public static JsonValue Parse(string jsonString)
         {
-            return Wrap(JToken.Parse(jsonString));
+            // Dates stay strings, as System.Json reads them.
+            return Wrap(JToken.ReadFrom(new JsonTextReader(new StringReader(jsonString)) { DateParseHandling = DateParseHandling.None }));
         }
 
         public JsonValue this[string key]
@@ -65,7 +68,7 @@ namespace System.Json
 
         public override string ToString()
         {
-            return token.ToString(Newtonsoft.Json.Formatting.None);
+            return token.ToString(Formatting.None);
         }
 
         private object Primitive()
