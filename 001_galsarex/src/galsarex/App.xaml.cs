@@ -1,4 +1,3 @@
-using Stormlion.ImageCropper;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,6 +9,7 @@ using common;
 using common.Core;
 using common.Storage;
 
+[assembly: Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 namespace galsarex
 {
     public partial class App : Xamarin.Forms.Application

@@ -111,7 +111,7 @@ namespace galsarex.Billing
             client.Timeout = TimeSpan.FromSeconds(30);
 
             string comment = "Added from phone";
-            if(currentDevice.type == CurrentDevice.Type.iOS)
+            if(currentDevice.type == CurrentDevice.Type.iPhone)
             {
                 comment = "Created from iOS device at " + DateTime.Now + " " + SignupManager.Instance().SignupComment;
             }

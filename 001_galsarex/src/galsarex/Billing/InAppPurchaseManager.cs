@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using common.Core;
 using Plugin.InAppBilling;
 using Plugin.InAppBilling.Abstractions;
-using galsarex.Models;
 using galsarex.Storage;
 using Xamarin.Forms;
 
@@ -87,7 +86,7 @@ namespace galsarex.Billing
                 string developerPayload = subscriptionMail;
                 string previousReceipt = "";
 
-                if (Phone.Instance.type == common.CurrentDevice.Type.IPhone)
+                if (Phone.Instance.type == common.CurrentDevice.Type.iPhone)
                 {
                     if (receiptCollector == null)
                     {
@@ -101,7 +100,7 @@ namespace galsarex.Billing
                 
                 var purchase = await CrossInAppBilling.Current.PurchaseAsync(productId, ItemType.Subscription, developerPayload);
 
-                if (Phone.Instance.type == common.CurrentDevice.Type.IPhone)
+                if (Phone.Instance.type == common.CurrentDevice.Type.iPhone)
                 {
                     var receipt = receiptCollector.CollectReceipt();
                     Console.WriteLine("InAppPurchaseManager - Receipt is " + receipt);
@@ -129,7 +128,7 @@ namespace galsarex.Billing
 
                 // Success is returned even if the backend hand-over fails; in that case the missed
                 // flag stays set for SendPotentialSubscriptionInfoToBackend to retry.
-                if (Phone.Instance.type == common.CurrentDevice.Type.IPhone)
+                if (Phone.Instance.type == common.CurrentDevice.Type.iPhone)
                 {
                     await TransferPurchaseIOS(subscriptionMail);
                 }

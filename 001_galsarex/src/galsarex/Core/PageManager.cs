@@ -13,7 +13,6 @@ using galsarex.UI.ProfileSelect;
 using galsarex.UI.Login;
 using galsarex.UI.ResetPassword;
 using galsarex.HttpCalls;
-using galsarex.UI.Error;
 using galsarex.UI.Carousel;
 
 namespace galsarex.Core

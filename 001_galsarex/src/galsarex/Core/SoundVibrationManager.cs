@@ -1,19 +1,5 @@
 using System.Timers;
-using Android.Media;
-using Android.Runtime;
-using Android.OS;
-using Android.Views;
-using Android.Content;
 using galsarex.Core;
-
-using Android.Net;
-using Android.Support.V4.Media.Session;
-using static Android.Support.V4.Media.MediaDescriptionCompat;
-using static Android.Support.V4.Media.Session.MediaSessionCompat;
-using static Android.Support.V4.Media.MediaMetadataCompat;
-using Android.Support.V4.Media;
-using galsarex.Android.Core.Vibration;
-using galsarex.Resources;
 
 namespace galsarex.Core
 {

@@ -1,10 +1,5 @@
 using System;
-using Plugin.Settings;
-using Plugin.Settings.Abstractions;
 using galsarex.UI.Menu.Activity;
-using galsarex.UI.Menu.Notepad;
-using galsarex.UI.Menu.Overall;
-using galsarex.UI.Menu.Profiles;
 using galsarex.UI.Menu.Schedule;
 using galsarex.Core;
 
@@ -83,20 +78,20 @@ namespace galsarex.Core
 
             // The schedule is fetched first so the view and activities are refreshed before the
             // slower question, image and push steps.
-            await Phone.Instance.WebApiManager.UpdateDaltavioSchedule();
+            await Phone.Instance.WebApiManager.UpdateDaltavioSchedule(30);
             applicationUpdateThread.ReloadScheduleView();
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
             {
                 applicationUpdateThread.RefreshActivies();
             });
             
-            await Phone.Instance.WebApiManager.GetQuestions();
-            await Phone.Instance.WebApiManager.GetMissingImages();
+            await Phone.Instance.WebApiManager.GetQuestions(30);
+            await Phone.Instance.WebApiManager.GetMissingImages(30);
                 
             await Phone.Instance.PushNotificationManager.RegisterForPushNotification();
             // Questions go to the backend only after they have been fetched and push registration
             // has run; the watch gets everything last.
-            await Phone.Instance.WebApiManager.TransferQuestionsToBackend();
+            await Phone.Instance.WebApiManager.TransferQuestionsToBackend(10);
             Phone.Instance.WatchSyncManager.TransferAllToWatch();
             currentlySyncing = false;
         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using common.Core;
 using common.Tools;
-using Newtonsoft.Json;
+using JsonConvert = Newtonsoft.Json.JsonConvert;
 using Xamarin.Forms;
 
 namespace galsarex.Storage

@@ -15,7 +15,7 @@ namespace galsarex.Storage {
 
     public class Storage {
 
-        public static string Load(string key, string defValue) {
+        public static string Load(string key, string defValue = null) {
             if(nativeStorage != null) {
                 // A sentinel default stands in for the native store's "not found" result. A real
                 // stored value equal to the sentinel would also read back as missing.

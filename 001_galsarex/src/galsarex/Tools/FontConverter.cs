@@ -27,7 +27,7 @@ namespace galsarex.Tools
 
         public static double GetAdjustedFontSize(double fontSize)
         {
-            if (Phone.Instance.type != DeviceType.TABLET)
+            if (Device.Idiom != TargetIdiom.Tablet)
             {
                 return fontSize;
             }

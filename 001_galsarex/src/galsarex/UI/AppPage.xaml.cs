@@ -1,6 +1,4 @@
 using System;
-using common.Network;
-using galsarex.AudioAndVibration;
 using galsarex.Core;
 using galsarex.UI.Banner;
 using galsarex.UI.EarlyStartEnd;

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using galsarex.Billing;
 using galsarex.Core;
 using galsarex.translation;
-using galsarex.UI.UIState;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -197,9 +196,9 @@ namespace galsarex.UI.Carousel
 
             DisableLoadingIndicators();
 
-            // This alert appears when there are no previous purchases, so only other statuses
-            // besides CannotConnect fall through to signup.
-            if (previousPurchases == InAppPurchaseManager.PurchaseHistoryStatus.NoPreviousPurchases)
+            // This alert appears when the store has previous purchases, so only NoHistory falls
+            // through to signup.
+            if (previousPurchases == InAppPurchaseManager.PurchaseHistoryStatus.HasHistory)
             {
                 string content = "";
 
@@ -233,7 +232,7 @@ namespace galsarex.UI.Carousel
                 return;
             }
 
-            // Reached for any status other than NoPreviousPurchases and CannotConnect.
+            // Reached for any status other than HasHistory and CannotConnect.
             PageManager.Instance().SwitchToSignupStepOnePage();
         
         }

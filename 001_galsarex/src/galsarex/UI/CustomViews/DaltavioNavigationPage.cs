@@ -1,4 +1,3 @@
-using Android.Widget;
 using common;
 using System;
 using galsarex.UI;
@@ -20,7 +19,7 @@ namespace galsarex.UI.CustomViews
                    this.BarBackgroundColor = Color.FromHex("428DFF");
             }
 
-            if (Phone.Instance.type == CurrentDevice.Type.IPhone)
+            if (Phone.Instance.type == CurrentDevice.Type.iPhone)
             {
                 this.BarBackgroundColor = Color.FromHex("428DFF");
                 this.BarTextColor = Color.White;

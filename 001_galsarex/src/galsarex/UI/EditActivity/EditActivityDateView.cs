@@ -471,7 +471,7 @@ namespace galsarex.UI.EditActivity
         /// </summary>
         public void AdjustTextAlignments()
         {
-            if (Phone.Instance.type == PhoneType.Android)
+            if (Phone.Instance.type == common.CurrentDevice.Type.Android)
                 return;
 
             TextAlignmentHandler.AdjustLabelAlignment(Header2Label);

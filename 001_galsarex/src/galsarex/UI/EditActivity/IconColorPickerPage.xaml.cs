@@ -1,11 +1,7 @@
 using System;
 using galsarex.Core;
-using galsarex.IO;
-using galsarex.Model.ActivitDetails;
 using galsarex.translation;
-using galsarex.Types.ActivityDetails;
 using galsarex.UI;
-using galsarex.UI.UIState;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

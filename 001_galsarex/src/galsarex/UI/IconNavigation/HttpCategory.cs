@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Plugin.Settings;
 using galsarex.Storage;
 
 namespace galsarex.UI.IconNavigation

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using common.Core;
-using common.Util;
 
 namespace galsarex.UI.IconNavigation
 {

@@ -3,16 +3,12 @@ using System.Net.Http;
 using System.Threading.Tasks;
 
 using common;
-using common.AppSpecific;
 using common.Core;
-using common.UI;
-using common.Util;
 using common.WebSync;
 
 using Xamarin.Forms;
 using Timer = System.Timers.Timer;
 
-using galsarex.updated.Statics;
 using galsarex.Billing;
 using galsarex.Core;
 using galsarex.Signup;
@@ -64,7 +60,7 @@ namespace galsarex.UI.Login
 
             // Only iPhone loads and starts the watch animation. Android hides the image and never
             // creates the timer, so the Start and Stop calls do nothing there.
-            if (Phone.Instance.type == CurrentDevice.Type.IPhone)
+            if (Phone.Instance.type == CurrentDevice.Type.iPhone)
             {
                 LayoutSignUp.IsVisible = true;
                 SetupGifAnimation();
@@ -395,21 +391,21 @@ namespace galsarex.UI.Login
             if (Phone.Instance.ProfileManager.GetProfiles().Count == 1)
             {
                 Phone.Instance.ProfileManager.UpdateCurrentProfile(Phone.Instance.ProfileManager.GetProfiles()[0]);
-                await Phone.Instance.WebApiManager.UpdateDaltavioSchedule();
-                await Phone.Instance.WebApiManager.GetMissingImages();
-                await Phone.Instance.WebApiManager.GetQuestions();
+                await Phone.Instance.WebApiManager.UpdateDaltavioSchedule(30);
+                await Phone.Instance.WebApiManager.GetMissingImages(30);
+                await Phone.Instance.WebApiManager.GetQuestions(30);
                 // Marks the app as logged in only after all three syncs have finished, so the
                 // master page opens with the data in place.
                 Phone.Instance.ApplicationStateManager.Login();
                 DiableLoadingIndicator();
 
                 // Clears the stack so that back does not return to the sign-in screen.
-                galsarex.Core.PageManager.Instance().SwitchToMasterPage(clearStack: true);
+                galsarex.Core.PageManager.Instance().SwitchToMasterPage(true);
             }
             else
             {
                 DiableLoadingIndicator();
-                galsarex.Core.PageManager.Instance().SwitchToProfileSelectPage(clearStack: true);
+                galsarex.Core.PageManager.Instance().SwitchToProfileSelectPage(fromLogin: true);
             }
         }
 
@@ -589,7 +585,7 @@ namespace galsarex.UI.Login
 
             switch (hasPreviousPurchases)
             {
-                case InAppPurchaseManager.PurchaseHistoryStatus.History:
+                case InAppPurchaseManager.PurchaseHistoryStatus.HasHistory:
 
                     string content = "";
                     if (Phone.Instance.IsAndroid())

@@ -1,6 +1,5 @@
 using System;
 using galsarex.Core;
-using galsarex.Util;
 using Xamarin.Forms;
 using System.Runtime.CompilerServices;
 using System.Timers;

@@ -45,7 +45,7 @@ namespace galsarex.UI.Settings
             UpdateLabelCurrentBackgroundUpdatesSetting();
             // Tablets hide these headers and the vibration settings. This runs on every Instance()
             // call, so the sections stay hidden on a reused page.
-            if (Phone.Instance.type == DeviceType.TABLET)
+            if (Device.Idiom == TargetIdiom.Tablet)
             { // if the device is a tablet, we don't need to show the notification section since notifications are not available on tablet
                 LabelNotificationsHeader.IsVisible = false;
                 LabelBackgroundUpdatesHeader.IsVisible = false;

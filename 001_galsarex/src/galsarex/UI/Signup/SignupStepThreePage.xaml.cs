@@ -153,7 +153,7 @@ namespace galsarex.UI.Signup
             Console.WriteLine("SignupStepthreePage - Purchase result was " + result);
 
             // Any result other than Complete leaves the user on this page with no further action.
-            if (result == InAppPurchaseManager.PurchaseResult.Complete)
+            if (result == InAppPurchaseManager.PurchaseResult.Success)
             {
                 //
                 // If the user could activate his monthly subscription (or buy),
@@ -246,7 +246,7 @@ namespace galsarex.UI.Signup
             // the width.
             SubscriptionRelativeLayout.Children.Add(button, Constraint.RelativeToParent((parent) => { return parent.Width * 0.03; }), Constraint.RelativeToParent((parent) => { return parent.Height * 0.03; }), Constraint.RelativeToParent((parent) => { return parent.Width * 0.07; }), Constraint.RelativeToParent((parent) => { return parent.Width * 0.07; }));
 
-            if (Phone.Instance.type == common.CurrentDevice.Type.iOS)
+            if (Phone.Instance.type == common.CurrentDevice.Type.iPhone)
             {
                 button.VerticalOptions = LayoutOptions.Center;
                 button.HorizontalOptions = LayoutOptions.Center;

@@ -112,7 +112,7 @@ namespace galsarex.UI.Signup
 
             switch (response)
             {
-                case HttpWebSignup.SignupResponse.Ok:
+                case HttpWebSignup.SignupResponse.Success:
                     // Recorded before navigating, so a tap that arrives during the page switch
                     // still hits the one-minute lockout.
                     successfullySignupTime = DateTime.Now;

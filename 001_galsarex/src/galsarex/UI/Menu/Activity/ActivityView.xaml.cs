@@ -1,5 +1,4 @@
 using common.Core;
-using Plugin.Settings;
 using galsarex.translation;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;

@@ -4,7 +4,6 @@ using galsarex.UI.Menu;
 using galsarex.Core;
 using common.Core;
 using galsarex.translation;
-using galsarex.settings;
 using Xamarin.Forms.Xaml;
 using common.Tools;
 using galsarex.UI.Menu.Schedule;
@@ -169,7 +168,7 @@ namespace galsarex.UI.Menu.Schedule
 
 		void UpdateTimeLeft(DaltavioActivity activity)
 		{
-			string time = TimeFormatter.FormatTimeSpan (activity.EndTime, AppResource.General_Hour, AppResource.General_Hours, AppResource.General_Minute, AppResource.General_Minutes);
+			string time = TimeFormatter.FormatTimeSpan (activity.EndTime, AppResource.General_Hour, AppResource.General_Hours, AppResource.General_Minute, AppResource.General_Minutes, "", "");
 			time += " " + AppResource.CurrentActivity_Left;
 
 			LabelActivityTimeLeft.Text = time;
@@ -363,7 +362,7 @@ namespace galsarex.UI.Menu.Schedule
 			// A one-off activity is deleted without asking; a repeating one needs a choice between
 			// its two delete options.
 			if (!Activity.IsRepeating()) {
-				deleted = await AdminManager.Instance().DeleteDaltavioActivity(Activity);
+				deleted = await AdminManager.Instance().DeleteDaltavioActivity(Activity, deleteRepeats: false);
 				InitiateDeleteAnitmation();
 
 				return;

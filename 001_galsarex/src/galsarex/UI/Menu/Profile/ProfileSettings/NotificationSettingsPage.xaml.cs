@@ -1,22 +1,13 @@
 using System;
 
-using common.Constants;
-
-using Plugin.Settings;
-
 using galsarex.Storage;
-using galsarex.UI.Alarm;
 using galsarex.Tools;
-using galsarex.Tools.Attributes;
-using galsarex.UI.StartupViews;
-using galsarex.views;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 
 using AppResource = galsarex.translation.AppResource;
-using galsarex.domain;
 
 namespace galsarex.UI.Menu.Profile.ProfileSettings
 {
@@ -57,7 +48,7 @@ namespace galsarex.UI.Menu.Profile.ProfileSettings
             
             // On tablets the vibration section is hidden but its switches are still loaded and
             // kept in the stored settings.
-            if (Phone.Instance.type == DeviceType.TABLET) {
+            if (Device.Idiom == TargetIdiom.Tablet) {
                 HideVibrationSettings();
             }
         }
