@@ -177,7 +177,7 @@ namespace common.Core
             activity.Icon = new DaltavioIcon();
             activity.Icon.Extension = ".png";
             activity.Icon.IconId = activity.IconId;
-            activity.Icon.Url = "https://iconstorage.example:443/icons/93f7c4dd-c2ab-4977-9dbd-e74d45df8c17.svg?sv=2014-02-14&sr=b&sig=SIGNATURE_PLACEHOLDER&st=2018-11-08T13%3A10%3A37Z&se=2018-11-09T01%3A15%3A37Z&sp=r";
+            activity.Icon.Url = common.WebSync.CustomHttpClient.ApiHost("https://iconstorage.example:443") + "/icons/93f7c4dd-c2ab-4977-9dbd-e74d45df8c17.svg?sv=2014-02-14&sr=b&sig=SIGNATURE_PLACEHOLDER&st=2018-11-08T13%3A10%3A37Z&se=2018-11-09T01%3A15%3A37Z&sp=r";
             return activity;                                
         }
 

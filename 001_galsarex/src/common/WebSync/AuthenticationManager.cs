@@ -115,7 +115,7 @@ namespace common.WebSync
             };
 
             var content = new StringContent(JsonConvert.SerializeObject(values), Encoding.UTF8, "application/json");
-            var response = await client.PostAsync("https://" + auth0_domain + "/oauth/token", content);
+            var response = await client.PostAsync(CustomHttpClient.ApiHost("https://" + auth0_domain) + "/oauth/token", content);
 
             if (response.StatusCode != System.Net.HttpStatusCode.OK)
             {
@@ -149,7 +149,7 @@ namespace common.WebSync
 
 			try
 			{
-				var response = await client.PostAsync("https://" + auth0_domain + "/oauth/token", content);
+				var response = await client.PostAsync(CustomHttpClient.ApiHost("https://" + auth0_domain) + "/oauth/token", content);
 
 				string responseAsString = await response.Content.ReadAsStringAsync();
 
@@ -190,7 +190,7 @@ namespace common.WebSync
             try
             {
                 client.Timeout = TimeSpan.FromSeconds(10);
-                var response = await client.PostAsync("https://" + auth0_domain + "/dbconnections/change_password", content);
+                var response = await client.PostAsync(CustomHttpClient.ApiHost("https://" + auth0_domain) + "/dbconnections/change_password", content);
 
                 string responseAsString = await response.Content.ReadAsStringAsync();
 

@@ -14,6 +14,9 @@ namespace common.WebSync
 
 		const string clientApiBaseUrl = "https://api2.example";
 
+		// When set (scheme, host and port only, e.g. http://127.0.0.1:5080), replaces every server host the app names.
+		static readonly string apiUrl = Environment.GetEnvironmentVariable("GALSAREX_API_URL")?.TrimEnd('/');
+
 		const int defaultTimeout = 30000;
 
 		internal static async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CurrentDevice device, Guid? sessionId = null, int timeout = defaultTimeout)
@@ -47,7 +50,7 @@ namespace common.WebSync
 		private static HttpClient GetClient(Guid? sessionId, double timeout = defaultTimeout)
 		{
 			var client = new HttpClient();
-			client.BaseAddress = new Uri(clientApiBaseUrl);
+			client.BaseAddress = new Uri(ApiHost(clientApiBaseUrl));
 			client.Timeout = TimeSpan.FromMilliseconds(timeout);
 			return client;
 		}
@@ -73,6 +76,11 @@ namespace common.WebSync
 			var client = GetClient(sessionId, timeoutMilliseconds);
 			var response = await client.SendAsync(request);
             return response;
+        }
+
+        internal static string ApiHost(string host)
+        {
+            return string.IsNullOrEmpty(apiUrl) ? host : apiUrl;
         }
 
         internal static async Task<HttpResponseMessage> PostAsync(string uri, Object content, Guid? sessionId = null, int timeout = defaultTimeout)

@@ -25,7 +25,7 @@ namespace common.WebSync
 
         public async Task<SubscriptionStatus> GetSubscriptionStatus(string email)
         {
-            string baseAddress = "https://dev-api.example";
+            string baseAddress = CustomHttpClient.ApiHost("https://dev-api.example");
             string endpoint = "/api/tiimosubscriptions/verify/email/" + email;
             HttpClient httpClient = new HttpClient();
             httpClient.BaseAddress = new Uri(baseAddress);

@@ -32,7 +32,7 @@ namespace galsarex.Billing
         }
         public static async Task<bool> UpdateBackend(string subscriptionMail, string token, string subscriptionType)
         {
-            string domain = "https://api.subscriptions.example";
+            string domain = common.WebSync.CustomHttpClient.ApiHost("https://api.subscriptions.example");
             string path = "/api/tiimosubscriptions/insertsubscription";
 
             HttpClient client = new HttpClient();
@@ -103,7 +103,7 @@ namespace galsarex.Billing
         {
             CurrentDevice currentDevice = Phone.Instance;
 
-            string domain = "https://api.subscriptions.example";
+            string domain = common.WebSync.CustomHttpClient.ApiHost("https://api.subscriptions.example");
             string path = "/api/tiimosubscriptions/insertexpiration";
 
             HttpClient client = new HttpClient();

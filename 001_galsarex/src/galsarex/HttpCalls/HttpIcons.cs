@@ -148,7 +148,7 @@ namespace galsarex.HttpCalls
             try
             {
                 // The width query parameter is sent to the image service along with the file.
-                HttpResponseMessage response = await httpClient.PostAsync("https://api2.backend.example/api/images/icons?width=320", form);
+                HttpResponseMessage response = await httpClient.PostAsync(CustomHttpClient.ApiHost("https://api2.backend.example") + "/api/images/icons?width=320", form);
                 // Turns a non-success status into an exception, so a rejected upload returns a
                 // failed result instead of registering an icon.
                 response.EnsureSuccessStatusCode();

@@ -35,7 +35,7 @@ namespace galsarex.UI.IconNavigation
 
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, url);
             var httpClient = new HttpClient();
-            httpClient.BaseAddress = new Uri("https://api2.iconservice.example");
+            httpClient.BaseAddress = new Uri(common.WebSync.CustomHttpClient.ApiHost("https://api2.iconservice.example"));
 
             try
             {
@@ -66,7 +66,7 @@ namespace galsarex.UI.IconNavigation
 
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, url);
             var httpClient = new HttpClient();
-            httpClient.BaseAddress = new Uri("https://api2.iconservice.example");
+            httpClient.BaseAddress = new Uri(common.WebSync.CustomHttpClient.ApiHost("https://api2.iconservice.example"));
 
             try
             {
