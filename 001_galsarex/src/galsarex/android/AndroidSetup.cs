@@ -12,7 +12,6 @@ using galsarex.android.Main.PushNotifications;
 using galsarex.android.Main.Storage;
 using galsarex.android.Main.Tools;
 using galsarex.Core;
-using galsarex.Helpers;
 using galsarex.Storage;
 using galsarex.Tools;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using Android.Content;
 using Android.Views;
 using Android.Graphics;
-using Java.Lang.Reflect;
 using Android.Runtime;
 
 using Path = Android.Graphics.Path;

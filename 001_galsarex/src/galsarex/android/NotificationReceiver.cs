@@ -13,6 +13,7 @@ using galsarex.android.Main.Notifications;
 using galsarex.android.Main.Tools;
 using Android.Support.V4.App;
 using Xamarin.Forms.Platform.Android;
+using NotificationManager = Android.App.NotificationManager;
 
 
 
@@ -185,6 +186,9 @@ namespace galsarex.android
                 notification.Flags = NotificationFlags.AutoCancel;
                 NotificationManagerCompat.From(Application.Context).Notify(id, notification);
             }
+
+            // The user's settings for vibrations outside the app decide whether this vibrates.
+            InvokeVibration(notificationType);
 
             // Only reached after a notification is posted; a suppressed, foreground or disallowed
             // alarm returns earlier and schedules nothing from here.

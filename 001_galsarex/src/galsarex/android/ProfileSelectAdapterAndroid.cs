@@ -1,5 +1,4 @@
 using Android.Widget;
-using Android.Support.V7.App;
 using System;
 using System.Collections.Generic;
 using Android.Graphics;
@@ -7,7 +6,6 @@ using common.Core;
 using galsarex.android;
 using Android.Views;
 using Android.App;
-using galsarex.android.Resources;
 
 namespace galsarex.android
 {

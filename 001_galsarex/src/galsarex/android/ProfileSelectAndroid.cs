@@ -1,9 +1,8 @@
 using Android.Content;
 using common.Core;
 using System;
-using galsarex.UI.TimetableIllustration;
 
-[assembly: Xamarin.Forms.ExportRenderer(typeof(ProfileSelect), typeof(galsarex.android.ProfileSelectAndroid))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(galsarex.DaltavioListViewProfileSelect), typeof(galsarex.android.ProfileSelectAndroid))]
 namespace galsarex.android
 {
     class ProfileSelectAndroid : Xamarin.Forms.Platform.Android.ListViewRenderer

@@ -1,9 +1,49 @@
 #pragma warning disable 1591
 
+[assembly: global::Android.Runtime.ResourceDesignerAttribute("galsarex.android.Resource", IsApplication=true)]
+
 namespace galsarex.android {
 	public partial class Resource {
 		
+		public partial class Drawable {
+			public const int activity_grey_compressed = 2130837504;
+			public const int background_frame_with_shadow = 2130837505;
+			public const int background_square_blue = 2130837506;
+			public const int daltavio237 = 2130837507;
+			public const int daltavioLogo120 = 2130837508;
+			public const int emoji_spritesheet_7_109 = 2130837509;
+			public const int rounded_green_corners_background = 2130837510;
+		}
+		
+		public partial class Layout {
+			public const int ProfileSelectTemplateView = 2130903040;
+		}
+		
+		public partial class Mipmap {
+			public const int activity_change = 2130968576;
+			public const int activity_new_done = 2130968577;
+			public const int activity_new_halfway = 2130968578;
+		}
+		
+		public partial class Id {
+			public const int image = 2131034112;
+			public const int profile_name = 2131034113;
+		}
+		
 		public partial class Styleable {
+			
+			public static int[] ActionBar, ActionBarLayout, ActionMenuItemView, ActionMode, ActivityChooserView, AlertDialog,
+				AppBarLayout, AppBarLayoutStates, AppBarLayout_Layout, AppCompatImageView, AppCompatSeekBar,
+				AppCompatTextHelper, AppCompatTextView, AppCompatTheme, BottomNavigationView, BottomSheetBehavior_Layout,
+				ButtonBarLayout, CardView, CirclePageIndicator, CollapsingToolbarLayout, CollapsingToolbarLayout_Layout,
+				ColorStateListItem, CompoundButton, CoordinatorLayout, CoordinatorLayout_Layout, CropImageView,
+				DesignTheme, DrawerArrowToggle, FloatingActionButton, FloatingActionButton_Behavior_Layout,
+				FontFamily, FontFamilyFont, ForegroundLinearLayout, LinearLayoutCompat, LinearLayoutCompat_Layout,
+				ListPopupWindow, LoadingImageView, MediaRouteButton, MenuGroup, MenuItem, MenuView, NavigationView,
+				PopupWindow, PopupWindowBackgroundState, RecycleListView, RecyclerView, ScrimInsetsFrameLayout,
+				ScrollingViewBehavior_Layout, SearchView, SignInButton, SnackbarLayout, Spinner, SwitchCompat,
+				TabItem, TabLayout, TextAppearance, TextInputLayout, Toolbar, View, ViewBackgroundHelper,
+				ViewPagerIndicator, ViewStubCompat;
 			
 			static Styleable()
 			{

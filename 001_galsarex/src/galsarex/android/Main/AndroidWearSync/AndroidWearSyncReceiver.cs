@@ -4,7 +4,6 @@ using System;
 using common.Core;
 using Newtonsoft.Json;
 using galsarex.Core;
-using galsarex.Translations;
 using Android.Graphics;
 
 namespace galsarex.android.Main.AndroidWearSync 

@@ -23,6 +23,8 @@ namespace galsarex.android.Main.BackgroundJob
         /// </summary>
         public override bool OnStartJob(JobParameters jobParams)
         {
+            AndroidSetup.EnsureSetup(Android.App.Application.Context);
+
             Task.Run(async () => {
                 string profileId = jobParams.Extras.GetString("profileId");
                 string syncId = jobParams.Extras.GetString("syncId");

@@ -3,7 +3,6 @@ using Android.App.Job;
 using Android.Content;
 using Android.OS;
 using Java.Lang;
-using Java.Util;
 using galsarex.android.Main.BackgroundJob;
 using galsarex.Core;
 using System;

@@ -5,7 +5,6 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Support.V4.Content.Res;
 using common.Core;
-using galsarex.Mutual;
 using galsarex.Storage;
 using Xamarin.Forms;
 

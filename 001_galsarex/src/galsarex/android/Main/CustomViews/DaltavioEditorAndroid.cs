@@ -3,6 +3,7 @@ using Android.Graphics;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(galsarex.DaltavioEditor), typeof(galsarex.android.Main.CustomViews.DaltavioEditorAndroid))]
 namespace galsarex.android.Main.CustomViews
 {
     /// <summary>

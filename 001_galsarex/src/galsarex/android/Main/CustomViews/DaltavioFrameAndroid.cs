@@ -3,6 +3,7 @@ using Android.Content;
 using Android.Graphics;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(galsarex.DaltavioFrame), typeof(galsarex.android.Main.CustomViews.DaltavioFrameAndroid))]
 namespace galsarex.android.Main.CustomViews
 {
     /// <summary>

@@ -1,8 +1,8 @@
 using Android.Content;
-using Java.Nio;
 using galsarex.android.Main.Tools;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(galsarex.DaltavioFrameView), typeof(galsarex.android.Main.CustomViews.DaltavioFrameViewAndroid))]
 namespace galsarex.android.Main.CustomViews
 {
     /// <summary>

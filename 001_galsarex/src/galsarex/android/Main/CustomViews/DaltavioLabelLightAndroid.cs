@@ -2,13 +2,12 @@ using System;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
-using Android.Provider;
-using Android.Support.V4.Widget;
 using Android.Widget;
 using galsarex.android.Main.Tools;
 using galsarex.Tools;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(galsarex.DaltavioLabelLight), typeof(galsarex.android.Main.CustomViews.DaltavioLabelLightAndroid))]
 namespace galsarex.android.Main.CustomViews
 {
     /// <summary>

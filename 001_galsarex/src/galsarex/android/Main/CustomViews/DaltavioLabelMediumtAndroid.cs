@@ -3,15 +3,14 @@ using System.ComponentModel;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
-using Android.Provider;
 using Android.Runtime;
-using Android.Support.V4.Widget;
 using Android.Widget;
 using galsarex.android.Main.Tools;
 using galsarex.Tools;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(galsarex.DaltavioLabelMedium), typeof(galsarex.android.Main.CustomViews.DaltavioLabelMediumtAndroid))]
 namespace galsarex.android.Main.CustomViews
 {
     /// <summary>

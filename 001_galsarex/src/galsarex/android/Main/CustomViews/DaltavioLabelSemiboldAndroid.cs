@@ -2,14 +2,13 @@ using System;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
-using Android.Provider;
-using Android.Support.V4.Widget;
 using Android.Widget;
 using galsarex.android.Main.Tools;
 using galsarex.Tools;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(galsarex.DaltavioLabelSemibold), typeof(galsarex.android.Main.CustomViews.DaltavioLabelSemiboldAndroid))]
 namespace galsarex.android.Main.CustomViews
 {
     /// <summary>

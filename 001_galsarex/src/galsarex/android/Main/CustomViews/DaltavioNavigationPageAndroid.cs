@@ -4,6 +4,7 @@ using Xamarin.Forms.Platform.Android.AppCompat;
 
 // https://forums.xamarin.com/discussion/27629/how-to-get-rid-of-navigationpagerenderer-shadow/p2
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(galsarex.UI.CustomViews.DaltavioNavigationPage), typeof(galsarex.android.Main.CustomViews.DaltavioNavigationPageAndroid))]
 namespace galsarex.android.Main.CustomViews
 {
     /// <summary>

@@ -4,6 +4,7 @@ using Android.Views;
 using galsarex.UI.Menu.Schedule;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(galsarex.DaltavioScheduleItemScrollView), typeof(galsarex.android.Main.CustomViews.DaltavioScheduleItemScrollViewAndroid))]
 namespace galsarex.android.Main.CustomViews
 {
     /// <summary>

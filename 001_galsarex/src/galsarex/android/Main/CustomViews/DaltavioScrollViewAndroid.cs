@@ -5,6 +5,7 @@ using Android.Widget;
 using galsarex.UI.Menu.Schedule;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(galsarex.DaltavioScrollView), typeof(galsarex.android.Main.CustomViews.DaltavioScrollViewAndroid))]
 namespace galsarex.android.Main.CustomViews
 {
     /// <summary>

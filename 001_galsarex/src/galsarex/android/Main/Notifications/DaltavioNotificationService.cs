@@ -4,7 +4,6 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Util;
-using Java.Util;
 
 using Android.Net;
 

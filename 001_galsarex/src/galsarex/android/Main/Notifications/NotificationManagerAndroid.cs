@@ -37,6 +37,8 @@ namespace galsarex.android.Main.Notifications
         public static readonly string TextKey = "galsarex.android.textKey";
         public static readonly string ObjectIdKey = "galsarex.android.objectIdKey";
         public static readonly string NotificationTypeKey ="galsarex.android.NotificationTypeKey";
+        public const int ID = 1;
+        public const int QUESTION_ID = 2;
 
         /// <summary>
         /// Starts at 1001 and grows by one per scheduled alarm, so each PendingIntent gets its own

@@ -7,24 +7,16 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
-using Android.Gms.Gcm.Iid;
 using common.WebSync;
 using Android.Gms.Common;
 using Android.Gms.Iid;
-using Android.Net.Sip;
 using Android.Gms.Gcm;
 using Android.Gms.Common.Apis;
 using common.Core;
 using galsarex.Core;
-using galsarex.Core.SyncObjects;
 using common.Storage;
 using System.Security.AccessControl;
-using galsarex.Core.Models;
-using galsarex.Core.StateManagers;
-using galsarex.Core.ViewLogic;
-using Android.Speech.Tts;
 using galsarex.android.Main.BackgroundJob;
-using Java.Util;
 
 namespace galsarex.android.Main.PushNotifications
 {
@@ -140,6 +132,8 @@ namespace galsarex.android.Main.PushNotifications
         public override void OnMessageReceived(string from, Bundle data)
         {
             Console.WriteLine("PushNotificationReceiverAndroid - Received push notification at " + DateTime.Now);
+
+            AndroidSetup.EnsureSetup(Android.App.Application.Context);
 
             string pushMessage, encapsulatingProfileId, syncId;
             // Expects "body_profileId_syncId". Fewer than three parts or a missing "message"

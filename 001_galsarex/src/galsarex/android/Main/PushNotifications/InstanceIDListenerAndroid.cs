@@ -10,6 +10,7 @@ namespace galsarex.android.Main.PushNotifications
         // Called when the GCM token is invalidated; builds and registers a new one.
         public override void OnTokenRefresh()
         {
+            AndroidSetup.EnsureSetup(Android.App.Application.Context);
             DeviceTokenBuilderAndroid.Instance().BuildDeviceToken();
         }
     }

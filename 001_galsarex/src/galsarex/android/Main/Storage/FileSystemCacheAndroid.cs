@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using Android.Content;
-using Android.Net.Sip;
 using common.Storage;
 using Plugin.Settings;
 using static Android.Preferences.PreferenceManager;

@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Preferences;
 using common.Storage;
 using galsarex.Core;
-using galsarex.Core.ProfiledStorage;
 using galsarex.Storage;
 using static Android.Preferences.PreferenceManager;
 using Application = Android.App.Application;

@@ -1,5 +1,5 @@
 using System;
-using galsarex.Tools.AppRateHandler;
+using static galsarex.Tools.AppRateHandler;
 using Android.App;
 using Android.Content;
 using Android.Net;

@@ -8,7 +8,6 @@ using Android.Support.V4.Content.Res;
 using Android.Widget;
 using Xamarin.Forms;
 using galsarex.translation;
-using galsarex.Tools.AppRateHandler;
 using Android.App;
 
 namespace galsarex.android.Main.Tools {

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using Android.Graphics;
-using galsarex.Tools.ImageHandler;
+using static galsarex.Tools.ImageHandler;
 using Android.Content;
 
 namespace galsarex.android.Main.Tools

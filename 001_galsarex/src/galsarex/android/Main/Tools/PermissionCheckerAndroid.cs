@@ -1,7 +1,7 @@
 using System;
 using Android.Content.PM;
 using Android.Support.V4.Content;
-using galsarex.Tools.PermissionHandler;
+using static galsarex.Tools.PermissionHandler;
 using Android;
 using Android.App;
 using Android.Content;

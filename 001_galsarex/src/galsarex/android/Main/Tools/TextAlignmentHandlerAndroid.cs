@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Android.Content;
-using Android.Provider;
 using galsarex.Tools;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

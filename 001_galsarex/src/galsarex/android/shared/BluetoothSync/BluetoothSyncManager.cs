@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using Android.Content;
 using Android.Gms.Common.Apis;
 using Android.Gms.Wearable;
+using Android.Runtime;
 using Java.Lang;
 using galsarex.Core;
-using galsarex.Core.Models.SupportModels;
 using Exception = System.Exception;
 using Object = Java.Lang.Object;
 using String = System.String;
@@ -13,7 +13,6 @@ using Android.Gms.Common;
 using System.Threading.Tasks;
 using IResultCallback = Android.Gms.Common.Apis.IResultCallback;
 using System.Runtime.CompilerServices;
-using galsarex.Core.Models;
 using Android.OS;
 using Android.App;
 

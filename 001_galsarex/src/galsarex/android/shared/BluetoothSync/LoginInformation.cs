@@ -1,7 +1,6 @@
 using common.Core;
 using Newtonsoft.Json;
 using galsarex.Core;
-using galsarex.Core.Models.SupportModels;
 
 namespace galsarex.android.shared.BluetoothSync
 {

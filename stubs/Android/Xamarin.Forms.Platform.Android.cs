@@ -1,0 +1,330 @@
+// Stand-in for Xamarin.Forms' Android platform (Xamarin.Forms.Platform.Android.dll) as far as the
+// head calls it: Forms.Init installs Forms' platform services on the app's main thread (Looper),
+// FormsAppCompatActivity lays the main page out at a phone's screen size and passes the activity's
+// lifecycle to the application, and the renderer base classes can be handed an element.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Net.Http;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.Content;
+using Android.OS;
+using Xamarin.Forms.Internals;
+using AView = Android.Views.View;
+using AViewGroup = Android.Views.ViewGroup;
+
+namespace Xamarin.Forms
+{
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class ExportRendererAttribute : HandlerAttribute
+    {
+        public ExportRendererAttribute(Type handler, Type target) : base(handler, target) { }
+    }
+
+    public static class Forms
+    {
+        public static void Init(Context activity, Bundle bundle)
+        {
+            Device.PlatformServices = new AndroidPlatformServices();
+            Device.Info = new PhoneInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
+            DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResourcesProvider());
+            DependencyService.RegisterSingleton<IDeserializer>(new PropertyStore());
+        }
+
+        // A phone of 360 x 640 points at 3 pixels per point.
+        class PhoneInfo : DeviceInfo
+        {
+            public override Size PixelScreenSize => new Size(1080, 1920);
+            public override Size ScaledScreenSize => new Size(360, 640);
+            public override double ScalingFactor => 3;
+        }
+
+        class SystemResourcesProvider : ISystemResourcesProvider
+        {
+            public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+        }
+
+        // Application.Properties, kept in the app's data folder as Forms does on Android.
+        class PropertyStore : IDeserializer
+        {
+            readonly string file = Path.Combine(Android.App.Application.DataDir, "PropertyStore.forms");
+            readonly DataContractSerializer serializer = new DataContractSerializer(typeof(Dictionary<string, object>));
+
+            public Task<IDictionary<string, object>> DeserializePropertiesAsync()
+            {
+                if (!File.Exists(file))
+                {
+                    return Task.FromResult<IDictionary<string, object>>(null);
+                }
+                using (FileStream stream = File.OpenRead(file))
+                {
+                    return Task.FromResult((IDictionary<string, object>)serializer.ReadObject(stream));
+                }
+            }
+
+            public Task SerializePropertiesAsync(IDictionary<string, object> properties)
+            {
+                using (FileStream stream = File.Create(file))
+                {
+                    serializer.WriteObject(stream, new Dictionary<string, object>(properties));
+                }
+                return Task.CompletedTask;
+            }
+        }
+
+        class AndroidPlatformServices : IPlatformServices
+        {
+            public bool IsInvokeRequired => !Looper.MainLooper.IsCurrentThread;
+            public string RuntimePlatform => Device.Android;
+            public OSAppTheme RequestedTheme => OSAppTheme.Light;
+
+            public void BeginInvokeOnMainThread(Action action) => Looper.MainLooper.Post(action);
+
+            public void StartTimer(TimeSpan interval, Func<bool> callback)
+            {
+                Looper.MainLooper.PostDelayed(() =>
+                {
+                    if (callback())
+                    {
+                        StartTimer(interval, callback);
+                    }
+                }, interval);
+            }
+
+            public Ticker CreateTicker() => new LooperTicker();
+            public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+            public string GetHash(string input) => GetMD5Hash(input);
+            public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
+            public Color GetNamedColor(string name) => Color.Default;
+            public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri, cancellationToken);
+            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public void OpenUriAction(Uri uri) => Console.WriteLine("Forms - OpenUri " + uri);
+            public void QuitApplication() => Looper.MainLooper.Quit();
+            public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(-1, -1));
+
+            // Android's default text sizes.
+            public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes)
+            {
+                switch (size)
+                {
+                    case NamedSize.Micro: return 10;
+                    case NamedSize.Medium: return 18;
+                    case NamedSize.Large: return 22;
+                    case NamedSize.Body: return 16;
+                    case NamedSize.Caption: return 12;
+                    case NamedSize.Header: return 96;
+                    case NamedSize.Title: return 24;
+                    case NamedSize.Subtitle: return 16;
+                    default: return 14;
+                }
+            }
+        }
+
+        // Animation frames every 16 ms on the main thread.
+        class LooperTicker : Ticker
+        {
+            int run;
+
+            protected override void EnableTimer() => Tick(++run);
+            protected override void DisableTimer() => run++;
+
+            void Tick(int current)
+            {
+                Looper.MainLooper.PostDelayed(() =>
+                {
+                    if (current == run)
+                    {
+                        SendSignals();
+                        Tick(current);
+                    }
+                }, TimeSpan.FromMilliseconds(16));
+            }
+        }
+    }
+}
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public class FormsAppCompatActivity : global::Android.App.Activity
+    {
+        Application application;
+        bool started;
+
+        // Lays the main page out at the screen's size now and whenever it is replaced.
+        protected void LoadApplication(Application application)
+        {
+            this.application = application;
+            application.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage))
+                {
+                    LayoutMainPage();
+                }
+            };
+            LayoutMainPage();
+        }
+
+        void LayoutMainPage()
+        {
+            application.MainPage?.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+        }
+
+        protected internal override void OnStart()
+        {
+            base.OnStart();
+            if (started)
+            {
+                application?.SendResume();
+            }
+            else
+            {
+                application?.SendStart();
+            }
+            started = true;
+        }
+
+        protected internal override void OnStop()
+        {
+            base.OnStop();
+            application?.SendSleep();
+        }
+    }
+
+    public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
+    {
+        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        {
+            OldElement = oldElement;
+            NewElement = newElement;
+        }
+
+        public TElement OldElement { get; }
+        public TElement NewElement { get; }
+    }
+
+    public class VisualElementChangedEventArgs : ElementChangedEventArgs<VisualElement>
+    {
+        public VisualElementChangedEventArgs(VisualElement oldElement, VisualElement newElement) : base(oldElement, newElement) { }
+    }
+
+    public abstract class VisualElementRenderer<TElement> : AViewGroup where TElement : VisualElement
+    {
+        protected VisualElementRenderer(Context context) : base(context) { }
+
+        protected bool AutoPackage { get; set; }
+        public TElement Element { get; private set; }
+        public AViewGroup ViewGroup => this;
+
+        // Hands the renderer its element, as Forms' platform does when it builds the page's views.
+        public void SetElement(VisualElement element)
+        {
+            TElement oldElement = Element;
+            if (oldElement != null)
+            {
+                oldElement.PropertyChanged -= OnElementPropertyChanged;
+            }
+            Element = (TElement)element;
+            if (Element != null)
+            {
+                Element.PropertyChanged += OnElementPropertyChanged;
+            }
+            OnElementChanged(new ElementChangedEventArgs<TElement>(oldElement, Element));
+        }
+
+        protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e) { }
+        protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e) { }
+    }
+
+    public abstract class ViewRenderer<TView, TNativeView> : VisualElementRenderer<TView> where TView : View where TNativeView : AView
+    {
+        protected ViewRenderer(Context context) : base(context) { }
+
+        public TNativeView Control { get; private set; }
+
+        // Creates the native control for the first element.
+        protected override void OnElementChanged(ElementChangedEventArgs<TView> e)
+        {
+            if (Control == null && e.NewElement != null)
+            {
+                Control = (TNativeView)Activator.CreateInstance(typeof(TNativeView), Context);
+            }
+            base.OnElementChanged(e);
+        }
+    }
+
+    public class ViewRenderer : ViewRenderer<View, AView>
+    {
+        public ViewRenderer(Context context) : base(context) { }
+    }
+
+    public class ButtonRenderer : ViewRenderer<Button, global::Android.Widget.Button>
+    {
+        public ButtonRenderer(Context context) : base(context) { }
+    }
+
+    public class EntryRenderer : ViewRenderer<Entry, global::Android.Widget.EditText>
+    {
+        public EntryRenderer(Context context) : base(context) { }
+    }
+
+    public class EditorRenderer : ViewRenderer<Editor, global::Android.Widget.EditText>
+    {
+        public EditorRenderer(Context context) : base(context) { }
+    }
+
+    public class LabelRenderer : ViewRenderer<Label, global::Android.Widget.TextView>
+    {
+        public LabelRenderer(Context context) : base(context) { }
+    }
+
+    public class ImageRenderer : ViewRenderer<Image, global::Android.Widget.ImageView>
+    {
+        public ImageRenderer(Context context) : base(context) { }
+    }
+
+    public class ProgressBarRenderer : ViewRenderer<ProgressBar, global::Android.Widget.ProgressBar>
+    {
+        public ProgressBarRenderer(Context context) : base(context) { }
+    }
+
+    public class ListViewRenderer : ViewRenderer<ListView, global::Android.Widget.ListView>
+    {
+        public ListViewRenderer(Context context) : base(context) { }
+    }
+
+    public class FrameRenderer : VisualElementRenderer<Frame>
+    {
+        public FrameRenderer(Context context) : base(context) { }
+    }
+
+    public class ScrollViewRenderer : AViewGroup
+    {
+        VisualElement element;
+
+        public ScrollViewRenderer(Context context) : base(context) { }
+
+        public void SetElement(VisualElement element)
+        {
+            VisualElement oldElement = this.element;
+            this.element = element;
+            OnElementChanged(new VisualElementChangedEventArgs(oldElement, element));
+        }
+
+        protected virtual void OnElementChanged(VisualElementChangedEventArgs e) { }
+    }
+}
+
+namespace Xamarin.Forms.Platform.Android.AppCompat
+{
+    public class NavigationPageRenderer : VisualElementRenderer<NavigationPage>
+    {
+        public NavigationPageRenderer(Context context) : base(context) { }
+    }
+}
