@@ -3,16 +3,24 @@ using System.Collections.Generic;
 using System.Linq;
 using common.Core;
 using common.Tools;
+using galsarex.android;
 using galsarex.translation;
 using Xunit;
 
 namespace galsarex.Tests
 {
-    // The core rules the jobs rest on, through common's own classes. One class, so the shared
-    // singletons are used by one test at a time.
+    // The core rules the jobs rest on, through common's own classes on the app's device, set up
+    // as the Android head's OS entry points set it up, with the app stopped.
+    [Collection("app")]
     public class CoreRulesTests
     {
-        private static readonly TestDevice Device = TestDevice.Instance;
+        private static readonly Phone Device = Phone.Instance;
+
+        public CoreRulesTests()
+        {
+            Host.Stop();
+            Host.OnMain(() => AndroidSetup.EnsureSetup(Android.App.Application.Context));
+        }
 
         private static DaltavioActivity Activity(string title, DateTime start, DateTime end)
         {
@@ -62,7 +70,7 @@ namespace galsarex.Tests
             Device.DaltavioSchedule.DeleteActivity(repeat, false);
             Assert.Equal(new[] { today, tomorrow }, Device.DaltavioSchedule.GetAllActivities());
             Device.DaltavioSchedule.DeleteActivity(tomorrow, true);
-            Assert.Equal(new[] { today }, Device.Repository.LoadSchedule());
+            Assert.Equal(today.ActivityId, Device.Repository.LoadSchedule().Single().ActivityId);
         }
 
         [Fact]

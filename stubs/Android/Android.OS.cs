@@ -84,6 +84,23 @@ namespace Android.OS
         }
     }
 
+    // Posts work to a looper's thread, as whoever plays the OS does.
+    public class Handler : Java.Lang.Object
+    {
+        readonly Looper looper;
+
+        public Handler(Looper looper)
+        {
+            this.looper = looper;
+        }
+
+        public bool Post(Action action)
+        {
+            looper.Post(action);
+            return true;
+        }
+    }
+
     public class VibrationEffect : Java.Lang.Object
     {
         internal long[] Timings;

@@ -3,6 +3,7 @@
 // FormsAppCompatActivity lays the main page out at a phone's screen size and passes the activity's
 // lifecycle to the application, and the renderer base classes can be handed an element.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
@@ -27,6 +28,19 @@ namespace Xamarin.Forms
         public ExportRendererAttribute(Type handler, Type target) : base(handler, target) { }
     }
 
+    // The platform's dialogs: an alert or action sheet a page shows is printed and stays open until
+    // whoever plays the user takes it and answers it (SetResult).
+    public static class Dialogs
+    {
+        public static readonly BlockingCollection<object> Open = new BlockingCollection<object>();
+
+        internal static void Show(object dialog, string text)
+        {
+            Console.WriteLine("Dialog - " + text);
+            Open.Add(dialog);
+        }
+    }
+
     public static class Forms
     {
         public static void Init(Context activity, Bundle bundle)
@@ -36,6 +50,12 @@ namespace Xamarin.Forms
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResourcesProvider());
             DependencyService.RegisterSingleton<IDeserializer>(new PropertyStore());
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(Dialogs.Open, Page.AlertSignalName);
+            MessagingCenter.Subscribe<Page, AlertArguments>(Dialogs.Open, Page.AlertSignalName, (page, alert) =>
+                Dialogs.Show(alert, alert.Title + ": " + alert.Message + " [" + alert.Accept + " | " + alert.Cancel + "]"));
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(Dialogs.Open, Page.ActionSheetSignalName);
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(Dialogs.Open, Page.ActionSheetSignalName, (page, sheet) =>
+                Dialogs.Show(sheet, sheet.Title + " [" + string.Join(" | ", sheet.Buttons) + " | " + sheet.Cancel + "]"));
         }
 
         // A phone of 360 x 640 points at 3 pixels per point.
