@@ -146,12 +146,11 @@ namespace common.WebSync
         }
 
         /// <summary>
-        /// Runs a login only when the flag is set; the flag then takes the login result, so it
-        /// stays set only if that login returned true.
+        /// Runs a login only when the flag is set; the flag stays set only if that login failed.
         /// </summary>
         internal async Task AttemptRefreshAccessToken() {
             if (expiredAccessToken) {
-                expiredAccessToken = await device.AuthenticationManager.AttemptLoginWithLocalRefreshToken();
+                expiredAccessToken = !await device.AuthenticationManager.AttemptLoginWithLocalRefreshToken();
             }
         }
 

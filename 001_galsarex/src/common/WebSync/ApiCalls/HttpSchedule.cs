@@ -82,7 +82,7 @@ namespace common.WebSync.ApiCalls
                     string oldAccessToken = device.Repository.LoadAccessToken();
                     bool success = await device.AuthenticationManager.AttemptLoginWithLocalRefreshToken();
                     string newAccessToken = device.Repository.LoadAccessToken();
-                    apiManager.expiredAccessToken = success;
+                    apiManager.expiredAccessToken = !success;
                     // Retries only when the refresh succeeded and actually stored a different
                     // token. Otherwise the same rejection would recurse without end. The flag is
                     // cleared first so the nested call is not skipped as overlapping.
@@ -226,7 +226,7 @@ namespace common.WebSync.ApiCalls
                     string oldAccessToken = device.Repository.LoadAccessToken();
                     bool success = await device.AuthenticationManager.AttemptLoginWithLocalRefreshToken();
                     string newAccessToken = device.Repository.LoadAccessToken();
-                    apiManager.expiredAccessToken = success;
+                    apiManager.expiredAccessToken = !success;
                     // Recurses only when a new token was stored, which keeps the retry from
                     // looping on the same rejected token.
                     if (success && !oldAccessToken.Equals(newAccessToken))
