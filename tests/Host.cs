@@ -5,11 +5,13 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
 using galsarex.android;
+using galsarex.Core;
 using galsarex.Signup;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -152,6 +154,12 @@ namespace galsarex.Tests
                 });
                 Activity = null;
             }
+            // A sync the app started still runs on: wait for it, so it can't write into the next test.
+            WaitFor(() =>
+            {
+                object sync = typeof(SyncManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                return sync == null || !(bool)typeof(SyncManager).GetField("currentlySyncing", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sync);
+            });
         }
 
         // The page the user sees.
