@@ -2342,7 +2342,7 @@ namespace galsarex.translation {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to We have found a previous subscription related to %. Tap &apos;Activate&apos; to enable it..
+        ///   Looks up a localized string similar to We have found a previous subscription related to key. Tap &apos;Activate&apos; to enable it..
         /// </summary>
         public static string Phone_PreviousPurchasesWithEmail_Content_IOS {
             get {
@@ -2514,7 +2514,7 @@ namespace galsarex.translation {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to We have found a previous subscription related to %. Tap &apos;Activate&apos; to enable it..
+        ///   Looks up a localized string similar to We have found a previous subscription related to key. Tap &apos;Activate&apos; to enable it..
         /// </summary>
         public static string Phone_PreviousPurchasesWithEmail_Content_Android {
             get {

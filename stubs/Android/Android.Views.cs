@@ -200,11 +200,25 @@ namespace Android.Widget
     {
         public AdapterView(Context context) : base(context) { }
 
-        // Raised by a tap on an item; no one taps here.
-        public event EventHandler<ItemClickEventArgs> ItemClick { add { } remove { } }
+        // Raised by a tap on an item: whoever plays the user taps with PerformItemClick.
+        public event EventHandler<ItemClickEventArgs> ItemClick;
+
+        // As Android's: calls the item click listener, if any, with the tapped row's position in the
+        // list (header rows included).
+        public bool PerformItemClick(View view, int position, long id)
+        {
+            EventHandler<ItemClickEventArgs> handler = ItemClick;
+            handler?.Invoke(this, new ItemClickEventArgs(position));
+            return handler != null;
+        }
 
         public class ItemClickEventArgs : EventArgs
         {
+            internal ItemClickEventArgs(int position)
+            {
+                Position = position;
+            }
+
             public int Position { get; }
         }
     }
@@ -214,5 +228,14 @@ namespace Android.Widget
         public ListView(Context context) : base(context) { }
 
         public IListAdapter Adapter { get; set; }
+
+        // Header rows come before the adapter's rows, so they shift the positions of item clicks.
+        public int HeaderViewsCount { get; private set; }
+
+        internal void AddHeaderView(View view)
+        {
+            Children.Add(view);
+            HeaderViewsCount++;
+        }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for Xamarin.Forms' Android platform (Xamarin.Forms.Platform.Android.dll) as far as the
-// head calls it: Forms.Init installs Forms' platform services on the app's main thread (Looper),
-// FormsAppCompatActivity lays the main page out at a phone's screen size and passes the activity's
-// lifecycle to the application, and the renderer base classes can be handed an element.
+// head calls it: Forms.Init installs Forms' platform services on the app's main thread (Looper) and
+// registers the exported renderers, FormsAppCompatActivity lays the main page out at a phone's screen
+// size and passes the activity's lifecycle to the application, and the renderer base classes can be
+// handed an element.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -48,6 +49,8 @@ namespace Xamarin.Forms
             Device.PlatformServices = new AndroidPlatformServices();
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);
+            // As Forms' own Init: the renderers the loaded assemblies export ([assembly: ExportRenderer]).
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResourcesProvider());
             DependencyService.RegisterSingleton<IDeserializer>(new PropertyStore());
             MessagingCenter.Unsubscribe<Page, AlertArguments>(Dialogs.Open, Page.AlertSignalName);
@@ -177,7 +180,12 @@ namespace Xamarin.Forms.Platform.Android
         Application application;
         bool started;
 
-        // Lays the main page out at the screen's size now and whenever it is replaced.
+        // Forms' platform marks each element it renders as platform-enabled (internal to Forms); a page
+        // only sends its alerts and action sheets once it is.
+        static readonly PropertyInfo isPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+
+        // Lays the main page out at the screen's size now and whenever it is replaced; every page
+        // shown (the main page, pages pushed on it) is rendered.
         protected void LoadApplication(Application application)
         {
             this.application = application;
@@ -188,12 +196,22 @@ namespace Xamarin.Forms.Platform.Android
                     LayoutMainPage();
                 }
             };
+            application.DescendantAdded += (sender, e) => Render(e.Element);
             LayoutMainPage();
         }
 
         void LayoutMainPage()
         {
+            Render(application.MainPage);
             application.MainPage?.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+        }
+
+        static void Render(Element element)
+        {
+            if (element is Page)
+            {
+                isPlatformEnabled.SetValue(element, true);
+            }
         }
 
         protected internal override void OnStart()
@@ -317,6 +335,17 @@ namespace Xamarin.Forms.Platform.Android
     public class ListViewRenderer : ViewRenderer<ListView, global::Android.Widget.ListView>
     {
         public ListViewRenderer(Context context) : base(context) { }
+
+        // As Forms does, the native list gets a header row (for the ListView's Header) when it is made.
+        protected override void OnElementChanged(ElementChangedEventArgs<ListView> e)
+        {
+            bool created = Control == null;
+            base.OnElementChanged(e);
+            if (created && Control != null)
+            {
+                Control.AddHeaderView(new AViewGroup(Context));
+            }
+        }
     }
 
     public class FrameRenderer : VisualElementRenderer<Frame>
