@@ -237,21 +237,17 @@ namespace galsarex.Tests
             return Assert.IsType<CarouselIntroPage>(Host.Start());
         }
 
-        // A later start with no one logged in, once the app has measured the screen (after the
-        // first layout).
+        // A later start with no one logged in.
         private static LoginPage StartAtLogin()
         {
             Host.Start();
             Host.OnMain(() => Phone.Instance.ApplicationStateManager.LogOut());
-            LoginPage login = Assert.IsType<LoginPage>(Host.Start());
-            Host.WaitFor(() => Phone.Instance.Height > 0);
-            return login;
+            return Assert.IsType<LoginPage>(Host.Start());
         }
 
         // Behind the licence check, on a later start (the first start shows the walkthrough).
         private static AppPage StartLoggedIn(string email)
         {
-            Host.Start();
             return Assert.IsType<AppPage>(Host.StartLoggedIn(email));
         }
 

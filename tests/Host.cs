@@ -139,6 +139,8 @@ namespace galsarex.Tests
                 instrumentation.CallActivityOnStart(Activity);
                 instrumentation.CallActivityOnResume(Activity);
             });
+            // The app measures the screen after its first layout.
+            WaitFor(() => Phone.Instance.Height > 0);
             return Shown();
         }
 
@@ -202,12 +204,14 @@ namespace galsarex.Tests
         public static Page StartLoggedIn(string email = null)
         {
             Stop();
+            OnMain(() => AndroidSetup.EnsureSetup(Android.App.Application.Context));
             email = email ?? NewUser();
             Assert.Equal(common.WebSync.AuthenticationManager.LoginAttempt.Success, Phone.Instance.AuthenticationManager.AttemptLoginAsync(email, "secret1").Result);
             Phone.Instance.Repository.SaveUserEmail(email);
             Assert.True(Phone.Instance.WebApiManager.GetProfiles(10).Result);
             Phone.Instance.ProfileManager.UpdateCurrentProfile(Phone.Instance.ProfileManager.GetProfiles().First().ProfileId);
-            return Start();
+            Page page = Start();
+            return page is UI.Carousel.CarouselIntroPage ? Start() : page;
         }
     }
 }
