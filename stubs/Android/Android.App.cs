@@ -4,6 +4,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using Android.Content;
@@ -141,6 +142,10 @@ namespace Android.App
         {
             alarms.TryRemove(operation, out _);
         }
+
+        // The alarms still to go off, as `adb shell dumpsys alarm` lists them: operation, action, time.
+        public IList<(PendingIntent Operation, string Action, long TriggerAtMillis)> Pending =>
+            alarms.Where(a => !a.Key.Cancelled).Select(a => (a.Key, a.Key.Intent.Action, a.Value)).ToList();
     }
 
     [Flags]
@@ -152,12 +157,12 @@ namespace Android.App
 
     public class PendingIntent : Java.Lang.Object
     {
-        readonly Intent intent;
-        bool cancelled;
+        internal readonly Intent Intent;
+        internal bool Cancelled;
 
         PendingIntent(Intent intent)
         {
-            this.intent = intent;
+            Intent = intent;
         }
 
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
@@ -172,14 +177,14 @@ namespace Android.App
 
         public void Cancel()
         {
-            cancelled = true;
+            Cancelled = true;
         }
 
         internal void Send()
         {
-            if (!cancelled)
+            if (!Cancelled)
             {
-                Context.SendBroadcast(intent);
+                Application.Context.SendBroadcast(Intent);
             }
         }
     }
@@ -193,9 +198,10 @@ namespace Android.App
 
     public class Notification : Java.Lang.Object
     {
-        internal string Title;
-        internal string Text;
+        public const string ExtraTitle = "android.title";
+        public const string ExtraText = "android.text";
 
+        public Bundle Extras { get; } = new Bundle();
         public NotificationFlags Flags { get; set; }
 
         public class Builder : Java.Lang.Object
@@ -208,13 +214,13 @@ namespace Android.App
 
             public Builder SetContentTitle(string title)
             {
-                notification.Title = title;
+                notification.Extras.PutString(ExtraTitle, title);
                 return this;
             }
 
             public Builder SetContentText(string text)
             {
-                notification.Text = text;
+                notification.Extras.PutString(ExtraText, text);
                 return this;
             }
 
@@ -236,14 +242,18 @@ namespace Android.App
         public NotificationVisibility LockscreenVisibility { get; set; }
     }
 
-    // The notification shade: a posted notification is written to the console.
+    // The notification shade: a posted notification is written to the console and stays in Posted
+    // until whoever plays the user takes it.
     public class NotificationManager : Java.Lang.Object
     {
+        public static readonly BlockingCollection<Notification> Posted = new BlockingCollection<Notification>();
+
         public void CreateNotificationChannel(NotificationChannel channel) { }
 
         public void Notify(int id, Notification notification)
         {
-            Console.WriteLine("NotificationManager - Notification " + id + ": " + notification.Title + " - " + notification.Text);
+            Console.WriteLine("NotificationManager - Notification " + id + ": " + notification.Extras.GetString(Notification.ExtraTitle) + " - " + notification.Extras.GetString(Notification.ExtraText));
+            Posted.Add(notification);
         }
     }
 }

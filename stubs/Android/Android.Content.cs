@@ -67,7 +67,7 @@ namespace Android.Content
 
         // Runs OnReceive on the main thread of each receiver registered for the action, and of a new
         // instance of each manifest receiver ([BroadcastReceiver] with a matching [IntentFilter]).
-        internal static void SendBroadcast(Intent intent)
+        public void SendBroadcast(Intent intent)
         {
             List<BroadcastReceiver> targets;
             lock (receivers)

@@ -1,7 +1,9 @@
 // Stand-in for Google Play services' types the head calls (Xamarin.GooglePlayServices.Base, .Gcm,
 // .Iid, .Wearable): Play services are available, InstanceID hands out a generated push token, and
-// no watch is connected, so the node list is empty and messages reach no one.
+// no watch is connected unless a test pairs one (Watch.Connect), so by default the node list is
+// empty and messages reach no one.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -41,7 +43,7 @@ namespace Android.Gms.Common.Apis
 
     public class Statuses : Java.Lang.Object
     {
-        public bool IsSuccess { get; }
+        public bool IsSuccess { get; internal set; }
     }
 
     public class PendingResult : Java.Lang.Object
@@ -238,26 +240,97 @@ namespace Android.Gms.Wearable
 
     public static class WearableClass
     {
-        static readonly NoWatch noWatch = new NoWatch();
+        static readonly DataLayer layer = new DataLayer();
 
         public static Api API { get; } = new Api();
-        public static IMessageApi MessageApi => noWatch;
-        public static IDataApi DataApi => noWatch;
-        public static INodeApi NodeApi => noWatch;
+        public static IMessageApi MessageApi => layer;
+        public static IDataApi DataApi => layer;
+        public static INodeApi NodeApi => layer;
 
-        // The wearable layer with no watch paired: listeners never hear anything, no node is
-        // connected, and a message sent to a node fails.
-        class NoWatch : Java.Lang.Object, IMessageApi, IDataApi, INodeApi, INodeApiGetConnectedNodesResult, IMessageApiSendMessageResult
+        // The wearable data layer: the connected nodes are the watches a test paired; a message sent
+        // to one of them reaches it, one sent to any other node fails. Data listeners never hear
+        // anything.
+        class DataLayer : Java.Lang.Object, IMessageApi, IDataApi, INodeApi
         {
-            public IList<INode> Nodes => new List<INode>();
-            public Statuses Status { get; } = new Statuses();
+            readonly Statuses status = new Statuses();
 
-            public PendingResult AddListener(GoogleApiClient client, IMessageApiMessageListener listener) => new PendingResult(Status);
-            public PendingResult RemoveListener(GoogleApiClient client, IMessageApiMessageListener listener) => new PendingResult(Status);
-            public PendingResult AddListener(GoogleApiClient client, IDataApiDataListener listener) => new PendingResult(Status);
-            public PendingResult RemoveListener(GoogleApiClient client, IDataApiDataListener listener) => new PendingResult(Status);
-            public PendingResult SendMessage(GoogleApiClient client, string nodeId, string path, byte[] data) => new PendingResult(this);
-            public PendingResult GetConnectedNodes(GoogleApiClient client) => new PendingResult(this);
+            public PendingResult AddListener(GoogleApiClient client, IMessageApiMessageListener listener)
+            {
+                lock (Watch.Listeners) Watch.Listeners.Add(listener);
+                return new PendingResult(status);
+            }
+
+            public PendingResult RemoveListener(GoogleApiClient client, IMessageApiMessageListener listener)
+            {
+                lock (Watch.Listeners) Watch.Listeners.Remove(listener);
+                return new PendingResult(status);
+            }
+
+            public PendingResult AddListener(GoogleApiClient client, IDataApiDataListener listener) => new PendingResult(status);
+            public PendingResult RemoveListener(GoogleApiClient client, IDataApiDataListener listener) => new PendingResult(status);
+
+            public PendingResult SendMessage(GoogleApiClient client, string nodeId, string path, byte[] data)
+            {
+                Watch watch;
+                lock (Watch.Connected) watch = Watch.Connected.Find(w => w.Id == nodeId);
+                watch?.Received.Add(data);
+                return new PendingResult(new Result { Status = new Statuses { IsSuccess = watch != null } });
+            }
+
+            public PendingResult GetConnectedNodes(GoogleApiClient client)
+            {
+                lock (Watch.Connected) return new PendingResult(new Result { Nodes = new List<INode>(Watch.Connected) });
+            }
+        }
+
+        class Result : Java.Lang.Object, INodeApiGetConnectedNodesResult, IMessageApiSendMessageResult
+        {
+            public IList<INode> Nodes { get; set; }
+            public Statuses Status { get; set; }
+        }
+    }
+
+    // A paired watch, played by a test: while connected it is one of the phone's nodes, keeps each
+    // message the app sends it in Received, and sends messages to the app's message listeners.
+    public class Watch : Java.Lang.Object, INode
+    {
+        internal static readonly List<Watch> Connected = new List<Watch>();
+        internal static readonly List<IMessageApiMessageListener> Listeners = new List<IMessageApiMessageListener>();
+
+        public readonly BlockingCollection<byte[]> Received = new BlockingCollection<byte[]>();
+
+        public string DisplayName { get; private set; }
+        public string Id { get; } = Guid.NewGuid().ToString("N").Substring(0, 8);
+        public bool IsNearby => true;
+
+        public static Watch Connect(string displayName)
+        {
+            Watch watch = new Watch { DisplayName = displayName };
+            lock (Connected) Connected.Add(watch);
+            return watch;
+        }
+
+        public void Disconnect()
+        {
+            lock (Connected) Connected.Remove(this);
+        }
+
+        // Delivered on the app's main thread, as the listeners of a GoogleApiClient are.
+        public void SendMessage(byte[] data)
+        {
+            List<IMessageApiMessageListener> listeners;
+            lock (Listeners) listeners = new List<IMessageApiMessageListener>(Listeners);
+            foreach (IMessageApiMessageListener listener in listeners)
+            {
+                Looper.MainLooper.Post(() => listener.OnMessageReceived(new MessageEvent { data = data }));
+            }
+        }
+
+        class MessageEvent : Java.Lang.Object, IMessageEvent
+        {
+            internal byte[] data;
+
+            public byte[] GetData() => data;
         }
     }
 }

@@ -111,8 +111,12 @@ namespace Android.OS
         }
     }
 
+    // The motor: each pattern is written to the console and stays in Patterns until whoever plays the
+    // user takes it.
     public class Vibrator : Java.Lang.Object
     {
+        public static readonly BlockingCollection<long[]> Patterns = new BlockingCollection<long[]>();
+
         public void Vibrate(VibrationEffect vibe)
         {
             Vibrate(vibe.Timings, -1);
@@ -121,6 +125,7 @@ namespace Android.OS
         public void Vibrate(long[] pattern, int repeat)
         {
             Console.WriteLine("Vibrator - Vibrating with pattern " + string.Join(",", pattern) + " ms");
+            Patterns.Add(pattern);
         }
     }
 }

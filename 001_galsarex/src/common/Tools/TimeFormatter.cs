@@ -402,9 +402,9 @@ namespace common.Tools
         /// </summary>
         public static DateTime NextBackgroundUpdateFireTime(common.Storage.UserSettings.UpdateFrequency frequency)
         {
-            // The startTime argument is ignored by the overload, so the five-second offset has no
-            // effect on the result.
-            DateTime time = NextBackgroundUpdateFireTime(frequency, DateTime.Now.AddSeconds(5));
+            // The slot is looked for from 30 s ahead, so that firing 25 s before it is still ahead of
+            // now: the update that fires at 10:29:35 sets the next for 10:44:35, not 10:29:35 again.
+            DateTime time = NextBackgroundUpdateFireTime(frequency, DateTime.Now.AddSeconds(30));
 
             // Snap the time to the whole minute
             time = time.AddSeconds(-time.Second);
@@ -416,13 +416,13 @@ namespace common.Tools
         }
 
         /// <summary>
-        /// Steps forward from midnight today in frequency-sized increments until reaching now or
-        /// later, which aligns the slots to the clock. Any frequency not listed returns midnight
+        /// Steps forward from midnight today in frequency-sized increments until reaching startTime
+        /// or later, which aligns the slots to the clock. Any frequency not listed returns midnight
         /// today, which is in the past.
         /// </summary>
         private static DateTime NextBackgroundUpdateFireTime(common.Storage.UserSettings.UpdateFrequency frequency, DateTime startTime)
         {
-            DateTime now = DateTime.Now;
+            DateTime now = startTime;
             DateTime time = DateTime.Today;
 
             if (frequency == common.Storage.UserSettings.UpdateFrequency.FifteenMinutes)

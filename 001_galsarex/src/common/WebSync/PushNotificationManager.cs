@@ -184,7 +184,7 @@ namespace common.WebSync
                         syncId = syncId,
                         retrievedData = "null",
                         deviceType = device.type.ToString()
-                    }, null, secondsLeft);
+                    }, null, secondsLeft * 1000);
                 if (response.StatusCode != System.Net.HttpStatusCode.OK)
                 {
                     Console.WriteLine("PushNotificationManager - Failed to aknowledge push recieval with status code " + response.StatusCode);

@@ -20,19 +20,21 @@ namespace galsarex.android
 
             AndroidSetup.EnsureSetup(global::Android.App.Application.Context);
 
+            // Checked and set here on the main thread, where every registered receiver gets the
+            // broadcast in turn, so only one of them starts the update.
+            if (UpdateInProgress == true)
+            {
+                Console.WriteLine("BackgroundUpdateReceiver - Aborting background update as another is already in the progress");
+
+                return;
+            }
+
+            UpdateCount++;
+
+            UpdateInProgress = true;
+
             Task.Run(async () =>
             {
-                if (UpdateInProgress == true)
-                {
-                    Console.WriteLine("BackgroundUpdateReceiver - Aborting background update as another is already in the progress");
-
-                    return;
-                }
-
-                UpdateCount++;
-
-                UpdateInProgress = true;
-
                 await OnBackgroundUpdate();
 
                 UpdateInProgress = false;
