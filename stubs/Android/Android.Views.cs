@@ -21,7 +21,13 @@ namespace Android.Views
 
     public class MotionEvent : Java.Lang.Object
     {
-        public MotionEventActions Action { get; }
+        public MotionEventActions Action { get; private set; }
+
+        public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState)
+        {
+            return new MotionEvent { Action = action };
+        }
+
         public float GetX() => 0;
         public float GetY() => 0;
     }

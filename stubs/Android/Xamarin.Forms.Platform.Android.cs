@@ -1,7 +1,8 @@
 // Stand-in for Xamarin.Forms' Android platform (Xamarin.Forms.Platform.Android.dll) as far as the
 // head calls it: Forms.Init installs Forms' platform services on the app's main thread (Looper),
 // FormsAppCompatActivity lays the main page out at a phone's screen size and passes the activity's
-// lifecycle to the application, and the renderer base classes can be handed an element.
+// lifecycle to the application, gives its pages and views what their renderers would (appearing,
+// layout when they change, focus, scrolling), and the renderer base classes can be handed an element.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -176,6 +177,8 @@ namespace Xamarin.Forms.Platform.Android
     {
         Application application;
         bool started;
+        static readonly HashSet<Element> attached = new HashSet<Element>();
+        static Page shownPage;
 
         // Lays the main page out at the screen's size now and whenever it is replaced.
         protected void LoadApplication(Application application)
@@ -186,14 +189,90 @@ namespace Xamarin.Forms.Platform.Android
                 if (e.PropertyName == nameof(Application.MainPage))
                 {
                     LayoutMainPage();
+                    ShowPage();
                 }
             };
+            application.DescendantAdded += (sender, e) => Attach(e.Element);
+            if (application.MainPage != null)
+            {
+                AttachAll(application.MainPage);
+            }
             LayoutMainPage();
+            shownPage = null;
+            ShowPage();
+        }
+
+        // The page on screen (the main page, or the top of its navigation stack) appears and the
+        // one it replaces disappears, as their renderers report it.
+        static void ShowPage()
+        {
+            Page page = Application.Current?.MainPage;
+            while (page is NavigationPage navigation && navigation.CurrentPage != null)
+            {
+                page = navigation.CurrentPage;
+            }
+            if (page == shownPage)
+            {
+                return;
+            }
+            Page hidden = shownPage;
+            shownPage = page;
+            ((IPageController)hidden)?.SendDisappearing();
+            ((IPageController)page)?.SendAppearing();
         }
 
         void LayoutMainPage()
         {
             application.MainPage?.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+        }
+
+        static void AttachAll(Element element)
+        {
+            Attach(element);
+            foreach (Element child in ((IElementController)element).LogicalChildren)
+            {
+                AttachAll(child);
+            }
+        }
+
+        // What the renderers do for each view, once: it is marked as having a renderer, so Forms
+        // lays it out again when it changes; it takes or leaves the focus when asked (a picker's
+        // dialog opens and closes with it); and a scroll view scrolls when asked (to within its
+        // content) and reports that it is done.
+        static void Attach(Element element)
+        {
+            if (!attached.Add(element))
+            {
+                return;
+            }
+            if (element is VisualElement view)
+            {
+                view.IsPlatformEnabled = true;
+                view.FocusChangeRequested += (sender, e) =>
+                {
+                    ((IElementController)view).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
+                    e.Result = true;
+                };
+            }
+            if (element is NavigationPage navigationPage)
+            {
+                navigationPage.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(NavigationPage.CurrentPage))
+                    {
+                        ShowPage();
+                    }
+                };
+            }
+            if (element is ScrollView scrollView)
+            {
+                scrollView.ScrollToRequested += (sender, e) =>
+                {
+                    Point point = e.Mode == ScrollToMode.Element ? scrollView.GetScrollPositionForElement((VisualElement)e.Element, e.Position) : new Point(e.ScrollX, e.ScrollY);
+                    scrollView.SetScrolledPosition(Math.Max(0, Math.Min(point.X, scrollView.ContentSize.Width - scrollView.Width)), Math.Max(0, Math.Min(point.Y, scrollView.ContentSize.Height - scrollView.Height)));
+                    scrollView.SendScrollFinished();
+                };
+            }
         }
 
         protected internal override void OnStart()

@@ -90,6 +90,7 @@ static class Schedule
     }
 
     // One element of the searchinclusive answer: every key the app's parser reads, dates as yyyy-MM-ddTHH:mm:ssZ.
+    // The app sends only the colour's number; the "#RRGGBB" it draws an emoji's disc with is made from it.
     public static object Out(Series s, long k, string baseUrl)
     {
         DateTime start = StartOf(s, k);
@@ -101,7 +102,7 @@ static class Schedule
             s.NotifyBeforeEnd, s.EnableNotifyBeforeEnd, s.EnableNotifyStart, s.EnableNotifyHalfway,
             s.EnableReminderBeforeStart, s.ReminderBeforeStart, s.VibrationStrength,
             StarsAwarded = false, s.Stars, s.StarsStartTime, s.StarsEndTime,
-            s.UseProgressbarCountdown, s.ProgressBarColor, s.ProgressBarColorHex, s.AllowEarlyStart, s.AllowEarlyEnd,
+            s.UseProgressbarCountdown, s.ProgressBarColor, ProgressBarColorHex = "#" + s.ProgressBarColor.ToString("X6"), s.AllowEarlyStart, s.AllowEarlyEnd,
             Icon = Store.IconOut(icon, baseUrl) ?? new { IconId = s.IconId, Name = (string)null, Url = (string)null, Profile = (string)null, ProfileId = (string)null, Tags = (string)null, Public = false, Extension = (string)null, Deleted = false },
             ActivitySchedule = s.ActivitySchedule.EnableEndDate && s.ActivitySchedule.EndDate != null
                 ? (object)new { s.ActivitySchedule.ActivityScheduleId, s.ActivitySchedule.RepeatSettings, s.ActivitySchedule.EnableEndDate, EndDate = Store.Z(s.ActivitySchedule.EndDate.Value) }

@@ -36,6 +36,9 @@ namespace galsarex.HttpCalls
 			{
 				var response = await CustomHttpClient.PostAsyncWithAccessToken(Phone.Instance, requestPath, content);
 				var result = await response.Content.ReadAsStringAsync();
+				// An expired access token is refreshed and the activity sent once more.
+				if (await Phone.Instance.WebApiManager.InvalidAccessTokenUsed(result))
+					result = await (await CustomHttpClient.PostAsyncWithAccessToken(Phone.Instance, requestPath, content)).Content.ReadAsStringAsync();
 				Console.WriteLine("HttpAddActivity - On Add Activity - Response was " + result);
 				return true;
 			}
@@ -65,6 +68,8 @@ namespace galsarex.HttpCalls
 			{
 				var response = await CustomHttpClient.PutAsyncWithAccessToken(Phone.Instance, requestPath, content);
 				var result = await response.Content.ReadAsStringAsync();
+				if (await Phone.Instance.WebApiManager.InvalidAccessTokenUsed(result))
+					result = await (await CustomHttpClient.PutAsyncWithAccessToken(Phone.Instance, requestPath, content)).Content.ReadAsStringAsync();
 				Console.WriteLine("HttpAddActivity - On Update Activity - Response was " + result);
 				return true;
 			}

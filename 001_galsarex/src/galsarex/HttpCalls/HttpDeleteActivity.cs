@@ -77,6 +77,9 @@ namespace galsarex.HttpCalls
 				// false.
 				var response = await CustomHttpClient.SendAsync(request, Phone.Instance);
 				var result = await response.Content.ReadAsStringAsync();
+				// An expired access token is refreshed and the request, which cannot be sent twice, made again.
+				if (await Phone.Instance.WebApiManager.InvalidAccessTokenUsed(result))
+					result = await (await CustomHttpClient.SendAsync(new HttpRequestMessage(new HttpMethod("DELETE"), url) { Content = new StringContent(content, System.Text.Encoding.UTF8, "application/json") }, Phone.Instance)).Content.ReadAsStringAsync();
 				Console.WriteLine("HttpDeleteActivity - On Delete Repeating Activity With All Repeats - Response was " + result);
 				return true;
 			}
@@ -105,6 +108,8 @@ namespace galsarex.HttpCalls
 			{
 				var response = await CustomHttpClient.SendAsync(request, Phone.Instance);
 				var result = await response.Content.ReadAsStringAsync();
+				if (await Phone.Instance.WebApiManager.InvalidAccessTokenUsed(result))
+					result = await (await CustomHttpClient.SendAsync(new HttpRequestMessage(new HttpMethod("DELETE"), url) { Content = new StringContent(content, System.Text.Encoding.UTF8, "application/json") }, Phone.Instance)).Content.ReadAsStringAsync();
 				Console.WriteLine("HttpDeleteActivity - On Delete Activities Without Repeats - Response was " + result);
 				return true;
 			}

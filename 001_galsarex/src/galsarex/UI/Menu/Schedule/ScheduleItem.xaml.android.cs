@@ -404,8 +404,9 @@ namespace galsarex.UI.Menu.Schedule
 			heightStart = Height;
 			HeightRequest = heightStart;
 			ScheduleItemStackLayout.ScaleTo (0, 250);
+			DaltavioActivity deleted = Activity;
 			Device.BeginInvokeOnMainThread (() => {
-				Device.StartTimer (TimeSpan.FromMilliseconds (250), DeleteViewWithoutAnimation);
+				Device.StartTimer (TimeSpan.FromMilliseconds (250), () => DeleteViewWithoutAnimation (deleted));
 			});
 	
 		}
@@ -423,7 +424,16 @@ namespace galsarex.UI.Menu.Schedule
 			return true;
 		}
 
-		bool DeleteViewWithoutAnimation(){
+		/// <summary>
+		/// A sync that answered within the 250 ms has already refilled the rows by position; this
+		/// row then shows another activity and stays, at full size.
+		/// </summary>
+		bool DeleteViewWithoutAnimation(DaltavioActivity deleted){
+			if (Activity != deleted) {
+				ScheduleItemStackLayout.Scale = 1;
+				HeightRequest = -1;
+				return false;
+			}
 			scheduleView.DeleteExistingScheduleItem (this);
 			return false;
 		}
