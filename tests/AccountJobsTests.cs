@@ -59,7 +59,7 @@ namespace galsarex.Tests
             alert.SetResult(true);
             Assert.Same(intro, Host.Shown());
 
-            Tap(Host.OnMain(() => Named<RelativeLayout>(intro, "CarouselIntroRelativeLayout").Children.OfType<Label>().Single(l => l.Text == AppResource.General_Login)));
+            Host.Tap(Host.OnMain(() => Named<RelativeLayout>(intro, "CarouselIntroRelativeLayout").Children.OfType<Label>().Single(l => l.Text == AppResource.General_Login)));
             Host.WaitForPage<LoginPage>();
         }
 
@@ -84,20 +84,20 @@ namespace galsarex.Tests
                 Named<Entry>(two, "LastNameEntry").Text = "Hopper";
                 Named<Entry>(two, "NameDaltavioUserEntry").Text = "Grace's day";
             });
-            Tap(Host.OnMain(() => (View)Named<Label>(two, "SignupButtonLabel").Parent.Parent));
+            Host.Tap(Host.OnMain(() => (View)Named<Label>(two, "SignupButtonLabel").Parent.Parent));
             Alert(AppResource.Phone_Signup_EmailAlreadyUsedContent.Replace("key", taken)).SetResult(true);
             Assert.Same(two, Host.Shown());
 
             // The user starts again from the login page with another email.
             LoginPage login = StartAtLogin();
-            Tap(Host.OnMain(() => Named<Label>(login, "LabelSignUp")));
+            Host.Tap(Host.OnMain(() => Named<Label>(login, "LabelSignUp")));
             Assert.Same(one, Host.WaitForPage<SignupStepOnePage>());
             string email = "user" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
             StepOne(one, email, "secret1", "secret1", null);
             Assert.Same(two, Host.WaitForPage<SignupStepTwoPage>());
-            Tap(Host.OnMain(() => (View)Named<Label>(two, "SignupButtonLabel").Parent.Parent));
+            Host.Tap(Host.OnMain(() => (View)Named<Label>(two, "SignupButtonLabel").Parent.Parent));
             Host.WaitForPage<SignupStepThreePage>();
-            JToken user = Records()["Users"].Single(u => (string)u["Email"] == email);
+            JToken user = Host.Records()["Users"].Single(u => (string)u["Email"] == email);
             Assert.Equal(new[] { "Grace", "Hopper", "Grace's day" }, new[] { (string)user["FirstName"], (string)user["LastName"], (string)user["Name"] });
             Assert.Equal(email, Host.OnMain(() => Named<Entry>(login, "EntryUserEmail").Text));
         }
@@ -116,7 +116,7 @@ namespace galsarex.Tests
             CrossInAppBilling.Current = billing;
             try
             {
-                Tap(Host.OnMain(() => Named<Grid>(three, "ButtonContentGrid")));
+                Host.Tap(Host.OnMain(() => Named<Grid>(three, "ButtonContentGrid")));
                 Host.WaitFor(() => billing.Purchase != null && Host.OnMain(() => Named<Grid>(three, "ButtonContentGrid").IsVisible));
             }
             finally
@@ -125,15 +125,15 @@ namespace galsarex.Tests
             }
             Assert.Equal("daltavio.renewing.one.month.with.trial " + email, billing.Purchase);
             Assert.Same(three, Host.Shown());
-            Assert.DoesNotContain(Records()["Subscriptions"], s => (string)s["Email"] == email);
+            Assert.DoesNotContain(Host.Records()["Subscriptions"], s => (string)s["Email"] == email);
 
-            Tap(Host.OnMain(() => Named<Label>(three, "TermsLabel")));
+            Host.Tap(Host.OnMain(() => Named<Label>(three, "TermsLabel")));
             WebPage web = Host.WaitForPage<WebPage>();
             Assert.EndsWith("/terms-of-use", Host.OnMain(() => ((UrlWebViewSource)Named<WebView>(web, "WebViewObject").Source).Url));
             // The bar's back arrow.
             Host.OnMain(() => ((NavigationPage)Xamarin.Forms.Application.Current.MainPage).PopAsync());
             Assert.Same(three, Host.WaitForPage<SignupStepThreePage>());
-            Tap(Host.OnMain(() => Named<Label>(three, "PrivacyLabel")));
+            Host.Tap(Host.OnMain(() => Named<Label>(three, "PrivacyLabel")));
             Assert.Same(web, Host.WaitForPage<WebPage>());
             Assert.EndsWith("/privacy-policy", Host.OnMain(() => ((UrlWebViewSource)Named<WebView>(web, "WebViewObject").Source).Url));
         }
@@ -145,11 +145,11 @@ namespace galsarex.Tests
         {
             LoginPage login = StartAtLogin();
             AdminPickerAndroid picker = Host.OnMain(() => Named<Grid>(login, "LoginGrid").Children.OfType<AdminPickerAndroid>().Single());
-            Tap(Host.OnMain(() => Named<Frame>(picker, "ViewerOnlyView")));
+            Host.Tap(Host.OnMain(() => Named<Frame>(picker, "ViewerOnlyView")));
             Host.Stop();
             Host.Start();
             Assert.False(Host.OnMain(() => AdminManager.Instance().IsAdminUser()));
-            Tap(Host.OnMain(() => Named<Frame>(picker, "EditAuthorizationView")));
+            Host.Tap(Host.OnMain(() => Named<Frame>(picker, "EditAuthorizationView")));
             Assert.True(Host.OnMain(() => AdminManager.Instance().IsAdminUser()));
 
             string email = Host.NewUser();
@@ -173,16 +173,16 @@ namespace galsarex.Tests
             string email = Host.NewUser();
             LoginPage login = StartAtLogin();
             Host.OnMain(() => Named<Entry>(login, "EntryUserEmail").Text = email);
-            Tap(Host.OnMain(() => Named<Label>(login, "LabelForgotPassword")));
+            Host.Tap(Host.OnMain(() => Named<Label>(login, "LabelForgotPassword")));
             ResetPasswordPage reset = Host.WaitForPage<ResetPasswordPage>();
             Assert.Equal(email, Host.OnMain(() => Named<Entry>(reset, "EntryEmail").Text));
 
-            Tap(Host.OnMain(() => (View)Named<Label>(reset, "SendEmailLabel").Parent.Parent));
+            Host.Tap(Host.OnMain(() => (View)Named<Label>(reset, "SendEmailLabel").Parent.Parent));
             Alert(AppResource.Phone_ResetPassword_Confirmation.Replace("KEY", email)).SetResult(true);
-            Assert.Contains(Records()["PasswordResets"], r => (string)r["Email"] == email);
+            Assert.Contains(Host.Records()["PasswordResets"], r => (string)r["Email"] == email);
 
             Host.OnMain(() => Named<Entry>(reset, "EntryEmail").Text = "");
-            Tap(Host.OnMain(() => (View)Named<Label>(reset, "SendEmailLabel").Parent.Parent));
+            Host.Tap(Host.OnMain(() => (View)Named<Label>(reset, "SendEmailLabel").Parent.Parent));
             Alert(AppResource.Phone_SignupView_MissingMail).SetResult(true);
             Assert.Same(reset, Host.Shown());
         }
@@ -196,7 +196,7 @@ namespace galsarex.Tests
             string second = AddProfile(email, "Second");
             AppPage app = StartLoggedIn(email);
             ProfileView profile = ProfileTab(app);
-            Tap(Host.OnMain(() => Named<Grid>(profile, "ChangeUniverseGrid")));
+            Host.Tap(Host.OnMain(() => Named<Grid>(profile, "ChangeUniverseGrid")));
             ProfileSelectPage select = Host.WaitForPage<ProfileSelectPage>();
 
             Host.OnMain(() =>
@@ -221,7 +221,7 @@ namespace galsarex.Tests
         {
             AppPage app = StartLoggedIn(Host.NewUser());
             ProfileView profile = ProfileTab(app);
-            Tap(Host.OnMain(() => (View)Named<Label>(profile, "LogoutLabel").Parent));
+            Host.Tap(Host.OnMain(() => (View)Named<Label>(profile, "LogoutLabel").Parent));
             Host.WaitForPage<LoginPage>();
             Assert.Equal("", Phone.Instance.Repository.LoadAccessToken());
             Assert.Equal("", Phone.Instance.Repository.LoadRefreshToken());
@@ -258,7 +258,7 @@ namespace galsarex.Tests
                 Named<Entry>(login, "EntryUserEmail").Text = email;
                 Named<Entry>(login, "EntryUserPassword").Text = password;
             });
-            Tap(Host.OnMain(() => (View)Named<Label>(login, "ButtonLoginLabel").Parent.Parent));
+            Host.Tap(Host.OnMain(() => (View)Named<Label>(login, "ButtonLoginLabel").Parent.Parent));
         }
 
         private static void StepOne(SignupStepOnePage one, string email, string password, string confirm, string alert)
@@ -269,7 +269,7 @@ namespace galsarex.Tests
                 Named<Entry>(one, "PasswordEntry").Text = password;
                 Named<Entry>(one, "ConfirmPasswordEntry").Text = confirm;
             });
-            Tap(Host.OnMain(() => (View)Named<Label>(one, "NextButtonLabel").Parent));
+            Host.Tap(Host.OnMain(() => (View)Named<Label>(one, "NextButtonLabel").Parent));
             if (alert != null)
             {
                 Alert(alert).SetResult(true);
@@ -280,7 +280,7 @@ namespace galsarex.Tests
         private static ProfileView ProfileTab(AppPage app)
         {
             MenuView menu = Host.OnMain(() => Named<Grid>(app, "AppGrid").Children.OfType<MenuView>().Single());
-            Tap(Host.OnMain(() => (View)Named<Label>(menu, "LabelProfileButton").Parent));
+            Host.Tap(Host.OnMain(() => (View)Named<Label>(menu, "LabelProfileButton").Parent));
             return Host.OnMain(() => Named<Grid>(menu, "MenuGrid").Children.OfType<ProfileView>().Single(v => v.IsVisible));
         }
 
@@ -292,11 +292,6 @@ namespace galsarex.Tests
         private static T Named<T>(Element scope, string name) where T : Element
         {
             return Assert.IsAssignableFrom<T>(scope.FindByName<T>(name));
-        }
-
-        private static void Tap(View view)
-        {
-            Host.OnMain(() => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view));
         }
 
         // The next alert with this text; the onboarding offer an admin gets on a first visit of the
@@ -318,11 +313,6 @@ namespace galsarex.Tests
         {
             StringContent body = new StringContent(new JObject { ["ProfileName"] = name }.ToString(), Encoding.UTF8, "application/json");
             return (string)JObject.Parse(new HttpClient().PostAsync(Host.Url + "/_standin/users/" + email + "/profiles", body).Result.Content.ReadAsStringAsync().Result)["ProfileId"];
-        }
-
-        private static JObject Records()
-        {
-            return JObject.Parse(new HttpClient().GetStringAsync(Host.Url + "/_standin/records").Result);
         }
 
         // The billing stand-in, noting what the app asks it to buy.

@@ -44,11 +44,6 @@ namespace galsarex.Tests
             return activity;
         }
 
-        private static JObject Records()
-        {
-            return JObject.Parse(new HttpClient().GetStringAsync(Host.Url + "/_standin/records").Result);
-        }
-
         [Fact]
         public void Login_WithTheSignedUpPassword_AndNotWithAWrongOne()
         {
@@ -102,7 +97,7 @@ namespace galsarex.Tests
             Device.FeedbackManager.Add(new FeedbackItem(DateTime.Now, FeedbackItem.FeedbackType.ActivityEarlyEnd, activity.ActivityId, true, profileId));
             Device.WebApiManager.TransferFeedbackItemsToBackend().Wait();
 
-            JObject records = Records();
+            JObject records = Host.Records();
             Assert.Equal("1", (string)records["Questions"].Single(q => (string)q["QuestionId"] == question.QuestionId)["Answer"]["Value"]);
             Assert.Contains(records["Feedback"], f => (string)f["ActivityId"] == activity.ActivityId);
         }

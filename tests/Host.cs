@@ -13,6 +13,7 @@ using Android.OS;
 using galsarex.android;
 using galsarex.Core;
 using galsarex.Signup;
+using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -157,11 +158,30 @@ namespace galsarex.Tests
                 Activity = null;
             }
             // A sync the app started still runs on: wait for it, so it can't write into the next test.
+            WaitForSync();
+        }
+
+        // The app drops a sync asked for while one runs, and a sync still running writes on.
+        public static void WaitForSync()
+        {
             WaitFor(() =>
             {
                 object sync = typeof(SyncManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
                 return sync == null || !(bool)typeof(SyncManager).GetField("currentlySyncing", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sync);
             });
+        }
+
+        // The user taps a view (its first gesture recognizer).
+        public static void Tap(Element view)
+        {
+            WaitForSync();
+            OnMain(() => ((TapGestureRecognizer)((View)view).GestureRecognizers[0]).SendTapped((View)view));
+        }
+
+        // What the app sent the backend replacement.
+        public static JObject Records()
+        {
+            return JObject.Parse(new HttpClient().GetStringAsync(Url + "/_standin/records").Result);
         }
 
         // The page the user sees.

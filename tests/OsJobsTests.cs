@@ -72,11 +72,6 @@ namespace galsarex.Tests
             return Device.Repository.LoadSchedule().Any(a => a.ActivityId == activity.ActivityId);
         }
 
-        private static JObject Records()
-        {
-            return JObject.Parse(new HttpClient().GetStringAsync(Host.Url + "/_standin/records").Result);
-        }
-
         private static Notification Posted(string text)
         {
             Notification notification;
@@ -153,18 +148,18 @@ namespace galsarex.Tests
             Host.Stop();
             string oldToken = Device.Repository.LoadDeviceToken();
             Host.OnMain(() => new InstanceIDListenerAndroid().OnTokenRefresh());
-            string userId = (string)Records()["Users"].Single(u => (string)u["Email"] == email)["UserId"];
+            string userId = (string)Host.Records()["Users"].Single(u => (string)u["Email"] == email)["UserId"];
             Host.WaitFor(() => Device.Repository.LoadDeviceToken() != oldToken
-                && Records()["PushRegistrations"].Any(p => (string)p["UserId"] == userId && (string)p["DeviceToken"] == Device.Repository.LoadDeviceToken()));
+                && Host.Records()["PushRegistrations"].Any(p => (string)p["UserId"] == userId && (string)p["DeviceToken"] == Device.Repository.LoadDeviceToken()));
 
             string profileId = Device.ProfileManager.GetCurrentProfileId();
             DaltavioActivity activity = AddActivity(DateTime.Now.AddHours(1), DateTime.Now.AddHours(2));
             string otherSyncId = Guid.NewGuid().ToString(), syncId = Guid.NewGuid().ToString();
             Push("sync_" + Guid.NewGuid() + "_" + otherSyncId);
             Push("sync_" + profileId + "_" + syncId);
-            Host.WaitFor(() => Records()["SyncAcks"].Any(a => (string)a["SyncId"] == syncId && (string)a["ProfileId"] == profileId));
+            Host.WaitFor(() => Host.Records()["SyncAcks"].Any(a => (string)a["SyncId"] == syncId && (string)a["ProfileId"] == profileId));
             Host.WaitFor(() => Stored(activity));
-            Assert.DoesNotContain(Records()["SyncAcks"], a => (string)a["SyncId"] == otherSyncId);
+            Assert.DoesNotContain(Host.Records()["SyncAcks"], a => (string)a["SyncId"] == otherSyncId);
         }
 
         // The push service as GCM runs it: on its own thread, with the message in the data bundle.

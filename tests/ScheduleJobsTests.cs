@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
-using System.Reflection;
 using common.Core;
 using galsarex.android;
 using galsarex.android.Main.CustomViews;
@@ -115,14 +113,14 @@ namespace galsarex.Tests
             ScheduleView schedule = menu.ScheduleView;
 
             ScheduleHeader header = schedule.ScheduleHeader;
-            Tap(Host.OnMain(() => header.FindByName<Grid>("DateButtonsGrid").Children.OfType<Label>().Single(l => l.Text == ">")));
-            Tap(Host.OnMain(() => header.FindByName<Label>("Date1Label")));
+            Host.Tap(Host.OnMain(() => header.FindByName<Grid>("DateButtonsGrid").Children.OfType<Label>().Single(l => l.Text == ">")));
+            Host.Tap(Host.OnMain(() => header.FindByName<Label>("Date1Label")));
             Host.WaitFor(() => Titles(schedule).SequenceEqual(new[] { "Swimming" }));
             Assert.Equal(monday, Host.OnMain(() => header.GetCurrentDate()));
 
             ScheduleItem item = Items(schedule).Single();
             Assert.False(Host.OnMain(() => item.FindByName<Label>("LabelActivitDescriptionFull").IsVisible));
-            Tap(Host.OnMain(() => item.FindByName<View>("FrameItem")));
+            Host.Tap(Host.OnMain(() => item.FindByName<View>("FrameItem")));
             Host.OnMain(() =>
             {
                 Assert.True(item.FindByName<Label>("LabelActivitDescriptionFull").IsVisible);
@@ -140,7 +138,7 @@ namespace galsarex.Tests
             // A banner still on screen drops a new one, so the user taps again until the message shows.
             Host.WaitFor(() =>
             {
-                Tap(Host.OnMain(() => editor.FindByName<Label>("OkButtonLabel").Parent));
+                Host.Tap(Host.OnMain(() => editor.FindByName<Label>("OkButtonLabel").Parent));
                 return Host.OnMain(() => Banner() == AppResource.Phone_Alert_MissingTitle);
             });
             Assert.True(Host.OnMain(() => editor.IsVisible));
@@ -148,25 +146,25 @@ namespace galsarex.Tests
             Host.OnMain(() => editor.FindByName<Entry>("ActivityTitleEntry").Text = "Piano");
             PickTime(editor, "Start", new TimeSpan(21, 15, 0));
             PickTime(editor, "End", new TimeSpan(21, 45, 0));
-            Tap(Host.OnMain(() => editor.FindByName<Label>("RepeatingLabel").Parent));
+            Host.Tap(Host.OnMain(() => editor.FindByName<Label>("RepeatingLabel").Parent));
             Sheet().SetResult(AppResource.Phone_EditActivity_Repeat_Daily);
             Host.WaitFor(() => Host.OnMain(() => editor.FindByName<Label>("RepeatSettingLabel").Text == AppResource.Phone_EditActivity_Repeat_Daily));
 
-            Tap(Host.OnMain(() => editor.FindByName<Label>("ChooseIconLabel").Parent));
+            Host.Tap(Host.OnMain(() => editor.FindByName<Label>("ChooseIconLabel").Parent));
             IconsPage icons = Host.WaitForPage<IconsPage>();
             Host.WaitFor(() => Host.OnMain(() => icons.FindByName<StackLayout>("CategoryStacklayout").Children.OfType<CategoryPreview>().Count() > 1));
-            Tap(Host.OnMain(() => icons.FindByName<StackLayout>("CategoryStacklayout").Children.OfType<CategoryPreview>().Last()));
+            Host.Tap(Host.OnMain(() => icons.FindByName<StackLayout>("CategoryStacklayout").Children.OfType<CategoryPreview>().Last()));
             CategoryPage category = Host.WaitForPage<CategoryPage>();
             IconImage icon = Host.OnMain(() => ((IElementController)category).Descendants().OfType<IconImage>().First());
-            Tap(icon);
+            Host.Tap(icon);
             Host.WaitForPage<AppPage>();
             Host.WaitFor(() => Host.OnMain(() => editor.FindByName<View>("PickColorFrame").IsVisible));
-            Tap(Host.OnMain(() => editor.FindByName<View>("PickColorFrame")));
+            Host.Tap(Host.OnMain(() => editor.FindByName<View>("PickColorFrame")));
             IconColorPickerPage colors = Host.WaitForPage<IconColorPickerPage>();
-            Tap(Host.OnMain(() => ((IElementController)colors).Descendants().OfType<BoxView>().First(b => b.Color == Color.FromHex("#CE696A"))));
+            Host.Tap(Host.OnMain(() => ((IElementController)colors).Descendants().OfType<BoxView>().First(b => b.Color == Color.FromHex("#CE696A"))));
             Host.WaitForPage<AppPage>();
 
-            Tap(Host.OnMain(() => editor.FindByName<Label>("OkButtonLabel").Parent));
+            Host.Tap(Host.OnMain(() => editor.FindByName<Label>("OkButtonLabel").Parent));
             Host.WaitFor(() => Series().Count == 1);
             JObject stored = (JObject)Series()[0];
             Assert.Equal("Piano", (string)stored["Title"]);
@@ -216,16 +214,16 @@ namespace galsarex.Tests
             Put("Piano", DateTime.Today.AddDays(-1).AddHours(15), DateTime.Today.AddDays(-1).AddHours(16), DaltavioActivity.RepeatSettings.Daily);
             ShowMyDay("Dentist", "Walk", "Piano");
 
-            Tap(SwipeTo(Item("Dentist"), "delete"));
+            Host.Tap(SwipeTo(Item("Dentist"), "delete"));
             Host.WaitFor(() => Series().Count == 2);
             Host.WaitFor(() => Titles(menu.ScheduleView).SequenceEqual(new[] { "Walk", "Piano" }));
 
-            Tap(SwipeTo(Item("Walk"), "delete"));
+            Host.Tap(SwipeTo(Item("Walk"), "delete"));
             Sheet().SetResult(AppResource.Phone_DeleteRepeating_Option_One);
             Host.WaitFor(() => Titles(menu.ScheduleView).SequenceEqual(new[] { "Piano" }));
             Assert.Equal(new[] { 1L }, Series().Single(a => (string)a["Title"] == "Walk")["Skips"].Select(k => (long)k));
 
-            Tap(SwipeTo(Item("Piano"), "delete"));
+            Host.Tap(SwipeTo(Item("Piano"), "delete"));
             Sheet().SetResult(AppResource.Phone_DeleteRepeating_Option_Two);
             Host.WaitFor(() => Series().Count == 1);
             Host.WaitFor(() => Titles(menu.ScheduleView).Length == 0);
@@ -283,15 +281,15 @@ namespace galsarex.Tests
 
         private void Rename(View editButton, string title)
         {
-            Tap(editButton);
+            Host.Tap(editButton);
             EditActivityView editor = Editor();
             Host.OnMain(() => editor.FindByName<Entry>("ActivityTitleEntry").Text = title);
-            Tap(Host.OnMain(() => editor.FindByName<Label>("OkButtonLabel").Parent));
+            Host.Tap(Host.OnMain(() => editor.FindByName<Label>("OkButtonLabel").Parent));
         }
 
         private void TapTab(string label)
         {
-            Tap(Host.OnMain(() => menu.FindByName<Label>(label).Parent));
+            Host.Tap(Host.OnMain(() => menu.FindByName<Label>(label).Parent));
         }
 
         // The early start/end overlay's buttons: 0 Cancel, 1 Confirm.
@@ -307,7 +305,7 @@ namespace galsarex.Tests
             TapTab("LabelSyncButton");
             Image add = Host.OnMain(() => menu.FindByName<RelativeLayout>("MenuRelativeLayout").Children.OfType<Image>().Single());
             Assert.True(Host.OnMain(() => add.IsVisible));
-            Tap(add);
+            Host.Tap(add);
             return Editor();
         }
 
@@ -321,7 +319,7 @@ namespace galsarex.Tests
         // The user taps the time, and the platform's time dialog sets it and closes.
         private static void PickTime(EditActivityView editor, string which, TimeSpan time)
         {
-            Tap(Host.OnMain(() => editor.FindByName<Label>(which + "TimeLabel")));
+            Host.Tap(Host.OnMain(() => editor.FindByName<Label>(which + "TimeLabel")));
             Host.OnMain(() =>
             {
                 TimePicker picker = editor.FindByName<TimePicker>(which + "TimePicker");
@@ -364,7 +362,7 @@ namespace galsarex.Tests
 
         private static JArray Records(string kind)
         {
-            JObject records = JObject.Parse(new HttpClient().GetStringAsync(Host.Url + "/_standin/records").Result);
+            JObject records = Host.Records();
             return new JArray(records[kind].Where(f => (string)f["ProfileId"] == Phone.Instance.ProfileManager.GetCurrentProfileId()));
         }
 
@@ -377,14 +375,6 @@ namespace galsarex.Tests
         {
             ScheduleItem[] items = Items(schedule);
             return Host.OnMain(() => items.Select(i => i.FindByName<Label>("LabelActivityName").Text).ToArray());
-        }
-
-        // The app drops a sync asked for while another runs (SyncManager.currentlySyncing), so the
-        // user lets a running sync end before the next tap.
-        private static void Tap(Element view)
-        {
-            Host.WaitFor(() => !(bool)typeof(SyncManager).GetField("currentlySyncing", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(typeof(SyncManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)));
-            Host.OnMain(() => ((TapGestureRecognizer)((View)view).GestureRecognizers[0]).SendTapped((View)view));
         }
     }
 }
