@@ -1,6 +1,7 @@
 // Stand-in for Mono.Android's Android.Content, Android.Content.PM, Android.Content.Res and
 // Android.Preferences types the head calls. The process's broadcast receivers, started services and
-// system services live here; preferences are kept in a file in the app's data folder.
+// system services live here, and the activities other apps were asked to start (Context.Started);
+// preferences are kept in a file in the app's data folder.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -98,10 +99,15 @@ namespace Android.Content
             return service.Component;
         }
 
-        // No other app is installed to handle it, so the request is only logged.
+        // The activities other apps were asked to start ("<action> <data>"), in order, for whoever
+        // plays the user to look at.
+        public static readonly BlockingCollection<string> Started = new BlockingCollection<string>();
+
+        // No other app is installed to handle it, so the request is only logged and kept in Started.
         public void StartActivity(Intent intent)
         {
             Console.WriteLine("Context - StartActivity " + intent.Action + " " + intent.Data);
+            Started.Add(intent.Action + " " + intent.Data);
         }
     }
 

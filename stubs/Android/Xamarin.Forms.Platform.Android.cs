@@ -1,7 +1,9 @@
 // Stand-in for Xamarin.Forms' Android platform (Xamarin.Forms.Platform.Android.dll) as far as the
 // head calls it: Forms.Init installs Forms' platform services on the app's main thread (Looper),
-// FormsAppCompatActivity lays the main page out at a phone's screen size and passes the activity's
-// lifecycle to the application, and the renderer base classes can be handed an element.
+// FormsAppCompatActivity lays the main page out at a phone's screen size, passes the activity's
+// lifecycle and back button to the application and renders its pages (they appear and disappear,
+// show their dialogs, and scroll views finish scrolling), and the renderer base classes can be
+// handed an element.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -125,7 +127,8 @@ namespace Xamarin.Forms
             public Color GetNamedColor(string name) => Color.Default;
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri, cancellationToken);
             public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-            public void OpenUriAction(Uri uri) => Console.WriteLine("Forms - OpenUri " + uri);
+            // As Forms does on Android: an activity that views the address.
+            public void OpenUriAction(Uri uri) => global::Android.App.Application.Context.StartActivity(new Intent(Intent.ActionView).SetData(global::Android.Net.Uri.Parse(uri.ToString())));
             public void QuitApplication() => Looper.MainLooper.Quit();
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(-1, -1));
 
@@ -175,6 +178,7 @@ namespace Xamarin.Forms.Platform.Android
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
         Application application;
+        Page shown;
         bool started;
 
         // Lays the main page out at the screen's size now and whenever it is replaced.
@@ -188,12 +192,69 @@ namespace Xamarin.Forms.Platform.Android
                     LayoutMainPage();
                 }
             };
+            application.DescendantAdded += (sender, e) => Render(e.Element);
             LayoutMainPage();
         }
 
         void LayoutMainPage()
         {
             application.MainPage?.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+            foreach (Element element in application.Descendants())
+            {
+                Render(element);
+            }
+            if (shown != application.MainPage)
+            {
+                ((IPageController)shown)?.SendDisappearing();
+                shown = application.MainPage;
+                ((IPageController)shown)?.SendAppearing();
+            }
+        }
+
+        // A page in the app has its renderer (so its alerts and action sheets are shown); the
+        // platform's scroll views scroll at once and report it done (ScrollToAsync waits for that);
+        // a page appears as a navigation page on screen shows it and disappears as it leaves.
+        static void Render(Element element)
+        {
+            if (element is Page page)
+            {
+                page.IsPlatformEnabled = true;
+            }
+            if (element is ScrollView scrollView)
+            {
+                scrollView.ScrollToRequested -= OnScrollToRequested;
+                scrollView.ScrollToRequested += OnScrollToRequested;
+            }
+            if (element is NavigationPage navigation)
+            {
+                navigation.PropertyChanging -= OnCurrentPageChanging;
+                navigation.PropertyChanging += OnCurrentPageChanging;
+                navigation.PropertyChanged -= OnCurrentPageChanged;
+                navigation.PropertyChanged += OnCurrentPageChanged;
+            }
+        }
+
+        static void OnCurrentPageChanging(object sender, PropertyChangingEventArgs e)
+        {
+            NavigationPage navigation = (NavigationPage)sender;
+            if (e.PropertyName == nameof(NavigationPage.CurrentPage) && navigation.Parent is Application application && application.MainPage == navigation)
+            {
+                ((IPageController)navigation.CurrentPage)?.SendDisappearing();
+            }
+        }
+
+        static void OnCurrentPageChanged(object sender, PropertyChangedEventArgs e)
+        {
+            NavigationPage navigation = (NavigationPage)sender;
+            if (e.PropertyName == nameof(NavigationPage.CurrentPage) && navigation.Parent is Application application && application.MainPage == navigation)
+            {
+                ((IPageController)navigation.CurrentPage)?.SendAppearing();
+            }
+        }
+
+        static void OnScrollToRequested(object sender, ScrollToRequestedEventArgs e)
+        {
+            ((IScrollViewController)sender).SendScrollFinished();
         }
 
         protected internal override void OnStart()
@@ -214,6 +275,15 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnStop();
             application?.SendSleep();
+        }
+
+        // The back button goes to the page on screen first (a navigation page pops).
+        public override void OnBackPressed()
+        {
+            if (application?.MainPage?.SendBackButtonPressed() != true)
+            {
+                base.OnBackPressed();
+            }
         }
     }
 

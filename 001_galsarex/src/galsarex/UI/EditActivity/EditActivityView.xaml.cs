@@ -370,12 +370,14 @@ namespace galsarex.UI.EditActivity
 		{
 			EditActivityShown = true;
 
-			if (isEmoji)
+			// A source comes only with the image of the icon picked before (IconsPage passes it once
+			// downloaded), which keeps the colour chosen since.
+			if (isEmoji && source == null)
 			{
 				// Reset if user chose emoji icon
 				progressBarColor = 1;
 			}
-			else
+			else if (source == null)
 			{
 				progressBarColor = 0;
 			}

@@ -157,14 +157,20 @@ namespace galsarex.UI.Notification
 
             notificationCloser = new Timer();
             notificationCloser.Interval = 5000;
-            // System.Timers raises Elapsed on a pool thread, which is why ClosingNotification
-            // marshals to the main thread.
-            notificationCloser.Elapsed += (sender, e) =>
+            // System.Timers raises Elapsed on a pool thread, so this closes on the main thread,
+            // where the notifications are shown: a closer that fires as the next notification
+            // shows (a done 5 seconds before the next start) is no longer the current one and
+            // leaves it open.
+            notificationCloser.Elapsed += (sender, e) => Device.BeginInvokeOnMainThread(() =>
             {
-                ClosingNotification();
-                notificationCloser.Stop();
-                notificationCloser = null;
-            };
+                if (sender == notificationCloser)
+                {
+                    Console.WriteLine("NotificationView - Closing Notification View");
+                    appPage.HideNotificationView();
+                    notificationCloser.Stop();
+                    notificationCloser = null;
+                }
+            });
 
             notificationCloser.Start();
         }
