@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Threading;
 using common.Core;
 using common.WebSync;
 using galsarex.android;
@@ -106,8 +105,8 @@ namespace galsarex.Tests
         public void AnExpiredAccessToken_IsRefreshedOnce()
         {
             LoggedIn();
-            string expired = Device.Repository.LoadAccessToken();
-            Thread.Sleep(TimeSpan.FromSeconds(6));
+            string expired = "expired-" + Device.Repository.LoadAccessToken();
+            Device.Repository.SaveAccessToken(expired);
             Assert.True(Device.WebApiManager.UpdateDaltavioSchedule(10).Result);
             string refreshed = Device.Repository.LoadAccessToken();
             Assert.NotEqual(expired, refreshed);

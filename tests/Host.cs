@@ -54,7 +54,6 @@ namespace galsarex.Tests
                 RedirectStandardOutput = true,
             };
             start.Environment["GALSAREX_BACKEND_DATA"] = Path.Combine(data, "backend.json");
-            start.Environment["GALSAREX_BACKEND_TOKEN_SECONDS"] = "5";
             Process backend = Process.Start(start);
             backend.OutputDataReceived += (sender, e) => { };
             backend.BeginOutputReadLine();
@@ -225,6 +224,11 @@ namespace galsarex.Tests
         {
             Stop();
             OnMain(() => AndroidSetup.EnsureSetup(Android.App.Application.Context));
+            if (Xamarin.Forms.Application.Current != null)
+            {
+                // The user before logs out, as the app has them do before another logs in.
+                OnMain(() => Phone.Instance.ApplicationStateManager.LogOut());
+            }
             email = email ?? NewUser();
             Assert.Equal(common.WebSync.AuthenticationManager.LoginAttempt.Success, Phone.Instance.AuthenticationManager.AttemptLoginAsync(email, "secret1").Result);
             Phone.Instance.Repository.SaveUserEmail(email);

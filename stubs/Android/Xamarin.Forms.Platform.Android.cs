@@ -1,8 +1,9 @@
 // Stand-in for Xamarin.Forms' Android platform (Xamarin.Forms.Platform.Android.dll) as far as the
 // head calls it: Forms.Init installs Forms' platform services on the app's main thread (Looper),
-// FormsAppCompatActivity lays the main page out at a phone's screen size and passes the activity's
-// lifecycle to the application, gives its pages and views what their renderers would (appearing,
-// layout when they change, focus, scrolling), and the renderer base classes can be handed an element.
+// FormsAppCompatActivity lays the main page out at a phone's screen size, passes the activity's
+// lifecycle and back button to the application, gives its pages and views what their renderers would
+// (appearing, dialogs, layout when they change, focus, scrolling), and the renderer base classes can
+// be handed an element.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -128,7 +129,8 @@ namespace Xamarin.Forms
             public Color GetNamedColor(string name) => Color.Default;
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new HttpClient().GetStreamAsync(uri, cancellationToken);
             public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-            public void OpenUriAction(Uri uri) => Console.WriteLine("Forms - OpenUri " + uri);
+            // As Forms does on Android: an activity that views the address.
+            public void OpenUriAction(Uri uri) => global::Android.App.Application.Context.StartActivity(new Intent(Intent.ActionView).SetData(global::Android.Net.Uri.Parse(uri.ToString())));
             public void QuitApplication() => Looper.MainLooper.Quit();
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(-1, -1));
 
@@ -297,6 +299,15 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnStop();
             application?.SendSleep();
+        }
+
+        // The back button goes to the page on screen first (a navigation page pops).
+        public override void OnBackPressed()
+        {
+            if (application?.MainPage?.SendBackButtonPressed() != true)
+            {
+                base.OnBackPressed();
+            }
         }
     }
 

@@ -18,8 +18,7 @@ namespace galsarex.UI.IconNavigation
     public partial class IconsPage : ContentPage
     {
         /// <summary>
-        /// One page per process; editActivityView is fixed by the first Instance call, and later
-        /// arguments are ignored.
+        /// One page per process; it hands the picked icon to the editor of the latest Instance call.
         /// </summary>
         private static IconsPage instance;
         public static bool CurrentlyLoading = false;
@@ -39,6 +38,7 @@ namespace galsarex.UI.IconNavigation
             {
                 instance = new IconsPage(editActivityView);
             }
+            instance.editActivityView = editActivityView;
 
             return instance;
         }

@@ -52,8 +52,8 @@ namespace galsarex.android.Main.Notifications
         }
 
         /// <summary>
-        /// Cancels every alarm set through ScheduleNotification. pendingNotifications is left as it
-        /// is, so SetupNotifications will not reschedule those entries.
+        /// Cancels every alarm set through ScheduleNotification; SetupNotifications schedules them
+        /// again.
         /// </summary>
         public override void CancelNotifications()
         {
@@ -66,6 +66,7 @@ namespace galsarex.android.Main.Notifications
                 alarmManager.Cancel(pendingIntent);
             }
             pendingIntents.Clear();
+            pendingNotifications.Clear();
         }
 
         public override void SetupNotifications ()
