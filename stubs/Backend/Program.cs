@@ -3,8 +3,8 @@
 // app parses them, all on one loopback origin; the app is pointed at it with GALSAREX_API_URL.
 //   dotnet run --project stubs/Backend -- --urls http://127.0.0.1:5080
 // Data: in memory and in one JSON file, GALSAREX_BACKEND_DATA (default <temp>/galsarex-backend/data.json).
-// Access tokens live GALSAREX_BACKEND_TOKEN_SECONDS (default 86400). The subscription check stays a
-// licence check: verify always answers "UserNotFound".
+// Access tokens live a day. The subscription check stays a licence check: verify always answers
+// "UserNotFound".
 using Backend;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -82,7 +82,7 @@ static class Store
     public static readonly JsonSerializerSettings Settings = new() { DateTimeZoneHandling = DateTimeZoneHandling.Utc };
     public static readonly string FilePath = Environment.GetEnvironmentVariable("GALSAREX_BACKEND_DATA")
         ?? Path.Combine(Path.GetTempPath(), "galsarex-backend", "data.json");
-    public static readonly int TokenSeconds = int.Parse(Environment.GetEnvironmentVariable("GALSAREX_BACKEND_TOKEN_SECONDS") ?? "86400");
+    public const int TokenSeconds = 86400;
     public static Data D = new();
 
     public static void Load()
