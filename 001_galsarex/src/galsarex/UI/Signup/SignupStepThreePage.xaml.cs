@@ -152,7 +152,7 @@ namespace galsarex.UI.Signup
 
             Console.WriteLine("SignupStepthreePage - Purchase result was " + result);
 
-            // Any result other than Complete leaves the user on this page with no further action.
+            // Any result other than Success leaves the user on this page with no further action.
             if (result == InAppPurchaseManager.PurchaseResult.Success)
             {
                 //
