@@ -31,6 +31,8 @@ User Caller(HttpRequest r)
     return header.StartsWith("Bearer ") ? Store.UserOfAccessToken(header["Bearer ".Length..].Trim()) : null;
 }
 bool Owns(User u, string profileId) => profileId != null && u.ProfileIds.Contains(profileId);
+IResult Guard(HttpRequest r, out User u) => (u = Caller(r)) == null ? Denied() : null;
+IResult GuardProfile(HttpRequest r, string profileId) => Guard(r, out User u) ?? (Owns(u, profileId) ? null : Message("No access to this profile.", 403));
 
 app.Use(async (ctx, next) =>
 {
@@ -153,9 +155,8 @@ app.MapGet("/api/profileAccess", (HttpRequest r) =>
 {
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
+        if (Guard(r, out var u) is IResult no)
+            return no;
         return Json(Store.D.Profiles.Where(p => u.ProfileIds.Contains(p.ProfileId)).ToList());
     }
 });
@@ -164,11 +165,8 @@ app.MapGet("/api/profiles/{profileId}/profilesettings", (HttpRequest r, string p
 {
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
-        if (!Owns(u, profileId))
-            return Message("No access to this profile.", 403);
+        if (GuardProfile(r, profileId) is IResult no)
+            return no;
         return Json(Store.D.Settings[profileId]);
     }
 });
@@ -180,11 +178,8 @@ app.MapPost("/api/profiles/{profileId}/activities/searchinclusive", async (HttpR
     DateTime from = (DateTime)F(b, "startDate"), to = (DateTime)F(b, "endDate");
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
-        if (!Owns(u, profileId))
-            return Message("No access to this profile.", 403);
+        if (GuardProfile(r, profileId) is IResult no)
+            return no;
         var found = Store.D.Series.Where(s => s.ProfileId == profileId)
             .SelectMany(s => Schedule.Occurrences(s, from, to).Select(k => (s, k, Start: Schedule.StartOf(s, k))))
             .OrderBy(o => o.Start).Select(o => Schedule.Out(o.s, o.k, Base(r))).ToList();
@@ -197,11 +192,8 @@ app.MapPost("/api/activities", async (HttpRequest r) =>
     var s = await Body<Series>(r);
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
-        if (!Owns(u, s.ProfileId))
-            return Message("No access to this profile.", 403);
+        if (GuardProfile(r, s.ProfileId) is IResult no)
+            return no;
         if (string.IsNullOrEmpty(s.ActivityId) || Store.D.Series.Any(x => x.ActivityId == s.ActivityId))
             return Message("ActivityId is missing or already used.", 409);
         // The app does not send these two; they come from the profile's settings.
@@ -220,9 +212,8 @@ app.MapPut("/api/activities", async (HttpRequest r) =>
     var body = await Body<Series>(r);
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
+        if (Guard(r, out var u) is IResult no)
+            return no;
         var old = Store.D.Series.FirstOrDefault(x => x.ActivityId == body.OriginalActivityId) ?? Store.D.Series.FirstOrDefault(x => x.ActivityId == body.ActivityId);
         if (old == null || !Owns(u, old.ProfileId))
             return Message("Activity not found.", 404);
@@ -255,9 +246,8 @@ app.MapDelete("/api/activities/batch", async (HttpRequest r) =>
     var items = await Body<List<JObject>>(r) ?? new List<JObject>();
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
+        if (Guard(r, out var u) is IResult no)
+            return no;
         foreach (var item in items)
         {
             string id = S(item, "ActivityId");
@@ -279,9 +269,8 @@ app.MapDelete("/api/repeatactivities/multipleActivity", async (HttpRequest r) =>
     var item = await Body<JObject>(r);
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
+        if (Guard(r, out var u) is IResult no)
+            return no;
         int removed = Store.D.Series.RemoveAll(s => (s.ActivityId == S(item, "OriginalActivityId") || s.ActivityId == S(item, "ActivityId")) && Owns(u, s.ProfileId));
         if (removed == 0)
             return Message("Activity not found.", 404);
@@ -296,11 +285,8 @@ app.MapPost("/api/activities/premadeschedule", async (HttpRequest r) =>
     string profileId = S(b, "ProfileId");
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
-        if (!Owns(u, profileId))
-            return Message("No access to this profile.", 403);
+        if (GuardProfile(r, profileId) is IResult no)
+            return no;
         var created = Schedule.Premade(S(b, "Routine"), profileId, S(b, "LanguageCode"), DateTime.UnixEpoch.AddMilliseconds((long)F(b, "StartTime")));
         if (created == null)
             return Message("Unknown routine.", 400);
@@ -315,9 +301,8 @@ app.MapGet("/api/icon", (HttpRequest r) =>
 {
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
+        if (Guard(r, out var u) is IResult no)
+            return no;
         return Json(Store.D.Icons.Where(i => !i.Deleted && (i.Public || Owns(u, i.ProfileId))).Select(i => Store.IconOut(i, Base(r))).ToList());
     }
 });
@@ -341,8 +326,8 @@ app.MapGet("/api/icons/settings/updatetoken", () =>
 app.MapPost("/api/images/icons", async (HttpRequest r) =>
 {
     lock (Store.Lock)
-        if (Caller(r) == null)
-            return Denied();
+        if (Guard(r, out _) is IResult no)
+            return no;
     var file = r.HasFormContentType ? (await r.ReadFormAsync()).Files.FirstOrDefault() : null;
     if (file == null || file.Length == 0)
         return Message("No image file in the request.", 400);
@@ -377,11 +362,8 @@ app.MapPost("/api/icon", async (HttpRequest r) =>
     var icon = await Body<Icon>(r);
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
-        if (!Owns(u, icon.ProfileId))
-            return Message("No access to this profile.", 403);
+        if (GuardProfile(r, icon.ProfileId) is IResult no)
+            return no;
         if (icon.IconId == null || !Store.D.Images.ContainsKey(icon.IconId) || Store.D.Icons.Any(i => i.IconId == icon.IconId && i.ProfileId != icon.ProfileId))
             return Message("Upload the image first; its Id is the IconId.", 404);
         icon.Public = false;
@@ -397,9 +379,8 @@ app.MapDelete("/api/icon/{iconId}", (HttpRequest r, string iconId) =>
 {
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
+        if (Guard(r, out var u) is IResult no)
+            return no;
         var icon = Store.D.Icons.FirstOrDefault(i => i.IconId == iconId && !i.Public && !i.Deleted && Owns(u, i.ProfileId));
         if (icon == null)
             return Message("Icon not found.", 404);
@@ -416,11 +397,8 @@ app.MapPost("/api/profiles/{profileId}/questions/search", async (HttpRequest r, 
     DateTime from = (DateTime)F(b, "StartTime"), to = (DateTime)F(b, "EndTime");
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
-        if (!Owns(u, profileId))
-            return Message("No access to this profile.", 403);
+        if (GuardProfile(r, profileId) is IResult no)
+            return no;
         return Json(Store.D.Questions.Where(q => q.ProfileId == profileId && q.StartTime >= from && q.StartTime <= to).OrderBy(q => q.StartTime)
             .Select(q => new { q.QuestionId, q.ProfileId, q.Title, StartTime = Store.Z(q.StartTime), EndTime = Store.Z(q.EndTime) }).ToList());
     }
@@ -431,11 +409,8 @@ app.MapPost("/api/profiles/{profileId}/questions/feedback", async (HttpRequest r
     var b = await Body<JObject>(r);
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
-        if (!Owns(u, profileId))
-            return Message("No access to this profile.", 403);
+        if (GuardProfile(r, profileId) is IResult no)
+            return no;
         var q = Store.D.Questions.FirstOrDefault(x => x.QuestionId == S(b, "QuestionInstanceId") && x.ProfileId == profileId);
         if (q == null)
             return Message("Question not found.", 404);
@@ -456,11 +431,8 @@ app.MapPost("/api/profiles/{profileId}/activities/feedback", async (HttpRequest 
     var b = await Body<JObject>(r);
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
-        if (!Owns(u, profileId))
-            return Message("No access to this profile.", 403);
+        if (GuardProfile(r, profileId) is IResult no)
+            return no;
         string activityId = S(b, "ActivityId");
         if (!Store.D.Series.Any(s => s.ProfileId == profileId && Schedule.IndexOf(s, activityId) != null))
             return Message("Activity not found.", 404);
@@ -476,9 +448,8 @@ app.MapPost("/api/v2/push", async (HttpRequest r) =>
     var b = await Body<JObject>(r);
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
+        if (Guard(r, out var u) is IResult no)
+            return no;
         string deviceToken = S(b, "deviceToken");
         if (string.IsNullOrEmpty(deviceToken))
             return Message("deviceToken is required.", 400);
@@ -494,11 +465,8 @@ app.MapPost("/api/profiles/{profileId}/synccomplete", async (HttpRequest r, stri
     var b = await Body<JObject>(r);
     lock (Store.Lock)
     {
-        var u = Caller(r);
-        if (u == null)
-            return Denied();
-        if (!Owns(u, profileId))
-            return Message("No access to this profile.", 403);
+        if (GuardProfile(r, profileId) is IResult no)
+            return no;
         Store.D.SyncAcks.Add(new SyncAck { ProfileId = profileId, SyncId = S(b, "syncId"), RetrievedData = S(b, "retrievedData"), DeviceType = S(b, "deviceType"), Received = DateTime.UtcNow });
         Store.Save();
         return Results.Ok();
