@@ -138,8 +138,8 @@ namespace galsarex.Tests
             Assert.EndsWith("/privacy-policy", Host.OnMain(() => ((UrlWebViewSource)Named<WebView>(web, "WebViewObject").Source).Url));
         }
 
-        // S5-S7: the rights choice is stored; a wrong password gets its alert; the right one gets a
-        // token and the profiles, and the licence check refuses, which offers step three.
+        // S5-S7: the rights choice is stored and explained; a wrong password gets its alert; the
+        // right one is refused by the licence check, which offers step three and logs out again.
         [Fact]
         public void Login_WrongPasswordAlert_RightOneIsRefusedByTheLicenceCheck()
         {
@@ -152,6 +152,12 @@ namespace galsarex.Tests
             Host.Tap(Host.OnMain(() => Named<Frame>(picker, "EditAuthorizationView")));
             Assert.True(Host.OnMain(() => AdminManager.Instance().IsAdminUser()));
 
+            Host.Tap(Host.OnMain(() => Named<Label>(login, "AdminInfoLabel").Parent));
+            AlertArguments info = Alert("Edit rights allows you to create, edit and delete activities on the app. You will also be able to switch between Daltavio universes."
+                + "\n\nMaybe you do not want access to these options on this device? Then the viewer rights is the choice for you.");
+            Assert.Equal(new[] { "Which rights suits you best?", "OK" }, new[] { info.Title, info.Cancel });
+            info.SetResult(false);
+
             string email = Host.NewUser();
             LogIn(login, email, "wrong-password");
             Alert(AppResource.Login_AlertInvalidUsernamePasswordContent).SetResult(true);
@@ -160,10 +166,10 @@ namespace galsarex.Tests
             LogIn(login, email, "secret1");
             AlertArguments alert = Alert(AppResource.Phone_Login_NoSubscription_Content);
             Assert.Equal(AppResource.Phone_Login_NoSubscription_Continue, alert.Accept);
-            Assert.NotEqual("", Phone.Instance.Repository.LoadAccessToken());
-            Assert.Equal("Ada", Phone.Instance.ProfileManager.GetProfiles().Single().ProfileName);
             alert.SetResult(true);
             Host.WaitForPage<SignupStepThreePage>();
+            // The refusal logged the user out again, so a restart does not pass the check.
+            Assert.IsType<LoginPage>(Host.Start());
         }
 
         // S16: the reset request reaches the server and the app confirms it; an empty email is caught.

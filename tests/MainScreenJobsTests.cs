@@ -99,7 +99,7 @@ namespace galsarex.Tests
         }
 
         // O2: a question due now shows when the user comes back to the app; the answer is stored and
-        // sent to the server.
+        // sent to the server; a question synced shortly before its start shows at its start.
         [Fact]
         public void Questions_ADueQuestionShows_AndTheAnswerIsStoredAndSent()
         {
@@ -118,6 +118,15 @@ namespace galsarex.Tests
             Assert.False(Host.OnMain(() => page.questionView.IsVisible));
             Host.WaitFor(() => (string)Host.Records()["Questions"].Single(q => (string)q["QuestionId"] == questionId).SelectToken("Answer.Value") == "3"
                 && Equals("3", Phone.Instance.Repository.LoadQuestions().Single(q => q.QuestionId == questionId).Answer?.Value));
+
+            // One synced by "right now" a few seconds before its start shows at its start.
+            DateTime start = DateTime.UtcNow.AddSeconds(8);
+            start = start.AddTicks(-(start.Ticks % TimeSpan.TicksPerSecond));
+            string soonId = (string)Post("/_standin/profiles/" + profileId + "/questions",
+                new { Title = "Teeth brushed?", StartTime = start, EndTime = start.AddHours(1) })["QuestionId"];
+            Sync(page, () => Phone.Instance.Repository.LoadQuestions().Any(q => q.QuestionId == soonId));
+            Host.WaitFor(() => Host.OnMain(() => page.questionView.IsVisible && page.questionView.FindByName<Label>("LabelQuestionTitle").Text == "Teeth brushed?"));
+            Assert.True(DateTime.UtcNow >= start);
         }
 
         // O1: the in-app overlays at their alarm times: halfway and done for the current activity,

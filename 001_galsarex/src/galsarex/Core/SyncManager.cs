@@ -86,6 +86,11 @@ namespace galsarex.Core
             });
             
             await Phone.Instance.WebApiManager.GetQuestions(30);
+            // Again once the questions are in, so a new question gets its alarm and notification.
+            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+            {
+                applicationUpdateThread.RefreshActivies();
+            });
             await Phone.Instance.WebApiManager.GetMissingImages(30);
                 
             await Phone.Instance.PushNotificationManager.RegisterForPushNotification();

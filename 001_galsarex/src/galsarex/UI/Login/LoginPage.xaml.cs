@@ -288,8 +288,9 @@ namespace galsarex.UI.Login
 
 
         /// <summary>
-        /// Only an Approved status clears the password and moves on. Every other status first tries
-        /// to recover an existing store purchase, then explains the status to the user.
+        /// Only an Approved status clears the password and moves on. Every other status logs the
+        /// user out again (so a restart does not pass the check), then tries to recover an existing
+        /// store purchase, then explains the status to the user.
         /// </summary>
         private async void OnSuccessfulAuth0Login(String email)
         {
@@ -301,6 +302,7 @@ namespace galsarex.UI.Login
                     OnSuccessfulLogin();
                     break;
                 default:
+                    Phone.Instance.ApplicationStateManager.LogOut();
                     DiableLoadingIndicator();
 
                     if (Phone.Instance.IsIPhone())
@@ -637,8 +639,8 @@ namespace galsarex.UI.Login
         }
 
         /// <summary>
-        /// Explains the edit and view rights of the admin picker. The text is inline and exists
-        /// only for the "da" and "en-gb" codes; any other code leaves the title and content empty.
+        /// Explains the edit and view rights of the admin picker. The text is inline: Danish for the
+        /// exact code "da", English for every other code.
         /// </summary>
         private void OnInfoStackLayoutTapped(object sender, EventArgs args)
         {
@@ -662,7 +664,7 @@ namespace galsarex.UI.Login
                 content = linebreaks + "Vælger du 'Kan redigere', så kan du oprette, redigere og slette aktiviteter inde i appen. Du kan også skifte i mellem universer uden at logge af og på\n\nHvis du ikke ønsker dette på denne enhed kan du vælge 'Kan se' i stedet";
                 okButtonText = "OK";
             }
-            if (languageCode.Equals("en-gb"))
+            else
             {
                 title = "Which rights suits you best?";
                 content = linebreaks + "Edit rights allows you to create, edit and delete activities on the app. You will also be able to switch between Daltavio universes.\n\nMaybe you do not want access to these options on this device? Then the viewer rights is the choice for you.";
