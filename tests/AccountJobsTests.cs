@@ -36,8 +36,8 @@ namespace galsarex.Tests
             Host.OnMain(() => AndroidSetup.EnsureSetup(Android.App.Application.Context));
         }
 
-        // S2-S4: the walkthrough pages, "Login", and "Try a month for free" (no store history: signup
-        // step one; a stored subscription email: its alert).
+        // S2-S4: the walkthrough pages, "Login" (its page shows alerts), and "Try a month for free"
+        // (no store history: signup step one; a stored subscription email: its alert).
         [Fact]
         public void Intro_SwipesPages_LoginAndTryForFree()
         {
@@ -60,7 +60,10 @@ namespace galsarex.Tests
             Assert.Same(intro, Host.Shown());
 
             Host.Tap(Host.OnMain(() => Named<RelativeLayout>(intro, "CarouselIntroRelativeLayout").Children.OfType<Label>().Single(l => l.Text == AppResource.General_Login)));
-            Host.WaitForPage<LoginPage>();
+            LogIn(Host.WaitForPage<LoginPage>(), Host.NewUser(), "wrong-password");
+            AlertArguments wrong = Alert(AppResource.Login_AlertInvalidUsernamePasswordContent);
+            Assert.Equal(AppResource.General_Oh_No, wrong.Title);
+            wrong.SetResult(true);
         }
 
         // S11-S12: step one checks its fields, step two creates the account (an existing email gets

@@ -194,6 +194,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (e.PropertyName == nameof(Application.MainPage))
                 {
+                    AttachAll(application.MainPage);
                     LayoutMainPage();
                     ShowPage();
                 }
