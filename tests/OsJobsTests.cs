@@ -90,7 +90,7 @@ namespace galsarex.Tests
         }
 
         // J3: in the background, the alarms set for an activity's notifications post them at their
-        // times with the activity's title and vibrate. The halfway one, switched off by the user,
+        // times with the activity's title (the start one with its icon) and vibrate. The halfway one, switched off by the user,
         // is not posted (it would come a second before the done one and suppress it). The done
         // alarm still goes off after the start one has set up the following notifications.
         [Fact]
@@ -110,7 +110,9 @@ namespace galsarex.Tests
             Host.Stop();
             while (Vibrator.Patterns.TryTake(out _)) { }
 
-            Assert.Equal(AppResource.Notification_Start, Posted(activity.Title).Extras.GetString(Notification.ExtraTitle));
+            Notification started = Posted(activity.Title);
+            Assert.Equal(AppResource.Notification_Start, started.Extras.GetString(Notification.ExtraTitle));
+            Assert.NotNull(started.LargeIcon);
             Assert.Equal(new long[] { 0, 250, 125, 250, 125, 250 }, Vibration());
             Assert.Equal(AppResource.Notification_Done, Posted(activity.Title).Extras.GetString(Notification.ExtraTitle));
             Assert.Equal(new long[] { 0, 1000 }, Vibration());

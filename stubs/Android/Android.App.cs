@@ -203,6 +203,7 @@ namespace Android.App
 
         public Bundle Extras { get; } = new Bundle();
         public NotificationFlags Flags { get; set; }
+        public Android.Graphics.Bitmap LargeIcon { get; set; }
 
         public class Builder : Java.Lang.Object
         {
@@ -225,7 +226,13 @@ namespace Android.App
             }
 
             public Builder SetContentIntent(PendingIntent intent) => this;
-            public Builder SetLargeIcon(Android.Graphics.Bitmap b) => this;
+
+            public Builder SetLargeIcon(Android.Graphics.Bitmap b)
+            {
+                notification.LargeIcon = b;
+                return this;
+            }
+
             public Builder SetLocalOnly(bool localOnly) => this;
             public Builder SetShowWhen(bool show) => this;
             public Builder SetSmallIcon(int icon) => this;
