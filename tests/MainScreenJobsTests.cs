@@ -22,6 +22,7 @@ using galsarex.UI.Settings;
 using galsarex.UI.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SkiaSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
@@ -42,7 +43,8 @@ namespace galsarex.Tests
         }
 
         // S30-S32: the category list from the icon service, a category, picking an icon (its image is
-        // fetched), adding an own icon through the photo picker (it is then listed), deleting it.
+        // fetched), adding an own icon through the photo picker (it is compressed, uploaded and then
+        // listed), deleting it.
         [Fact]
         public void Icons_CategoriesPickAddAndDeleteOwnIcons()
         {
@@ -50,8 +52,22 @@ namespace galsarex.Tests
             IconImage toilet = PickIcon(editor, "bathroom", "toilet");
             Host.WaitFor(() => Field<string>(editor, "currentChosenIconId") == toilet.Icon.IconId && Phone.Instance.Repository.HasImage(toilet.Icon.IconId));
 
+            // A photo over the 300 kB the app uploads as it is: red left, blue right, with grain.
             string photo = Path.Combine(Path.GetTempPath(), "galsarex-photo-" + Guid.NewGuid().ToString("N") + ".png");
-            File.WriteAllBytes(photo, new HttpClient().GetByteArrayAsync(Host.Url + "/files/icons/" + toilet.Icon.IconId).Result);
+            SKBitmap picture = new SKBitmap(640, 480);
+            Random grain = new Random(1);
+            for (int x = 0; x < 640; x++)
+            {
+                for (int y = 0; y < 480; y++)
+                {
+                    picture.SetPixel(x, y, x < 320 ? new SKColor((byte)(200 + grain.Next(40)), (byte)grain.Next(40), (byte)grain.Next(40))
+                        : new SKColor((byte)grain.Next(40), (byte)grain.Next(40), (byte)(200 + grain.Next(40))));
+                }
+            }
+            using (FileStream file = File.Create(photo))
+            {
+                Assert.True(picture.Encode(file, SKEncodedImageFormat.Png, 100) && file.Length > 300000);
+            }
             Environment.SetEnvironmentVariable("GALSAREX_PHOTO_FILE", photo);
             IconsPage icons = OpenIcons(editor);
             AddIconButton add = Host.OnMain(() => All<AddIconButton>(icons).First());
@@ -70,6 +86,12 @@ namespace galsarex.Tests
             string own = null;
             Host.WaitFor(() => (own = HttpIcons.GetUserIcons().Result?.SingleOrDefault()?.IconId) != null);
             Host.WaitFor(() => Field<string>(editor, "currentChosenIconId") == own && Phone.Instance.Repository.HasImage(own));
+            // The server got the photo compressed to a JPEG of its size, with its colours.
+            byte[] uploaded = new HttpClient().GetByteArrayAsync(Host.Url + "/files/icons/" + own).Result;
+            SKBitmap received = SKBitmap.Decode(uploaded);
+            Assert.Equal(new[] { 0xFF, 0xD8, 640, 480 }, new[] { uploaded[0], uploaded[1], received.Width, received.Height });
+            SKColor left = received.GetPixel(160, 240), right = received.GetPixel(480, 240);
+            Assert.True(left.Red > 180 && left.Blue < 60 && right.Blue > 180 && right.Red < 60, left + " " + right);
 
             icons = OpenIcons(editor);
             CategoryPreview mine = Host.OnMain(() => All<CategoryPreview>(icons).First(p => p.iconCategory.CategoryName == "user_icons"));

@@ -1,13 +1,12 @@
 // Stand-in for Mono.Android's Android.Graphics and Android.Graphics.Drawables types the head calls.
-// Bitmaps have a size but no pixels: decoding reads the size from a PNG or JPEG header, drawing does
-// nothing, and Compress writes a blank PNG of the bitmap's size.
+// Android draws bitmaps with Skia, so these hand on to SkiaSharp: bitmaps hold their pixels, and
+// decoding, scaling, drawing on a canvas and compressing to PNG or JPEG are SkiaSharp's.
 using System;
-using System.Buffers.Binary;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using Android.Content.Res;
+using SkiaSharp;
 
 namespace Android.Graphics
 {
@@ -36,64 +35,43 @@ namespace Android.Graphics
         }
 
         public static explicit operator int(Color color) => color.argb;
+
+        internal SKColor ToSkia() => new SKColor((uint)argb);
     }
 
     public class Bitmap : Java.Lang.Object
     {
-        public int Width { get; private set; }
-        public int Height { get; private set; }
+        internal readonly SKBitmap Pixels;
 
+        internal Bitmap(SKBitmap pixels)
+        {
+            Pixels = pixels;
+        }
+
+        public int Width => Pixels.Width;
+        public int Height => Pixels.Height;
+
+        // Transparent, as on Android.
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {
             if (width <= 0 || height <= 0)
             {
                 throw new ArgumentException("width and height must be > 0");
             }
-            return new Bitmap { Width = width, Height = height };
+            SKBitmap pixels = new SKBitmap(width, height);
+            pixels.Erase(SKColors.Transparent);
+            return new Bitmap(pixels);
         }
 
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
         {
-            return CreateBitmap(dstWidth, dstHeight, Config.Argb8888);
+            return new Bitmap(src.Pixels.Resize(new SKSizeI(dstWidth, dstHeight), new SKSamplingOptions(filter ? SKFilterMode.Linear : SKFilterMode.Nearest)));
         }
 
-        // Writes a transparent PNG of the bitmap's size, whatever the format asked for.
+        // PNG ignores the quality; JPEG takes it from 0 to 100.
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {
-            stream.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
-            byte[] header = new byte[13];
-            BinaryPrimitives.WriteInt32BigEndian(header, Width);
-            BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), Height);
-            header[8] = 8; // 8 bits per channel
-            header[9] = 6; // RGBA
-            WriteChunk(stream, "IHDR", header);
-            MemoryStream pixels = new MemoryStream();
-            using (ZLibStream zlib = new ZLibStream(pixels, CompressionLevel.Optimal))
-            {
-                zlib.Write(new byte[(1 + 4 * Width) * Height]); // each row: filter byte + RGBA zeros
-            }
-            WriteChunk(stream, "IDAT", pixels.ToArray());
-            WriteChunk(stream, "IEND", new byte[0]);
-            return true;
-        }
-
-        static void WriteChunk(Stream stream, string type, byte[] data)
-        {
-            byte[] chunk = new byte[data.Length + 12];
-            BinaryPrimitives.WriteInt32BigEndian(chunk, data.Length);
-            System.Text.Encoding.ASCII.GetBytes(type).CopyTo(chunk, 4);
-            data.CopyTo(chunk, 8);
-            uint crc = 0xFFFFFFFF;
-            foreach (byte b in chunk.Skip(4).Take(data.Length + 4))
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++)
-                {
-                    crc = (crc >> 1) ^ (0xEDB88320 & (0 - (crc & 1)));
-                }
-            }
-            BinaryPrimitives.WriteUInt32BigEndian(chunk.AsSpan(data.Length + 8), ~crc);
-            stream.Write(chunk);
+            return Pixels.Encode(stream, format.Format, quality);
         }
 
         public class Config : Java.Lang.Object
@@ -103,42 +81,48 @@ namespace Android.Graphics
 
         public class CompressFormat : Java.Lang.Object
         {
-            public static readonly CompressFormat Jpeg = new CompressFormat();
-            public static readonly CompressFormat Png = new CompressFormat();
+            public static readonly CompressFormat Jpeg = new CompressFormat(SKEncodedImageFormat.Jpeg);
+            public static readonly CompressFormat Png = new CompressFormat(SKEncodedImageFormat.Png);
+
+            internal readonly SKEncodedImageFormat Format;
+
+            CompressFormat(SKEncodedImageFormat format)
+            {
+                Format = format;
+            }
         }
     }
 
     public static class BitmapFactory
     {
-        // The size from a PNG's IHDR or a JPEG's SOF header; null for anything else, as on Android.
         public static Bitmap DecodeByteArray(byte[] data, int offset, int length)
         {
-            ReadOnlySpan<byte> bytes = data.AsSpan(offset, length);
-            if (bytes.Length >= 24 && bytes[1] == 'P' && bytes[2] == 'N' && bytes[3] == 'G')
-            {
-                return Bitmap.CreateBitmap(BinaryPrimitives.ReadInt32BigEndian(bytes.Slice(16)), BinaryPrimitives.ReadInt32BigEndian(bytes.Slice(20)), Bitmap.Config.Argb8888);
-            }
-            for (int i = 2; bytes.Length > 2 && bytes[0] == 0xFF && bytes[1] == 0xD8 && i + 9 < bytes.Length; i += 2 + BinaryPrimitives.ReadUInt16BigEndian(bytes.Slice(i + 2)))
-            {
-                if (bytes[i + 1] >= 0xC0 && bytes[i + 1] <= 0xC3)
-                {
-                    return Bitmap.CreateBitmap(BinaryPrimitives.ReadUInt16BigEndian(bytes.Slice(i + 7)), BinaryPrimitives.ReadUInt16BigEndian(bytes.Slice(i + 5)), Bitmap.Config.Argb8888);
-                }
-            }
-            return null;
+            return Decode(new MemoryStream(data, offset, length));
         }
 
         public static Bitmap DecodeResource(Resources res, int id)
         {
-            byte[] data = File.ReadAllBytes(res.GetFile(id));
-            return DecodeByteArray(data, 0, data.Length);
+            return Decode(File.OpenRead(res.GetFile(id)));
+        }
+
+        // Null for data that is no image, as on Android.
+        static Bitmap Decode(Stream stream)
+        {
+            using (stream)
+            using (SKCodec codec = SKCodec.Create(stream))
+            {
+                return codec == null ? null : new Bitmap(SKBitmap.Decode(codec));
+            }
         }
     }
 
     public class Canvas : Java.Lang.Object
     {
+        internal readonly SKCanvas Native;
+
         public Canvas(Bitmap bitmap)
         {
+            Native = new SKCanvas(bitmap.Pixels);
             Width = bitmap.Width;
             Height = bitmap.Height;
         }
@@ -146,36 +130,75 @@ namespace Android.Graphics
         public int Width { get; }
         public int Height { get; }
 
-        public int Save() => 1;
-        public void Restore() { }
-        public void Scale(float sx, float sy) { }
-        public void Translate(float dx, float dy) { }
-        public bool ClipPath(Path path) => true;
-        public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) { }
-        public void DrawPath(Path path, Paint paint) { }
+        public int Save() => Native.Save();
+        public void Restore() => Native.Restore();
+        public void Scale(float sx, float sy) => Native.Scale(sx, sy);
+        public void Translate(float dx, float dy) => Native.Translate(dx, dy);
+
+        public bool ClipPath(Path path)
+        {
+            Native.ClipPath(path.Native.Snapshot(), SKClipOperation.Intersect, true);
+            return !Native.IsClipEmpty;
+        }
+
+        public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint)
+        {
+            Native.DrawBitmap(bitmap.Pixels, left, top, new SKSamplingOptions(), paint?.ToSkia());
+        }
+
+        public void DrawPath(Path path, Paint paint)
+        {
+            Native.DrawPath(path.Native.Snapshot(), paint.ToSkia());
+        }
     }
 
     public class Paint : Java.Lang.Object
     {
+        SKPaintStyle style = SKPaintStyle.Fill;
+
         public bool AntiAlias { get; set; }
-        public Color Color { get; set; }
+        public Color Color { get; set; } = Color.ParseColor("#000000");
         public float StrokeWidth { get; set; }
 
-        public void SetStyle(Style style) { }
+        public void SetStyle(Style style)
+        {
+            this.style = style.Native;
+        }
+
+        internal SKPaint ToSkia() => new SKPaint { IsAntialias = AntiAlias, Color = Color.ToSkia(), StrokeWidth = StrokeWidth, Style = style };
 
         public class Style : Java.Lang.Object
         {
-            public static readonly Style Stroke = new Style();
+            public static readonly Style Stroke = new Style(SKPaintStyle.Stroke);
+
+            internal readonly SKPaintStyle Native;
+
+            Style(SKPaintStyle native)
+            {
+                Native = native;
+            }
         }
     }
 
     public class Path : Java.Lang.Object
     {
-        public void AddCircle(float x, float y, float radius, Direction dir) { }
+        internal readonly SKPathBuilder Native = new SKPathBuilder();
+
+        public void AddCircle(float x, float y, float radius, Direction dir)
+        {
+            Native.AddCircle(x, y, radius, dir.Native);
+        }
 
         public class Direction : Java.Lang.Object
         {
-            public static readonly Direction Ccw = new Direction();
+            public static readonly Direction Ccw = new Direction(SKPathDirection.CounterClockwise);
+
+            internal readonly SKPathDirection Native;
+
+            Direction(SKPathDirection native)
+            {
+                Native = native;
+            }
         }
     }
 }
@@ -184,13 +207,20 @@ namespace Android.Graphics.Drawables
 {
     public abstract class Drawable : Java.Lang.Object
     {
+        internal SKRect Bounds;
+
         public virtual int IntrinsicWidth => -1;
         public virtual int IntrinsicHeight => -1;
 
-        public void SetBounds(int left, int top, int right, int bottom) { }
+        public void SetBounds(int left, int top, int right, int bottom)
+        {
+            Bounds = new SKRect(left, top, right, bottom);
+        }
+
         public virtual void Draw(Canvas canvas) { }
     }
 
+    // Drawn stretched to its bounds.
     public class BitmapDrawable : Drawable
     {
         public BitmapDrawable(Resources res, Bitmap bitmap)
@@ -201,13 +231,29 @@ namespace Android.Graphics.Drawables
         public Bitmap Bitmap { get; }
         public override int IntrinsicWidth => Bitmap.Width;
         public override int IntrinsicHeight => Bitmap.Height;
+
+        public override void Draw(Canvas canvas)
+        {
+            canvas.Native.DrawBitmap(Bitmap.Pixels, Bounds, new SKSamplingOptions(SKFilterMode.Linear), null);
+        }
     }
 
     public class ColorDrawable : Drawable
     {
-        public ColorDrawable(Color color) { }
+        readonly Color color;
+
+        public ColorDrawable(Color color)
+        {
+            this.color = color;
+        }
+
+        public override void Draw(Canvas canvas)
+        {
+            canvas.Native.DrawRect(Bounds, new SKPaint { Color = color.ToSkia() });
+        }
     }
 
+    // Its layers are drawn in order, each over its whole bounds.
     public class LayerDrawable : Drawable
     {
         readonly Drawable[] layers;
@@ -219,5 +265,14 @@ namespace Android.Graphics.Drawables
 
         public override int IntrinsicWidth => layers.Max(l => l.IntrinsicWidth);
         public override int IntrinsicHeight => layers.Max(l => l.IntrinsicHeight);
+
+        public override void Draw(Canvas canvas)
+        {
+            foreach (Drawable layer in layers)
+            {
+                layer.Bounds = Bounds;
+                layer.Draw(canvas);
+            }
+        }
     }
 }

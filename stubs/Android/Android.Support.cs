@@ -11,6 +11,7 @@ using Android.Content.PM;
 using Android.Content.Res;
 using Android.Graphics;
 using Android.Graphics.Drawables;
+using SkiaSharp;
 
 namespace Android.Support.V4.Content
 {
@@ -87,6 +88,21 @@ namespace Android.Support.V4.Graphics.Drawable
         public bool Circular { get; set; }
         public override int IntrinsicWidth => bitmap.Width;
         public override int IntrinsicHeight => bitmap.Height;
+
+        // Circular: stretched to the largest square centred in the bounds and cut to its circle.
+        public override void Draw(Canvas canvas)
+        {
+            SKRect bounds = Bounds;
+            canvas.Native.Save();
+            if (Circular)
+            {
+                float side = Math.Min(Bounds.Width, Bounds.Height);
+                bounds = SKRect.Create(Bounds.MidX - side / 2, Bounds.MidY - side / 2, side, side);
+                canvas.Native.ClipRoundRect(new SKRoundRect(bounds, side / 2), SKClipOperation.Intersect, true);
+            }
+            canvas.Native.DrawBitmap(bitmap.Pixels, bounds, new SKSamplingOptions(SKFilterMode.Linear), null);
+            canvas.Native.Restore();
+        }
     }
 
     public static class RoundedBitmapDrawableFactory
