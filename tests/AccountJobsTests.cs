@@ -139,6 +139,19 @@ namespace galsarex.Tests
             Host.Tap(Host.OnMain(() => Named<Label>(three, "PrivacyLabel")));
             Assert.Same(web, Host.WaitForPage<WebPage>());
             Assert.EndsWith("/privacy-policy", Host.OnMain(() => ((UrlWebViewSource)Named<WebView>(web, "WebViewObject").Source).Url));
+
+            // Hardware back is blocked on step three; its back image goes to the login page, after
+            // which hardware back works again.
+            Host.OnMain(() => ((NavigationPage)Xamarin.Forms.Application.Current.MainPage).PopAsync());
+            Assert.Same(three, Host.WaitForPage<SignupStepThreePage>());
+            Host.OnMain(() => Host.Activity.OnBackPressed());
+            Assert.Same(three, Host.Shown());
+            Host.Tap(Host.OnMain(() => Named<RelativeLayout>(three, "SubscriptionRelativeLayout").Children.OfType<Image>().Single(i => ((FileImageSource)i.Source).File == "ButtonIcons/button_whiteback.png")));
+            LoginPage login = Host.WaitForPage<LoginPage>();
+            Host.Tap(Host.OnMain(() => Named<Label>(login, "LabelForgotPassword")));
+            Host.WaitForPage<ResetPasswordPage>();
+            Host.OnMain(() => Host.Activity.OnBackPressed());
+            Assert.Same(login, Host.WaitForPage<LoginPage>());
         }
 
         // S5-S7: the rights choice is stored and explained; a wrong password gets its alert; the

@@ -102,6 +102,15 @@ namespace galsarex.Tests
             Host.Tap(category.FindByName<Label>("ConfirmDeleteSelectedLabel"));
             Host.WaitFor(() => Host.OnMain(() => !All<IconImage>(category).Any()));
             Assert.Empty(HttpIcons.GetUserIcons().Result);
+
+            // Hardware back pops the category and the icon page, one each, then closes the editor.
+            Host.OnMain(() => Host.Activity.OnBackPressed());
+            Assert.Same(icons, Host.WaitForPage<IconsPage>());
+            Host.OnMain(() => Host.Activity.OnBackPressed());
+            AppPage page = Host.WaitForPage<AppPage>();
+            Host.OnMain(() => Host.Activity.OnBackPressed());
+            Assert.False(Host.OnMain(() => editor.IsVisible));
+            Assert.Same(page, Host.Shown());
         }
 
         // S33: a colour picked for an emoji icon comes back to the editor.
@@ -118,6 +127,15 @@ namespace galsarex.Tests
             Host.WaitForPage<AppPage>();
             Assert.Equal(0x7DBEA0, Field<int>(editor, "progressBarColor"));
             Assert.Equal(Color.FromHex("#7DBEA0"), Host.OnMain(() => editor.FindByName<BoxView>("CurrentColorBoxView").Color));
+
+            // Left with its back arrow, the page picks nothing; hardware back then closes the editor.
+            Host.Tap(pickColour);
+            Host.WaitForPage<IconColorPickerPage>();
+            Host.OnMain(() => ((NavigationPage)Xamarin.Forms.Application.Current.MainPage).PopAsync());
+            AppPage page = Host.WaitForPage<AppPage>();
+            Host.OnMain(() => Host.Activity.OnBackPressed());
+            Assert.False(Host.OnMain(() => editor.IsVisible));
+            Assert.Same(page, Host.Shown());
         }
 
         // O2: a question due now shows when the user comes back to the app; the answer is stored and

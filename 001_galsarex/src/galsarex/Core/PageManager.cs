@@ -24,8 +24,8 @@ namespace galsarex.Core
     class PageManager
     {
         /// <summary>
-        /// Only ever set to true in this file, on entering signup step three; nothing here sets it
-        /// back.
+        /// Set to true on entering signup step three, which is left only through the login page;
+        /// switching to the login page sets it back.
         /// </summary>
         public static bool DisableAndroidHardwareBackButton = false;
 
@@ -107,6 +107,7 @@ namespace galsarex.Core
         /// </summary>
         public void SwitchToLoginPage(bool startThread = true) 
         {
+            DisableAndroidHardwareBackButton = false;
             if (startThread)
             {
                 Device.BeginInvokeOnMainThread(() =>

@@ -124,6 +124,16 @@ namespace galsarex.UI
             questionView.IsVisible = false;
         }
 
+        /// <summary>
+        /// Back from the icon or colour page, however it was left, the Android back button closes
+        /// the editor again while it is shown.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            EditActivity.EditActivityView.EditActivityShown = EditActivity.EditActivityView.GetInstance()?.IsVisible == true;
+        }
+
         void UpdateApp()
         {
             menuView.Sync();

@@ -29,7 +29,7 @@ namespace galsarex.UI.EditActivity
 
 		/// <summary>
 		/// This is static, shared state. It is cleared while the icon or colour pages are open, and
-		/// set again when they return a choice.
+		/// set again when they return a choice or AppPage appears again with the editor shown.
 		/// </summary>
 		public static bool EditActivityShown = false;
 
