@@ -93,10 +93,21 @@ namespace galsarex.Tests
             SKColor left = received.GetPixel(160, 240), right = received.GetPixel(480, 240);
             Assert.True(left.Red > 180 && left.Blue < 60 && right.Blue > 180 && right.Red < 60, left + " " + right);
 
+            // A second own icon, uploaded with the app's call. An icon selected and then cancelled
+            // is not deleted with the next selection.
+            string other = HttpIcons.UploadImage(uploaded).Result.Icon.IconId;
             icons = OpenIcons(editor);
             CategoryPreview mine = Host.OnMain(() => All<CategoryPreview>(icons).First(p => p.iconCategory.CategoryName == "user_icons"));
-            Host.WaitFor(() => Host.OnMain(() => mine.iconCategory.Icons.Any(i => i.IconId == own)));
+            Host.WaitFor(() => Host.OnMain(() => mine.iconCategory.Icons.Count(i => i.IconId == own || i.IconId == other) == 2));
             CategoryPage category = OpenCategory(mine);
+            Host.Tap(category.FindByName<Label>("DeleteIconsLabel"));
+            Host.Tap(Host.OnMain(() => All<IconImage>(category).Single(i => i.Icon.IconId == own)));
+            Host.Tap(category.FindByName<Label>("CancelDeleteSelectedLabel"));
+            Host.Tap(category.FindByName<Label>("DeleteIconsLabel"));
+            Host.Tap(Host.OnMain(() => All<IconImage>(category).Single(i => i.Icon.IconId == other)));
+            Host.Tap(category.FindByName<Label>("ConfirmDeleteSelectedLabel"));
+            Host.WaitFor(() => Host.OnMain(() => !All<IconImage>(category).Any(i => i.Icon.IconId == other)));
+            Assert.Equal(new[] { own }, HttpIcons.GetUserIcons().Result.Select(i => i.IconId));
             Host.Tap(category.FindByName<Label>("DeleteIconsLabel"));
             Host.Tap(Host.OnMain(() => All<IconImage>(category).Single(i => i.Icon.IconId == own)));
             Host.Tap(category.FindByName<Label>("ConfirmDeleteSelectedLabel"));
@@ -153,6 +164,8 @@ namespace galsarex.Tests
             Host.OnMain(() => { os.CallActivityOnPause(Host.Activity); os.CallActivityOnStop(Host.Activity); os.CallActivityOnStart(Host.Activity); os.CallActivityOnResume(Host.Activity); });
             Host.WaitFor(() => Host.OnMain(() => page.questionView.IsVisible));
             Assert.Equal("Ready for school?", Host.OnMain(() => page.questionView.FindByName<Label>("LabelQuestionTitle").Text));
+            // The sync the return started ends first; the app drops a sync asked for while one runs.
+            Host.WaitForSync();
             Host.OnMain(() => All<Button>(page.questionView).Single(b => b.Text == "3").SendClicked());
 
             Assert.False(Host.OnMain(() => page.questionView.IsVisible));

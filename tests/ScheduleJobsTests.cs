@@ -101,16 +101,40 @@ namespace galsarex.Tests
         }
 
         // S26, S27: "My day" lists today's activities from the stored schedule, another day of the
-        // week strip comes from the server, and a tap expands an item.
+        // week strip comes from the server, and a tap expands an item (or compresses an expanded
+        // one); a row whose new activity's icon is not on the phone shows the default icon.
         [Fact]
         public void MyDay_ListsTodayAndAnotherDayFromTheServer_AnItemExpands()
         {
+            DaltavioActivity swim = Put("Swim practice", DateTime.Today, DateTime.Now.AddHours(1));
+            Assert.True(Phone.Instance.WebApiManager.GetImage(swim.Icon.Url, swim.IconId).Result);
             Put("Breakfast", DateTime.Today.AddHours(7), DateTime.Today.AddHours(8));
-            Put("Lunch", DateTime.Today.AddHours(12), DateTime.Today.AddHours(13));
+            DaltavioActivity lunch = Put("Lunch", DateTime.Today.AddHours(12), DateTime.Today.AddHours(13));
             DateTime monday = DateTime.Today.AddDays(7 - ((int)DateTime.Today.DayOfWeek + 6) % 7);
             Put("Swimming", monday.AddHours(16), monday.AddHours(17));
-            ShowMyDay("Breakfast", "Lunch");
+            ShowMyDay("Swim practice", "Breakfast", "Lunch");
             ScheduleView schedule = menu.ScheduleView;
+
+            // The running activity's row shows expanded, and a row a refresh compressed shows
+            // compressed: the first tap flips each.
+            Assert.True(Expanded(Item("Swim practice")));
+            Assert.False(TapExpands(Item("Swim practice")));
+            Assert.True(TapExpands(Item("Breakfast")));
+            TapTab("LabelScheduleButton");
+            Host.WaitFor(() => Titles(schedule).Length == 3 && !Expanded(Item("Breakfast")));
+            Assert.True(TapExpands(Item("Breakfast")));
+
+            // Another editor makes lunch "Board games" with an icon the phone does not have yet:
+            // the row shows the default icon, not lunch's.
+            Grid icon = Item("Lunch").FindByName<Grid>("IconGrid");
+            Host.WaitFor(() => Host.OnMain(() => icon.Children.OfType<Image>().Any()));
+            lunch.Title = "Board games";
+            lunch.IconId = lunch.Icon.IconId = Guid.NewGuid().ToString();
+            Assert.True(HttpAddActivity.UpdateActivity(lunch).Result);
+            TapTab("LabelSyncButton");
+            TapTab("LabelScheduleButton");
+            Host.WaitFor(() => Host.OnMain(() => schedule.FindByName<StackLayout>("ScheduleStackLayout").Children.OfType<ScheduleItem>().Any(i => i.IsVisible
+                && i.FindByName<Label>("LabelActivityName").Text == "Board games" && !i.FindByName<Grid>("IconGrid").Children.OfType<Image>().Any())));
 
             ScheduleHeader header = schedule.ScheduleHeader;
             Host.Tap(Host.OnMain(() => header.FindByName<Grid>("DateButtonsGrid").Children.OfType<Label>().Single(l => l.Text == ">")));
@@ -190,6 +214,19 @@ namespace galsarex.Tests
 
             Rename(SwipeTo(Item("Dentist"), "edit"), "Doctor");
             Host.WaitFor(() => Titles(menu.ScheduleView).SequenceEqual(new[] { "Doctor", "Homework" }));
+
+            // Cancel and a dismissal store nothing, and the app keeps the activity as stored.
+            foreach (string cancel in new[] { AppResource.General_Cancel, null })
+            {
+                EditActivityView editor = Rename(SwipeTo(Item("Homework"), "edit"), "Homework EDITED", new TimeSpan(17, 30, 0));
+                Sheet().SetResult(cancel);
+                Host.WaitFor(() => !Host.OnMain(() => editor.IsVisible));
+                DaltavioActivity kept = Phone.Instance.DaltavioSchedule.GetActivitiesForToday()[1];
+                Assert.Equal(("Homework", DateTime.Today.AddHours(18)), (kept.Title, kept.EndTime));
+                TapTab("LabelScheduleButton");
+                Assert.Equal(new[] { "Doctor", "Homework" }, Titles(menu.ScheduleView));
+                Assert.Equal(new[] { "Doctor", "Homework" }, Series().Select(a => (string)a["Title"]).OrderBy(t => t));
+            }
 
             Rename(SwipeTo(Item("Homework"), "edit"), "Reading");
             Sheet().SetResult(AppResource.Phone_UpdateRepeating_OptionTwo);
@@ -279,12 +316,17 @@ namespace galsarex.Tests
             return Host.OnMain(() => ((IElementController)row.Children[1]).Descendants().OfType<Image>().Single(i => ((FileImageSource)i.Source).File == "ButtonIcons/button_" + button + "_activity.png"));
         }
 
-        private void Rename(View editButton, string title)
+        private EditActivityView Rename(View editButton, string title, TimeSpan? end = null)
         {
             Host.Tap(editButton);
             EditActivityView editor = Editor();
             Host.OnMain(() => editor.FindByName<Entry>("ActivityTitleEntry").Text = title);
+            if (end != null)
+            {
+                PickTime(editor, "End", end.Value);
+            }
             Host.Tap(Host.OnMain(() => editor.FindByName<Label>("OkButtonLabel").Parent));
+            return editor;
         }
 
         private void TapTab(string label)
@@ -369,6 +411,24 @@ namespace galsarex.Tests
         private static ScheduleItem[] Items(ScheduleView schedule)
         {
             return Host.OnMain(() => schedule.FindByName<StackLayout>("ScheduleStackLayout").Children.OfType<ScheduleItem>().Where(i => i.IsVisible).ToArray());
+        }
+
+        private static bool Expanded(ScheduleItem item)
+        {
+            return Host.OnMain(() => item.FindByName<Label>("LabelActivitDescriptionFull").IsVisible);
+        }
+
+        // The user taps the item; whether it shows expanded right after the tap, before any
+        // later refresh.
+        private static bool TapExpands(ScheduleItem item)
+        {
+            View frame = item.FindByName<View>("FrameItem");
+            Host.WaitForSync();
+            return Host.OnMain(() =>
+            {
+                ((TapGestureRecognizer)frame.GestureRecognizers[0]).SendTapped(frame);
+                return item.FindByName<Label>("LabelActivitDescriptionFull").IsVisible;
+            });
         }
 
         private static string[] Titles(ScheduleView schedule)

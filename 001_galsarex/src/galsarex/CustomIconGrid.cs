@@ -45,9 +45,11 @@ namespace galsarex {
                             AttemptDownload(activity);
                         });
                     }
+                } else {
+                    // Without a local image the default icon is drawn, so a reused row shows no
+                    // other activity's icon.
+                    ShowDefaultIcon();
                 }
-                // Without a local image nothing is drawn here, so whatever was showing before
-                // stays on screen.
                 return;
             }
             Update(activity);

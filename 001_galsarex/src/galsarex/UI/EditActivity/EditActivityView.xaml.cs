@@ -827,6 +827,8 @@ namespace galsarex.UI.EditActivity
 
 		private async Task UpdateActivityAsync(DaltavioActivity activity)
 		{
+			// The activity as stored, put back if the user cancels below.
+			string storedActivity = Newtonsoft.Json.JsonConvert.SerializeObject(activity);
 			//Update Settings
 			activity.Title = ActivityTitleEntry.Text;
 			activity.Description = ActivityDescriptionEditor.Text;
@@ -885,11 +887,12 @@ namespace galsarex.UI.EditActivity
 
 			var userChoice = result;
 
-			// If the user cancels here, nothing is saved. The edits are already written into the
-			// activity object, and the view still closes afterwards.
-			if (userChoice == null)
+			// A dismissal gives null and Cancel gives its text. Either saves nothing, and the
+			// activity object gets its stored values back; the view still closes afterwards.
+			if (userChoice == null || userChoice == translation.AppResource.General_Cancel)
 			{
 				// User canceled
+				Newtonsoft.Json.JsonConvert.PopulateObject(storedActivity, activity);
 				return;
 			}
 			bool updateRepeats = false;

@@ -281,6 +281,7 @@ namespace galsarex.UI.IconNavigation
         private void HideDeleteIcons()
         {
             IsDeletingIcons = false;
+            preparedUserIconsToDelete.Clear();
 
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -356,8 +357,8 @@ namespace galsarex.UI.IconNavigation
                 }
             }
 
-            // The delete UI is hidden before the network calls, so it closes at once.
-            // preparedUserIconsToDelete is not cleared here.
+            // The delete UI is hidden before the network calls, so it closes at once. Hiding it
+            // clears preparedUserIconsToDelete, whose ids are copied above.
             HideDeleteIcons();
 
             foreach (string iconId in selectedUserIconIds)

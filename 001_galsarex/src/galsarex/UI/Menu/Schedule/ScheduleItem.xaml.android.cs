@@ -129,8 +129,7 @@ namespace galsarex.UI.Menu.Schedule
 
 		void OnTapped(object sender, EventArgs e)
 		{
-			// isExpanded is changed only here, so an item expanded by Refresh as current still
-			// reads as compressed and its first tap expands again.
+			// ExpandView and CompressView keep isExpanded, so a tap flips what Refresh showed too.
 			if (!isExpanded) {
 				ExpandView ();
 				Console.WriteLine ("ScheduleItem - Expanding frame with activity " + Activity.Title);
@@ -138,12 +137,12 @@ namespace galsarex.UI.Menu.Schedule
 				Console.WriteLine ("ScheduleItem - Compressing frame with activity " + Activity.Title);
 				CompressView ();
 			}
-			isExpanded = !isExpanded;
 		}
 
 
 		public void CompressView()
 		{
+			isExpanded = false;
 			LabelActivitDescriptionOneLine.IsVisible = true;
 			LabelActivitDescriptionFull.IsVisible = false;
 			LabelActivityTimeLeft.IsVisible = false;
@@ -152,6 +151,7 @@ namespace galsarex.UI.Menu.Schedule
 
 		public void ExpandView()
 		{
+			isExpanded = true;
 			LabelActivitDescriptionFull.IsVisible = true;
 			LabelActivitDescriptionOneLine.IsVisible = false;
 		}
