@@ -118,10 +118,7 @@ namespace galsarex.Tests
             Host.OnMain(() => Host.Activity.OnBackPressed());
             Assert.Same(icons, Host.WaitForPage<IconsPage>());
             Host.OnMain(() => Host.Activity.OnBackPressed());
-            AppPage page = Host.WaitForPage<AppPage>();
-            Host.OnMain(() => Host.Activity.OnBackPressed());
-            Assert.False(Host.OnMain(() => editor.IsVisible));
-            Assert.Same(page, Host.Shown());
+            BackClosesEditor(editor);
         }
 
         // S33: a colour picked for an emoji icon comes back to the editor.
@@ -143,10 +140,7 @@ namespace galsarex.Tests
             Host.Tap(pickColour);
             Host.WaitForPage<IconColorPickerPage>();
             Host.OnMain(() => ((NavigationPage)Xamarin.Forms.Application.Current.MainPage).PopAsync());
-            AppPage page = Host.WaitForPage<AppPage>();
-            Host.OnMain(() => Host.Activity.OnBackPressed());
-            Assert.False(Host.OnMain(() => editor.IsVisible));
-            Assert.Same(page, Host.Shown());
+            BackClosesEditor(editor);
         }
 
         // O2: a question due now shows when the user comes back to the app; the answer is stored and
@@ -394,6 +388,15 @@ namespace galsarex.Tests
             EditActivityView editor = Field<EditActivityView>(menu, "editActivityView");
             Host.WaitFor(() => Host.OnMain(() => editor.IsVisible));
             return editor;
+        }
+
+        // Back on the main page, one hardware back closes the editor and the page stays.
+        private static void BackClosesEditor(EditActivityView editor)
+        {
+            AppPage page = Host.WaitForPage<AppPage>();
+            Host.OnMain(() => Host.Activity.OnBackPressed());
+            Assert.False(Host.OnMain(() => editor.IsVisible));
+            Assert.Same(page, Host.Shown());
         }
 
         private static ProfileView OpenProfileTab(AppPage page)
