@@ -7,6 +7,7 @@ using CarouselView.FormsPlugin.Abstractions;
 using galsarex.android;
 using galsarex.Billing;
 using galsarex.Core;
+using galsarex.Signup;
 using galsarex.translation;
 using galsarex.UI;
 using galsarex.UI.Carousel;
@@ -79,6 +80,11 @@ namespace galsarex.Tests
             StepOne(one, "new@example.com", "secret1", "secret2", AppResource.Phone_Signup_PasswordsMustMatch);
 
             string taken = Host.NewUser();
+            // A signup the server refuses is not reported as made.
+            Assert.Equal(HttpWebSignup.SignupResponse.UnknownError, HttpWebSignup.Instance().PostSignup(new SignupUserModel
+            {
+                Email = "refused@example.com", Password = "secret1", ConfirmPassword = "secret2", Firstname = "Ada", Lastname = "Lovelace", Name = "Ada"
+            }).Result);
             StepOne(one, taken, "secret1", "secret1", null);
             SignupStepTwoPage two = Host.WaitForPage<SignupStepTwoPage>();
             Host.OnMain(() =>

@@ -74,6 +74,10 @@ namespace galsarex.Tests
             Assert.Equal(day.AddHours(7), repeat.StartTime);
             Assert.Equal(activity.OriginalActivityId, repeat.OriginalActivityId);
             Assert.True(repeat.IsRepeating());
+
+            // An icon the server does not have is not stored as one.
+            Assert.False(Device.WebApiManager.GetImage(Host.Url + "/files/icons/no-such-icon", "no-such-icon").Result);
+            Assert.False(Device.Repository.HasImage("no-such-icon"));
         }
 
         [Fact]
@@ -112,6 +116,11 @@ namespace galsarex.Tests
             Assert.NotEqual(expired, refreshed);
             Assert.True(Device.WebApiManager.UpdateDaltavioSchedule(10).Result);
             Assert.Equal(refreshed, Device.Repository.LoadAccessToken());
+
+            // The start's login check refuses the expired token and refreshes it too.
+            Device.Repository.SaveAccessToken(expired);
+            Assert.True(Device.AuthenticationManager.AttemptLoginWithLocalTokens().Result);
+            Assert.NotEqual(expired, Device.Repository.LoadAccessToken());
         }
 
         [Fact]

@@ -50,6 +50,11 @@ namespace galsarex.Tests
             Assert.Same(next, Device.DaltavioSchedule.GetCurrentActivity());
             Assert.Null(Device.DaltavioSchedule.GetNextActivity());
             Assert.Equal(now, next.GetActualStartTime(Device));
+
+            // Cleared feedback no longer counts.
+            Device.FeedbackManager.ClearFeedbackItems();
+            Assert.Same(current, Device.DaltavioSchedule.GetCurrentActivity());
+            Assert.Equal(next.StartTime, next.GetActualStartTime(Device));
         }
 
         [Fact]
@@ -130,12 +135,13 @@ namespace galsarex.Tests
         public void JsonConverter_ReadsTheServersScheduleAndQuestions()
         {
             string schedule = @"[{""ActivityId"":""a1"",""OriginalActivityId"":""o1"",""ProfileId"":""p"",""Title"":""Breakfast"",""Description"":"""",
-                ""IconId"":""i1"",""StartTime"":""2024-05-01T07:00:00Z"",""EndTime"":""2024-05-01T07:30:00Z"",""ProgressBarColorHex"":null,
+                ""IconId"":""i1"",""StartTime"":""2024-05-01T07:00:00Z"",""EndTime"":""2024-05-01T07:30:00.500Z"",""ProgressBarColorHex"":null,
                 ""EnableNotifyStart"":true,""ReminderBeforeStart"":300,""AllowEarlyEnd"":null,
                 ""Icon"":{""IconId"":""other"",""Name"":""Bowl"",""Url"":null,""Profile"":null,""ProfileId"":null,""Tags"":null,""Extension"":"".png"",""Public"":true},
                 ""ActivitySchedule"":{""ActivityScheduleId"":""s1"",""RepeatSettings"":1,""EnableEndDate"":false}}]";
             DaltavioActivity activity = JsonConverter.WebJsonToSchedule(schedule).Single();
             Assert.Equal(new DateTime(2024, 5, 1, 7, 0, 0, DateTimeKind.Utc).ToLocalTime(), activity.StartTime);
+            Assert.Equal(new DateTime(2024, 5, 1, 7, 30, 0, 500, DateTimeKind.Utc).ToLocalTime(), activity.EndTime);
             Assert.Equal("i1", activity.Icon.IconId);
             Assert.True(activity.Icon.Public);
             Assert.True(activity.EnableNotifyStart);
@@ -144,10 +150,12 @@ namespace galsarex.Tests
             Assert.True(activity.IsRepeating());
             Assert.Equal(DateTime.MaxValue, activity.ActivitySchedule.EndDate);
 
-            string questions = @"[{""QuestionId"":""q1"",""ProfileId"":""p"",""Title"":""Ready?"",""StartTime"":""2024-05-01T08:00:00Z"",""EndTime"":""2024-05-01T09:00:00Z""}]";
-            DaltavioQuestion question = JsonConverter.WebJsonToQuestions(questions).Single();
-            Assert.Equal(new DateTime(2024, 5, 1, 8, 0, 25, DateTimeKind.Utc).ToLocalTime(), question.StartTime);
-            Assert.Equal(new DateTime(2024, 5, 1, 9, 0, 0, DateTimeKind.Utc).ToLocalTime(), question.EndTime);
+            // A start on the whole minute stays; one ending in :59 is moved to the whole minute.
+            string questions = @"[{""QuestionId"":""q1"",""ProfileId"":""p"",""Title"":""Ready?"",""StartTime"":""2024-05-01T08:00:00Z"",""EndTime"":""2024-05-01T09:00:00Z""},
+                {""QuestionId"":""q2"",""ProfileId"":""p"",""Title"":""Ready?"",""StartTime"":""2024-05-01T07:59:59Z"",""EndTime"":""2024-05-01T09:00:00Z""}]";
+            List<DaltavioQuestion> read = JsonConverter.WebJsonToQuestions(questions);
+            Assert.Equal(new[] { new DateTime(2024, 5, 1, 8, 0, 0, DateTimeKind.Utc).ToLocalTime() }, read.Select(q => q.StartTime).Distinct());
+            Assert.Equal(new DateTime(2024, 5, 1, 9, 0, 0, DateTimeKind.Utc).ToLocalTime(), read[0].EndTime);
         }
     }
 }

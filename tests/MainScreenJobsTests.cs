@@ -49,6 +49,12 @@ namespace galsarex.Tests
         public void Icons_CategoriesPickAddAndDeleteOwnIcons()
         {
             EditActivityView editor = OpenEditor(Start());
+            // After a new start of the app's process, categories that failed to load while the
+            // stored update token is the server's are downloaded again.
+            Host.WaitFor(() => RepositoryPhone.Instance.LoadIconCategories()?.Count > 0);
+            RepositoryPhone.Instance.SaveIconCategories(null);
+            RepositoryPhone.Instance.SaveIconSettingsUpdateToken(HttpCategory.GetUpdateToken().Result);
+            typeof(IconsPage).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             IconImage toilet = PickIcon(editor, "bathroom", "toilet");
             Host.WaitFor(() => Field<string>(editor, "currentChosenIconId") == toilet.Icon.IconId && Phone.Instance.Repository.HasImage(toilet.Icon.IconId));
 
@@ -108,6 +114,7 @@ namespace galsarex.Tests
             Host.Tap(category.FindByName<Label>("ConfirmDeleteSelectedLabel"));
             Host.WaitFor(() => Host.OnMain(() => !All<IconImage>(category).Any(i => i.Icon.IconId == other)));
             Assert.Equal(new[] { own }, HttpIcons.GetUserIcons().Result.Select(i => i.IconId));
+
             Host.Tap(category.FindByName<Label>("DeleteIconsLabel"));
             Host.Tap(Host.OnMain(() => All<IconImage>(category).Single(i => i.Icon.IconId == own)));
             Host.Tap(category.FindByName<Label>("ConfirmDeleteSelectedLabel"));

@@ -234,6 +234,7 @@ namespace Android.App
             }
 
             public Builder SetLocalOnly(bool localOnly) => this;
+            public Builder SetAutoCancel(bool autoCancel) => this;
             public Builder SetShowWhen(bool show) => this;
             public Builder SetSmallIcon(int icon) => this;
 

@@ -72,6 +72,9 @@ namespace Android.Gms.Common.Apis
 
         public bool IsConnected { get; private set; }
 
+        // It connects at once, so it is never in between.
+        public bool IsConnecting => false;
+
         // Connects at once; the callbacks hear of it on the main thread.
         public void Connect()
         {

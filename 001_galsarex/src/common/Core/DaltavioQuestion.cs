@@ -45,10 +45,10 @@ namespace common.Core
         // Wrappers to handle so called startTimes ending in :59. DEPRECATED
         public void SetStartTime(DateTime startTime) {
 
-            if(startTime.Second == 0) {
-                // A start on a whole minute is moved 25 seconds later, e.g. 10:00:00 becomes
-                // 10:00:25.
-                startTime = startTime.AddSeconds(25);
+            if(startTime.Second == 59) {
+                // A start ending in :59 is moved to the whole minute, e.g. 09:59:59 becomes
+                // 10:00:00.
+                startTime = startTime.AddSeconds(1);
             }
 
             StartTime = startTime;

@@ -98,9 +98,10 @@ namespace common.Core
 
         public void ClearFeedbackItems()
         {
-            // Only the list is reset. The early start and end dictionaries keep their entries, so
-            // IsActivityEarlyStarted and the time lookups still report the cleared items.
+            // The early start and end dictionaries are emptied with the list.
             feedbackItems = new List<FeedbackItem>();
+            earlyStartedActivities.Clear();
+            earlyEndedActivities.Clear();
             Persist();
         }
 
@@ -191,8 +192,8 @@ namespace common.Core
             List<FeedbackItem> returnArray = new List<FeedbackItem>();
             foreach (FeedbackItem item in feedbackItems)
             {
-                // Items older than two days are dropped from the list and storage but stay in the
-                // lookup dictionaries.
+                // Items older than two days are dropped from the list, storage and the lookup
+                // dictionaries.
                 if (item.Time.AddDays(2) < now)
                     continue;
                 returnArray.Add(item);
@@ -201,6 +202,12 @@ namespace common.Core
             {
                 Console.WriteLine("FeedbackManager - Cleaned " + (feedbackItems.Count - returnArray.Count) + " items. The manager now holds " + returnArray.Count + " items");
                 feedbackItems = returnArray;
+                earlyStartedActivities.Clear();
+                earlyEndedActivities.Clear();
+                foreach (FeedbackItem item in feedbackItems)
+                {
+                    AddToHashSets(item);
+                }
                 Persist();
             }
         }

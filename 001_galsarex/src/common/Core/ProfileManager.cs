@@ -202,9 +202,7 @@ namespace common.Core
         public void AssignSyncIdToProfile(string profileId, string syncId){
 
             // Performance improvement, as sync id is often assigned to current profile
-            if(currentProfile.ProfileId.Equals(profileId)){
-                // Throws if no current profile is set, since currentProfile is dereferenced
-                // unguarded.
+            if(currentProfile != null && currentProfile.ProfileId.Equals(profileId)){
                 currentProfile.SyncId = syncId;
                 return;
             }

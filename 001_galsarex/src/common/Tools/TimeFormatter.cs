@@ -23,10 +23,12 @@ namespace common.Tools
             if(c == 'Z')
             {
                 // Text ending in 'Z' is parsed again against the exact UTC pattern and then
-                // converted to local time. If the exact pattern does not match, TryParseExact
-                // leaves output as DateTime.MinValue.
-                DateTime.TryParseExact(stringDateTime, "yyyy-MM-dd'T'HH:mm:ss'Z'", null, DateTimeStyles.None, out output);
-                output = TimeZoneInfo.ConvertTimeFromUtc(output, Timezone);
+                // converted to local time. If the exact pattern does not match, the general
+                // parse above is kept.
+                if (DateTime.TryParseExact(stringDateTime, "yyyy-MM-dd'T'HH:mm:ss'Z'", null, DateTimeStyles.None, out DateTime utc))
+                {
+                    output = TimeZoneInfo.ConvertTimeFromUtc(utc, Timezone);
+                }
             }
 
             return output;
@@ -45,7 +47,7 @@ namespace common.Tools
             // An empty secondsString switches seconds off entirely, and any leftover seconds are
             // then rounded up into the minutes.
             bool show_seconds = !secondsString.Equals(""); // If the user want to show seconds, the field will not be empty. So if the field is not empty, the user want to show seconds
-            int hours = timeSpan.Hours;
+            int hours = timeSpan.Days * 24 + timeSpan.Hours;
             int minutes = timeSpan.Minutes;
             int seconds = timeSpan.Seconds;
 
@@ -96,7 +98,7 @@ namespace common.Tools
                 {
                     overall_string = overall_string + spacing + seconds + " " + secondString;
                 }
-                else if(seconds != 60) // Last option its below zero
+                else if(seconds > 1)
                 {
                     overall_string = overall_string + spacing + seconds + " " + secondsString;
                 }
@@ -156,9 +158,10 @@ namespace common.Tools
             long totalSeconds = (long)Math.Floor(timeSpan.TotalSeconds);
             int seconds = timeSpan.Seconds;
             int minutes = timeSpan.Minutes;
-            // Hours come from TotalMinutes + 1, floored. With 59 min 30 s left that gives 1 hour,
-            // and the 60 minutes reached below are then suppressed.
-            int hours = (int)Math.Floor((timeSpan.TotalMinutes + 1) / 60); // Adding one to hide 90seconds as 30sec because of rounding
+            // Hours come from TotalMinutes, plus 1 when leftover seconds round the minutes up,
+            // floored. With 59 min 30 s left that gives 1 hour, and the 60 minutes reached below
+            // are then suppressed; with 59 min 0 s left it gives none.
+            int hours = (int)Math.Floor((timeSpan.TotalMinutes + (seconds > 0 ? 1 : 0)) / 60);
             // Under one minute only seconds are shown. From one minute up, seconds are hidden and
             // any leftover second rounds the minutes up.
             bool hide_seconds = timeSpan.TotalMinutes < 1; // If below one minute, use seconds to display

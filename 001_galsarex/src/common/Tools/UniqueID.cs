@@ -15,8 +15,8 @@ namespace common.Tools
         public static string GenerateUniqueID()
         {
             // Created once per call and shared by all five segments, so the segments do not repeat
-            // each other.
-            Random rand = new Random();
+            // each other. Its seed is a new Guid's, so two calls in one clock tick differ too.
+            Random rand = new Random(Guid.NewGuid().GetHashCode());
             string uniqueID = RandomHex(8, rand) + "-"
                 + RandomHex(4, rand) + "-"
                 + RandomHex(4, rand) + "-"

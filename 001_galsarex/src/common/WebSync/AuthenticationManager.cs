@@ -67,7 +67,7 @@ namespace common.WebSync
 				HttpResponseMessage response = await  CustomHttpClient.SendAsync(request, device, null, (timeoutSeconds * 1000));
 				Console.WriteLine("NetworkStatusManager - Response for get profiles: " + response.StatusCode.ToString());
 				profilesString = await (response.Content.ReadAsStringAsync());
-				if (profilesString.Equals("[]"))
+				if (profilesString.Equals("[]") || response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
 				{
 					Console.WriteLine("Error in WebPortalHandler.GetProfileList() - invalid access token. User is logged of");
 					return false;

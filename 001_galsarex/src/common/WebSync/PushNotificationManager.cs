@@ -64,6 +64,7 @@ namespace common.WebSync
             if (string.IsNullOrEmpty(accessToken))
             {
                 Console.WriteLine("PushNotificationManager - No access token is stored. Registering for push notifications is aborted");
+                return;
             }
 
             try
@@ -167,7 +168,7 @@ namespace common.WebSync
                 return;
             }
 
-            await device.WebApiManager.PerformCompleteTimedBackgroundSync(timeoutSeconds);
+            await device.WebApiManager.PerformCompleteTimedBackgroundSync(timeLeft);
 
             device.NotificationManager.SetupNotifications();
         }

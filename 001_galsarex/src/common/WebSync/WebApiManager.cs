@@ -166,14 +166,13 @@ namespace common.WebSync
             var missingImagesSuccess = await GetMissingImages(30);
             var questionsSuccess = await GetQuestions(30, null);
 
-            // Question transfer is awaited but left out of the result, so the full sync can count
-            // as complete while answers are still unsent.
+            // A failed question transfer makes the full sync fail, as unsent answers are.
             bool transferQuestionsSuccess = await TransferQuestionsToBackend(10);
 
             var end = DateTime.Now;
             var span = end - start;
 
-            var completeSuccess = scheduleSuccess && missingImagesSuccess && questionsSuccess;
+            var completeSuccess = scheduleSuccess && missingImagesSuccess && questionsSuccess && transferQuestionsSuccess;
 
             if (completeSuccess) {
                 Console.WriteLine("WebApiManager - Completed full sync in " + span.TotalSeconds + " seconds");
@@ -211,7 +210,7 @@ namespace common.WebSync
             var end = DateTime.Now;
             var span = end - start;
 
-            // Unlike PerformCompleteSync, a failed question transfer here makes the whole sync
+            // As in PerformCompleteSync, a failed question transfer here makes the whole sync
             // fail.
             var fullSyncSuccess = scheduleSuccess && questionsSuccess && imagesSuccess && transferQuestionsSuccess;
 

@@ -141,8 +141,13 @@ namespace galsarex.Core
         /// </summary>
         internal async Task<bool> UpdateDaltavioActivityNonrepeatToRepeat(common.Core.DaltavioActivity updatedActivity)
         {
-            // The delete result is overwritten below, so a failed delete does not stop the create.
+            // A failed delete stops here, so the activity is not created a second time.
             var success = await DeleteDaltavioActivity(updatedActivity, true, false);
+            if (!success)
+            {
+                BannerViewManager.ShowMessage(AppResource.Phone_Alert_ActivityUpdated_Failed, BannerViewManager.BannerType.Alert);
+                return false;
+            }
             updatedActivity.ActivityId = common.Tools.UniqueID.GenerateUniqueID();
             // The new activity becomes its own original, starting a fresh repeat series.
             updatedActivity.OriginalActivityId = updatedActivity.ActivityId;

@@ -42,8 +42,8 @@ namespace galsarex.Core
         }
 
         /// <summary>
-        /// async void, so exceptions from the awaited calls are not caught here and
-        /// currentlySyncing can stay true after one.
+        /// async void, so an exception from the awaited calls is caught and logged here, and
+        /// currentlySyncing is cleared after it too.
         /// </summary>
         async void PerformApplicationSync() 
         {
@@ -76,28 +76,35 @@ namespace galsarex.Core
             }
             currentlySyncing = true;
 
-            // The schedule is fetched first so the view and activities are refreshed before the
-            // slower question, image and push steps.
-            await Phone.Instance.WebApiManager.UpdateDaltavioSchedule(30);
-            applicationUpdateThread.ReloadScheduleView();
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+            try
             {
-                applicationUpdateThread.RefreshActivies();
-            });
+                // The schedule is fetched first so the view and activities are refreshed before the
+                // slower question, image and push steps.
+                await Phone.Instance.WebApiManager.UpdateDaltavioSchedule(30);
+                applicationUpdateThread.ReloadScheduleView();
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                {
+                    applicationUpdateThread.RefreshActivies();
+                });
             
-            await Phone.Instance.WebApiManager.GetQuestions(30);
-            // Again once the questions are in, so a new question gets its alarm and notification.
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
-            {
-                applicationUpdateThread.RefreshActivies();
-            });
-            await Phone.Instance.WebApiManager.GetMissingImages(30);
+                await Phone.Instance.WebApiManager.GetQuestions(30);
+                // Again once the questions are in, so a new question gets its alarm and notification.
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                {
+                    applicationUpdateThread.RefreshActivies();
+                });
+                await Phone.Instance.WebApiManager.GetMissingImages(30);
                 
-            await Phone.Instance.PushNotificationManager.RegisterForPushNotification();
-            // Questions go to the backend only after they have been fetched and push registration
-            // has run; the watch gets everything last.
-            await Phone.Instance.WebApiManager.TransferQuestionsToBackend(10);
-            Phone.Instance.WatchSyncManager.TransferAllToWatch();
+                await Phone.Instance.PushNotificationManager.RegisterForPushNotification();
+                // Questions go to the backend only after they have been fetched and push registration
+                // has run; the watch gets everything last.
+                await Phone.Instance.WebApiManager.TransferQuestionsToBackend(10);
+                Phone.Instance.WatchSyncManager.TransferAllToWatch();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("SyncManager - Application sync failed with exception " + e);
+            }
             currentlySyncing = false;
         }
     }

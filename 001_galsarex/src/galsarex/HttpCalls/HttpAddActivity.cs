@@ -90,9 +90,8 @@ namespace galsarex.HttpCalls
 
             var startTime = activity.StartTime.ToUniversalTime().ToString("s") + "Z";
 			var endTime = activity.EndTime.ToUniversalTime().ToString("s") + "Z";
-            // EndDate.Value throws when the schedule has no end date, even if EnableEndDate is
-            // false; this runs before the try, so the exception reaches the caller.
-            var repeatEndTime = activity.ActivitySchedule.EndDate.Value.ToUniversalTime().ToString("s") + "Z";
+            // A schedule with no end date is sent as DateTime.MaxValue, the app's value for no end.
+            var repeatEndTime = (activity.ActivitySchedule.EndDate ?? DateTime.MaxValue).ToUniversalTime().ToString("s") + "Z";
 
 			var schedule = new
 			{

@@ -71,11 +71,15 @@ namespace galsarex.Signup
                 var resultStringAsyncTask = result.Content.ReadAsStringAsync();
                 var resultString = await resultStringAsyncTask;
                 Console.WriteLine("HttpWebSignup - Response was " + resultString);
-                // Any response that does not contain this text counts as Success, and the HTTP
-                // status code is never checked.
+                // A response with this text is an existing email; any other error status is an
+                // unknown error.
                 if (resultString.Contains("User already exists"))
                 {
                     return SignupResponse.EmailAlreadyExist;
+                }
+                if (!result.IsSuccessStatusCode)
+                {
+                    return SignupResponse.UnknownError;
                 }
                 return SignupResponse.Success;
             }

@@ -35,7 +35,14 @@ namespace galsarex.android
 
             Task.Run(async () =>
             {
-                await OnBackgroundUpdate();
+                try
+                {
+                    await OnBackgroundUpdate();
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("BackgroundUpdateReceiver - Background update failed with exception " + e);
+                }
 
                 UpdateInProgress = false;
 

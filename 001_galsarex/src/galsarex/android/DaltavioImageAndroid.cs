@@ -57,7 +57,9 @@ namespace galsarex.android
                 canvas.Save();
                 canvas.Translate(0f, 0f);
                 canvas.Scale(scaleBy, scaleBy);
-                return base.DrawChild(canvas, child, drawingTime);
+                bool drawn = base.DrawChild(canvas, child, drawingTime);
+                canvas.Restore();
+                return drawn;
             }
 
 

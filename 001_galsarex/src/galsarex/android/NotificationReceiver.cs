@@ -176,6 +176,8 @@ namespace galsarex.android
 
             if (androidVersion >= 26)
             {
+                // Tapping dismisses it, as the flag below does on older versions.
+                notificationBuilder.SetAutoCancel(true);
                 managerAndroid.Notify(id, notificationBuilder.Build());
             }
             else
@@ -402,6 +404,8 @@ namespace galsarex.android
 
             if (androidVersion >= 26)
             {
+                // Tapping dismisses it, as the flag below does on older versions.
+                notificationBuilder.SetAutoCancel(true);
                 managerAndroid.Notify(id, notificationBuilder.Build());
             }
             else

@@ -85,6 +85,11 @@ namespace common.WebSync.ApiCalls {
                 HttpRequestMessage requestMessage = new HttpRequestMessage(HttpMethod.Get, "");
 
                 var response = await httpClient.SendAsync(requestMessage);
+                // An error status such as not found stores nothing and counts as a failure.
+                if (!response.IsSuccessStatusCode) {
+                    Console.WriteLine("HttpImages failed for iconId " + iconId + " and url " + fullUrl + " with status code " + response.StatusCode);
+                    return false;
+                }
 
                 var imageBytes = await response.Content.ReadAsByteArrayAsync();
                 device.Repository.SaveImageAsBytes(iconId, imageBytes);
@@ -121,8 +126,9 @@ namespace common.WebSync.ApiCalls {
 
 
 
-            // Runs in the background and returns before any download ends; the flag is set only
-            // inside the task, so two calls close together can both start it.
+            // Runs in the background and returns before any download ends; the flag is set before
+            // the task starts, so a second call close after is skipped.
+            currentlyDownloadingAllImagesForProfile = true;
             Task.Run(async () => {
 
                 currentlyDownloadingAllImagesForProfile = true;
@@ -205,10 +211,10 @@ namespace common.WebSync.ApiCalls {
             // Starts a new worker only when none is running; a finished or cancelled task is
             // replaced.
             if (queueTask == null || queueTask.IsCanceled || queueTask.IsCompleted) {
-                // OnQueuedDownload is async void, so this task ends at its first await, and later
-                // EnsureDownloadQueue calls may start a second worker next to the first.
+                // The task runs until OnQueuedDownload has emptied the queue, so later
+                // EnsureDownloadQueue calls do not start a second worker next to the first.
                 queueTask = Task.Run(() => {
-                    OnQueuedDownload();
+                    return OnQueuedDownload();
                 });
             }
         }
@@ -218,7 +224,7 @@ namespace common.WebSync.ApiCalls {
         /// A failed icon stays first in the queue and is tried again at once; 25 failures in a row,
         /// counted across icons and reset by any success, stop the loop.
         /// </summary>
-        private async void OnQueuedDownload() {
+        private async Task OnQueuedDownload() {
 
             int failcount = 0;
 

@@ -142,10 +142,10 @@ namespace galsarex.UI.IconNavigation
         {
             float deviceWidth = Phone.Instance.Width;
            
-            // A row holds floor(width / 55) icons, ignoring spacing, so the margin in
-            // CreateIconImages can come out negative. A width under 55 gives 0 icons per row, and
+            // A row holds as many icons as fit with the 2 between them, so the margin in
+            // CreateIconImages is never negative. A width under 55 gives 0 icons per row, and
             // then no row is ever created.
-            int maxIconsPerRow = (int)Math.Floor( deviceWidth / iconWidth);
+            int maxIconsPerRow = (int)Math.Floor( (deviceWidth + 2) / (iconWidth + 2));
 
             return maxIconsPerRow;
         }
@@ -203,7 +203,8 @@ namespace galsarex.UI.IconNavigation
 
             bool isDone = true;    
 
-            foreach (IconImage im in iconImages)
+            // A copy, as the main thread may rebuild iconImages meanwhile.
+            foreach (IconImage im in iconImages.ToArray())
             {
                 bool finnished = im.Prepare();
 
@@ -401,9 +402,8 @@ namespace galsarex.UI.IconNavigation
             {
                 ClearHorizontalStacks();
                 CreateIconImages();
-                // Called directly to kick off image loading for the rebuilt icons; its return
-                // value is ignored here.
-                OnUpdateUI();
+                // The polling starts again for the rebuilt icons, until their images are shown.
+                Device.StartTimer(TimeSpan.FromMilliseconds(250), OnUpdateUI);
             });
         }
 

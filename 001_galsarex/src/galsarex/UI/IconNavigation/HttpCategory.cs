@@ -15,15 +15,18 @@ namespace galsarex.UI.IconNavigation
     {
         /// <summary>
         /// Fire-and-forget async void, so callers cannot await it and exceptions are not observed.
-        /// If the download failed, null categories are passed on to SaveIconCategories.
+        /// If the download failed, nothing is saved and the stored categories and token stay.
         /// </summary>
         public static async void RefreshCategories()
         {
             List<IconCategory> categories = await GetAllCategories();
+            if (categories == null)
+            {
+                return;
+            }
             RepositoryPhone.Instance.SaveIconCategories(categories);
 
-            // The token is fetched after the categories and saved even when they failed to
-            // download.
+            // The token is fetched after the categories and saved with them.
             string updateToken = await GetUpdateToken();
             RepositoryPhone.Instance.SaveIconSettingsUpdateToken(updateToken);
         }

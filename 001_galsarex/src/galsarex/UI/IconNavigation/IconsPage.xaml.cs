@@ -84,9 +84,9 @@ namespace galsarex.UI.IconNavigation
 
             string localToken = RepositoryPhone.Instance.LoadIconSettingsUpdateToken();
 
-            // Categories are re-downloaded only when the tokens differ. A null remote token from a
-            // failed call also differs from a stored one and triggers a download.
-            if (remoteToken != localToken)
+            // Categories are re-downloaded when the tokens differ or none are loaded. A null remote
+            // token from a failed call also differs from a stored one and triggers a download.
+            if (remoteToken != localToken || categories == null)
             {
                 var categories = await HttpCategory.GetAllCategories();
 

@@ -30,7 +30,8 @@ namespace galsarex.UI.Menu.Activity {
             InnerStackLayout.WidthRequest = imageSize;
             InnerStackLayout.HeightRequest = imageSize;
             IconGrid.WidthRequest = imageSize;
-            // WidthRequest is set twice; HeightRequest of IconGrid is left as it is.
+            IconGrid.HeightRequest = imageSize;
+            // InnerStackLayout's WidthRequest is set twice.
             InnerStackLayout.WidthRequest = imageSize;
         }
 

@@ -863,7 +863,8 @@ namespace galsarex.UI.Menu.Schedule
             double endPoint = ExpandedHeight - 10;
             double startPoint = (endPoint - 15);
 
-            double opacityPercentange = (this.HeightRequest - startPoint) / (endPoint - startPoint);
+            // Until a scroll has set HeightRequest it is -1, and the laid-out Height is used.
+            double opacityPercentange = ((this.HeightRequest < 0 ? this.Height : this.HeightRequest) - startPoint) / (endPoint - startPoint);
 
             // Hiding the grid, not just making it transparent, stops its tap targets from catching
             // taps while it is invisible.

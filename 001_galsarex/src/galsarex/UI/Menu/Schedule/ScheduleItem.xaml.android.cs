@@ -363,7 +363,9 @@ namespace galsarex.UI.Menu.Schedule
 			// its two delete options.
 			if (!Activity.IsRepeating()) {
 				deleted = await AdminManager.Instance().DeleteDaltavioActivity(Activity, deleteRepeats: false);
-				InitiateDeleteAnitmation();
+				if (deleted) {
+					InitiateDeleteAnitmation();
+				}
 
 				return;
 			}
@@ -392,7 +394,9 @@ namespace galsarex.UI.Menu.Schedule
 				deleteAll = true;
 			}
 			deleted = await AdminManager.Instance().DeleteDaltavioActivity(Activity, deleteAll);
-			InitiateDeleteAnitmation();
+			if (deleted) {
+				InitiateDeleteAnitmation();
+			}
 		}
 
 		double heightStart;

@@ -124,6 +124,10 @@ namespace galsarex.UI.Menu.Schedule
                 // afterwards.
                 activitiesList = await Phone.Instance.WebApiManager.GetSchedule(date.Date, date.Date.AddDays(1), 5);
 
+                // Another date chosen meanwhile has its own request, so this list is dropped.
+                if (date.Date != ScheduleHeader.GetCurrentDate())
+                    return;
+
                 // A failed or empty fetch is treated as a day with no activities, so the "no
                 // plans" label is shown instead of a null being passed on.
                 if (activitiesList == null)

@@ -48,7 +48,14 @@ namespace galsarex.android.Main.BackgroundJob
                     return;
                 }
                 OnBackgroundUpdateJob.UpdateInProgress = true;
-                await OnBackgroundUpdate();
+                try
+                {
+                    await OnBackgroundUpdate();
+                }
+                catch (System.Exception e)
+                {
+                    Console.WriteLine("OnBackgroundUpdateJob - Background update failed with exception " + e);
+                }
                 OnBackgroundUpdateJob.UpdateInProgress = false;
                 Console.WriteLine("OnBackgroundUpdateJob - Finished on background update. Duration was " + (DateTime.Now - start).TotalSeconds + " seconds");
                 JobFinished(jobParams, false);

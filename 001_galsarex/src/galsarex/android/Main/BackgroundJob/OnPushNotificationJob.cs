@@ -36,7 +36,14 @@ namespace galsarex.android.Main.BackgroundJob
                     return;
                 }
                 UpdateInProgress = true;
-                await OnPushNotificationReceived(profileId, syncId);
+                try
+                {
+                    await OnPushNotificationReceived(profileId, syncId);
+                }
+                catch (System.Exception e)
+                {
+                    Console.WriteLine("OnPushNOtificationJob - Push notification failed with exception " + e);
+                }
                 UpdateInProgress = false;
                 JobFinished(jobParams, false); 
             });

@@ -78,6 +78,7 @@ namespace galsarex.android.Main.BackgroundUpdates
         }
 
         private readonly BackgroundUpdateReceiver backgroundUpdateReceiver = new BackgroundUpdateReceiver();
+        private bool backgroundUpdateReceiverRegistered = false;
 
         /// <summary>
         /// Request codes start at 35 and go up with each schedule, so every PendingIntent is
@@ -137,8 +138,12 @@ namespace galsarex.android.Main.BackgroundUpdates
             alarmManager.SetExact(AlarmType.RtcWakeup, notifyTime, pending);
 
 
-            // Registers the same receiver instance on each schedule call.
-            Application.Context.RegisterReceiver(backgroundUpdateReceiver, new IntentFilter(intentAction));
+            // Registers the receiver instance with the first schedule call only.
+            if (!backgroundUpdateReceiverRegistered)
+            {
+                Application.Context.RegisterReceiver(backgroundUpdateReceiver, new IntentFilter(intentAction));
+                backgroundUpdateReceiverRegistered = true;
+            }
         }
 
         public override void OnBackgroundUpdate()

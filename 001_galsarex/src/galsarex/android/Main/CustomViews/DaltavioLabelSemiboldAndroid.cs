@@ -42,9 +42,9 @@ namespace galsarex.android.Main.CustomViews
             
             // Only sets bold when the label asks for it and is not already bold, so no extra
             // property change is raised.
-            if (label != null && label.AndroidBold && label.FontAttributes != FontAttributes.Bold)
+            if (label != null && label.AndroidBold && !label.FontAttributes.HasFlag(FontAttributes.Bold))
             {
-                label.FontAttributes = FontAttributes.Bold;
+                label.FontAttributes |= FontAttributes.Bold;
             }
         }
 

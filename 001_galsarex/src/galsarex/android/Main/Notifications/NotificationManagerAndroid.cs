@@ -46,6 +46,7 @@ namespace galsarex.android.Main.Notifications
         /// </summary>
         private int requestCode = 1001;
         private readonly NotificationReceiver notificationReceiver = new NotificationReceiver();
+        private bool notificationReceiverRegistered = false;
 
         public NotificationManagerAndroid()
         {
@@ -110,9 +111,9 @@ namespace galsarex.android.Main.Notifications
 
             PendingIntent pendingIntent = pendingIntents[notification];
             AlarmManager alarmManager = Android.App.Application.Context.GetSystemService(Context.AlarmService) as AlarmManager;
-            // The alarm is cancelled but its entry stays in pendingIntents, so a later
-            // CancelNotifications cancels it again.
+            // The alarm is cancelled and its entry leaves pendingIntents with it.
             alarmManager.Cancel(pendingIntent);
+            pendingIntents.TryRemove(notification, out pendingIntent);
             byte value;
             pendingNotifications.TryRemove(notification, out value);
         }
@@ -237,8 +238,12 @@ namespace galsarex.android.Main.Notifications
 
             // RtcWakeup with SetExact wakes the device at the exact wall-clock time.
             alarmManager.SetExact(AlarmType.RtcWakeup, timeInMilliseconds, pendingIntent);
-            // Registers the same receiver object once per scheduled notification.
-            global::Android.App.Application.Context.RegisterReceiver(notificationReceiver, new IntentFilter(notificationIntentId));
+            // Registers the receiver object with the first scheduled notification only.
+            if (!notificationReceiverRegistered)
+            {
+                global::Android.App.Application.Context.RegisterReceiver(notificationReceiver, new IntentFilter(notificationIntentId));
+                notificationReceiverRegistered = true;
+            }
             // Dictionary Add through the interface throws if the notification is already a key.
             pendingIntents.Add(notification, pendingIntent);
         }

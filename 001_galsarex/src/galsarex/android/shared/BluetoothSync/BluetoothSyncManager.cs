@@ -48,11 +48,11 @@ namespace galsarex.android.shared.BluetoothSync
             Resume();
         }
 
-        // Only connects and adds listeners when not yet connected, so repeated calls do not
-        // register the same listener twice.
+        // Only connects and adds listeners when not yet connected or connecting, so repeated calls
+        // do not register the same listener twice.
         public void Resume()
         {
-            if (!client.IsConnected)
+            if (!client.IsConnected && !client.IsConnecting)
             {
                 client.Connect();
 
