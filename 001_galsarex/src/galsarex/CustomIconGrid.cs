@@ -69,8 +69,11 @@ namespace galsarex {
             if(result) {
                 System.Console.WriteLine("CustomIconGrid - Successfully downloaded icon id " + activity.IconId + " for activity with title " + activity.Title);
                 Update(activity);
-            } else
+            } else {
                 System.Console.WriteLine("CustomIconGrid - >> WARNING << - Failed to download icon id " + activity.IconId + " for activity with title " + activity.Title);
+                // A later SoftUpdate for this icon tries again.
+                iconIdDownloadRequested = null;
+            }
         }
 
         private void Update(DaltavioActivity activity) {

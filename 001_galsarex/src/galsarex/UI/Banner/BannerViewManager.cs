@@ -48,6 +48,8 @@ namespace galsarex.UI.Banner
             {
                 return;
             }
+            // Active from here, so a second request before the slide starts is discarded too.
+            IsActive = true;
 
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -88,8 +90,7 @@ namespace galsarex.UI.Banner
             // Jumps instantly above its resting place so every banner slides in from the top.
             await bannerGrid.TranslateTo(0, -bannerGrid.Height, 0);
 
-            // Set only after the instant move, so a second call arriving before this point can
-            // still start a banner.
+            // Already set when the request was taken; set again here as the banner slides in.
             IsActive = true;
             await bannerGrid.TranslateTo(0, 0, moveDurationMilliSeconds, Easing.SinInOut);
 

@@ -178,6 +178,9 @@ namespace galsarex.UI.EditActivity
 			// This starts at the top of the current hour. For example, 14:37 gives 14:00 to 15:00.
 			DateTime startDateTime = DateTime.Today.AddHours(DateTime.Now.Hour);
 			DateTime endDateTime = startDateTime.AddHours(1);
+			// In the 23:00 hour the end stays on the same day, at 23:59.
+			if (endDateTime.Date != startDateTime.Date)
+				endDateTime = startDateTime.Date.AddMinutes(23 * 60 + 59);
 			LaunchAddActivityEditor(startDateTime,endDateTime);
 		}
 
@@ -461,9 +464,8 @@ namespace galsarex.UI.EditActivity
 					CurrentColorTransparentImage.IsVisible = false;
 					CurrentColorBoxView.IsVisible = true;
 
-					// ToString("X") has no leading zeros, so small values give fewer than six hex
-					// digits.
-					string hex = progressBarColor.ToString("X");
+					// Six hex digits with leading zeros, so a red below 0x10 keeps its place.
+					string hex = progressBarColor.ToString("X6");
 					CurrentColorBoxView.Color = Color.FromHex(hex);
 				}
 			}

@@ -199,9 +199,11 @@ namespace galsarex.UI.Notification
                 if (countdown == 1)
                 {
                     UpdateImageSource(countdown1);
-                    countdownTimer.Stop();
-                    countdownTimer.Dispose();
-                    countdownTimer = null;
+                    // This tick's own timer stops, not a newer countdown's.
+                    ((Timer)sender).Stop();
+                    ((Timer)sender).Dispose();
+                    if (sender == countdownTimer)
+                        countdownTimer = null;
                 }
 
                 countdown--;
