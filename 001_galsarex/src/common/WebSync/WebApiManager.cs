@@ -166,7 +166,7 @@ namespace common.WebSync
             var missingImagesSuccess = await GetMissingImages(30);
             var questionsSuccess = await GetQuestions(30, null);
 
-            // A failed question transfer makes the full sync fail, as unsent answers are.
+            // A failed question transfer makes the full sync fail, as answers are then unsent.
             bool transferQuestionsSuccess = await TransferQuestionsToBackend(10);
 
             var end = DateTime.Now;

@@ -157,7 +157,8 @@ namespace galsarex.android.Main.Tools
 
         /// <summary>
         /// Builds the name-to-slot table once. Every later call returns at once because the field
-        /// is no longer null. Synchronized, so a caller waits while another thread builds it. Slot numbers run from 0 to 762 without gaps, and each one must match
+        /// is no longer null. Synchronized, so a caller waits while another thread builds it.
+        /// Slot numbers run from 0 to 762 without gaps, and each one must match
         /// the tile's position in the sheet image. Inserting or removing a name shifts every tile
         /// after it unless the image is changed in the same way. Dictionary.Add throws on a
         /// duplicate key, so each name may appear only once.
