@@ -118,18 +118,18 @@ namespace common.Core
                 {
                     return next;
                 }
-                DaltavioQuestion smallestStartTime = null;
+                DaltavioQuestion earliestQuestion = null;
                 foreach (DaltavioQuestion question in futureQuestions)
                 {
-                    if (smallestStartTime == null || question.StartTime < smallestStartTime.StartTime)
+                    if (earliestQuestion == null || question.StartTime < earliestQuestion.StartTime)
                     {
-                        smallestStartTime = question;
+                        earliestQuestion = question;
                     }
                 }
-                next.Add(smallestStartTime);
+                next.Add(earliestQuestion);
                 // Removing from the local copy keeps the same question from being picked twice and
                 // leaves the dictionary untouched.
-                futureQuestions.Remove(smallestStartTime);
+                futureQuestions.Remove(earliestQuestion);
             }
             return next;
         }
@@ -241,12 +241,12 @@ namespace common.Core
             }
             // Copies the values first because removing from a dictionary while enumerating it
             // throws InvalidOperationException.
-            List<DaltavioQuestion> q = new List<DaltavioQuestion>();
+            List<DaltavioQuestion> questionsCopy = new List<DaltavioQuestion>();
             foreach (DaltavioQuestion question in questions.Values)
             {
-                q.Add(question);
+                questionsCopy.Add(question);
             }
-            foreach (DaltavioQuestion question in q)
+            foreach (DaltavioQuestion question in questionsCopy)
             {
                 if (DateTime.Now < question.StartTime)
                 {

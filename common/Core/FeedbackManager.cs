@@ -189,19 +189,19 @@ namespace common.Core
                 return;
 
             DateTime now = DateTime.Now;
-            List<FeedbackItem> returnArray = new List<FeedbackItem>();
+            List<FeedbackItem> keptItems = new List<FeedbackItem>();
             foreach (FeedbackItem item in feedbackItems)
             {
                 // Items older than two days are dropped from the list, storage and the lookup
                 // dictionaries.
                 if (item.Time.AddDays(2) < now)
                     continue;
-                returnArray.Add(item);
+                keptItems.Add(item);
             }
-            if (feedbackItems.Count != returnArray.Count)
+            if (feedbackItems.Count != keptItems.Count)
             {
-                Console.WriteLine("FeedbackManager - Cleaned " + (feedbackItems.Count - returnArray.Count) + " items. The manager now holds " + returnArray.Count + " items");
-                feedbackItems = returnArray;
+                Console.WriteLine("FeedbackManager - Cleaned " + (feedbackItems.Count - keptItems.Count) + " items. The manager now holds " + keptItems.Count + " items");
+                feedbackItems = keptItems;
                 earlyStartedActivities.Clear();
                 earlyEndedActivities.Clear();
                 foreach (FeedbackItem item in feedbackItems)

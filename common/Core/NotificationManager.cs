@@ -208,8 +208,7 @@ namespace common.Core
                         }
 
                         // Add combined notification
-                        NotificationObject newNotification = ConcatenateActivityDoneAndStart(previousNotification, notification);
-                        newNotifications.Add(newNotification);
+                        newNotifications.Add(ConcatenateActivityDoneAndStart(previousNotification, notification));
 
                         // The start notification becomes the predecessor, so it cannot itself be
                         // merged again with a later done.
@@ -262,12 +261,12 @@ namespace common.Core
             string body = activityStart.Title;
 
 
-            Tuple<DaltavioActivity, DaltavioActivity> activityScheme = new Tuple<DaltavioActivity, DaltavioActivity>(activityDone, activityStart);
+            Tuple<DaltavioActivity, DaltavioActivity> activityPair = new Tuple<DaltavioActivity, DaltavioActivity>(activityDone, activityStart);
 
             // The combined notification holds both activities as a tuple and fires at the start
             // time of the next activity.
             NotificationObject newNotification = new NotificationObject(NotificationObject.ActivityChange,
-                                                                        activityScheme,
+                                                                        activityPair,
                                                                         notificationStart.FireTime,
                                                                         title,
                                                                         body);

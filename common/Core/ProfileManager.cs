@@ -146,8 +146,7 @@ namespace common.Core
 
         public void UpdateProfileManagerFromSync(string json){
 
-            List<Profile> profiles = JsonConverter.JsonToProfileList(json);
-            UpdateProfileManagerByList(profiles);        
+            UpdateProfileManagerByList(JsonConverter.JsonToProfileList(json));
         }
 
 

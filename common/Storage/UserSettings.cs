@@ -41,7 +41,7 @@ namespace common.Storage
         /// </summary>
         public static UserSettings GetDefaultUserSettings()
         {
-            var userSettings = new UserSettings()
+            return new UserSettings()
             {
                 AllowActivityDoneBannerNotifications = true,
                 AllowActivityReminderBannerNotifications = true,
@@ -52,7 +52,6 @@ namespace common.Storage
                 AllowExternalVibrations = false,
                 BackgroundUpdateFrequency = UpdateFrequency.OneHour
             };
-            return userSettings;
             
         }
     }

@@ -81,7 +81,7 @@ namespace common.Test
         public static DaltavioQuestion CreateTestQuestion(String title, DateTime startTime)
         {
             // A zero-length question: EndTime equals StartTime.
-            DaltavioQuestion q = new DaltavioQuestion
+            return new DaltavioQuestion
             {
                 QuestionId = RandomString(15),
                 ProfileId = RandomString(5),
@@ -89,8 +89,6 @@ namespace common.Test
                 StartTime = startTime,
                 EndTime = startTime
             };
-
-            return q;
         }
 
         /// <summary>

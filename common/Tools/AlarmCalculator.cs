@@ -17,19 +17,17 @@ namespace common.Tools
             // than a second still divides exactly because TotalSeconds is a double.
             TimeSpan interval_length = interval_end.Subtract(interval_start);
 
-            DateTime notifyHalfwayTime = interval_start.AddSeconds(interval_length.TotalSeconds / 2);
-            return notifyHalfwayTime;
+            return interval_start.AddSeconds(interval_length.TotalSeconds / 2);
         }
 
         public static DateTime ReminderBeforeStart(DaltavioActivity activity, CurrentDevice device) 
         {
             DateTime aStartTime = activity.GetActualStartTime(device);
-            int aReminded = activity.ReminderBeforeStart;
+            int aReminderSeconds = activity.ReminderBeforeStart;
 
             // ReminderBeforeStart is in seconds, so 60 means one minute before start, and 0 means
             // at start.
-            DateTime reminderBeforeStart = aStartTime.AddSeconds(-aReminded);
-            return reminderBeforeStart;
+            return aStartTime.AddSeconds(-aReminderSeconds);
         }
 
         public static DateTime NotifyTaskDone(DaltavioActivity activity, CurrentDevice device)
@@ -38,8 +36,7 @@ namespace common.Tools
 
             // Fires 5 s before the actual end, presumably so the notice shows while the activity
             // is still running.
-            DateTime notifyTaskDone = aEndTime.AddSeconds(-5);
-            return notifyTaskDone;
+            return aEndTime.AddSeconds(-5);
         }
 
     }

@@ -91,13 +91,13 @@ namespace common.Tools
 
             // Parse the sesstionstarttime to datetime
             JsonValue obj = JsonValue.Parse(jsonString);
-            foreach (JsonValue jsonActivity in obj)
+            foreach (JsonValue jsonQuestion in obj)
             {
-                string questionId = (string)jsonActivity["QuestionId"];
+                string questionId = (string)jsonQuestion["QuestionId"];
                 DaltavioQuestion q = dict[questionId];
 
-                q.SetStartTime(TimeFormatter.StringToDateTime((string)jsonActivity["StartTime"]));
-                q.EndTime = (TimeFormatter.StringToDateTime((string)jsonActivity["EndTime"]));
+                q.SetStartTime(TimeFormatter.StringToDateTime((string)jsonQuestion["StartTime"]));
+                q.EndTime = TimeFormatter.StringToDateTime((string)jsonQuestion["EndTime"]);
 
             }
 
@@ -168,7 +168,7 @@ namespace common.Tools
 
                     AllowEarlyStart = SafeBooleanCheck(jsonActivity, "AllowEarlyStart"),
                     AllowEarlyEnd = SafeBooleanCheck(jsonActivity, "AllowEarlyEnd"),
-                    Icon = JsonToIcon(((object) jsonActivity["Icon"]).ToString())
+                    Icon = JsonToIcon(jsonActivity["Icon"].ToString())
                 };
 
                 // The icon's id is taken from the activity's IconId, overriding any id inside the
@@ -179,7 +179,7 @@ namespace common.Tools
                 // dropping the activity.
                 try
                 {
-                    webActivity.ActivitySchedule = JsonToActivitySchedule(((object) jsonActivity["ActivitySchedule"]).ToString());
+                    webActivity.ActivitySchedule = JsonToActivitySchedule(jsonActivity["ActivitySchedule"].ToString());
                 }
                 catch
                 {
@@ -261,7 +261,7 @@ namespace common.Tools
         {
             JsonValue obj = JsonValue.Parse(jsonString);
 
-            DaltavioIcon icon = new DaltavioIcon()
+            return new DaltavioIcon()
             {
                 IconId = (string)obj["IconId"],
                 Name = (string)obj["Name"],
@@ -273,8 +273,6 @@ namespace common.Tools
                 Extension = (string)obj["Extension"],
                 Deleted = SafeBooleanCheck(obj,"Deleted")
             };
-
-            return icon;
         }
 
 

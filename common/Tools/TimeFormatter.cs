@@ -228,51 +228,51 @@ namespace common.Tools
             DateTime end = activity.GetActualEndTime(device);
 
 
-            int hour1 = start.Hour;
-            if(hour1 < 10)
+            int startHour = start.Hour;
+            if(startHour < 10)
             {
-                returnstring = returnstring + "0" + hour1;
+                returnstring = returnstring + "0" + startHour;
             }
             else
             {
-                returnstring = returnstring + hour1;
+                returnstring = returnstring + startHour;
             }
 
             returnstring = returnstring + ":";
 
-            int minute1 = start.Minute;
-            if (minute1 < 10)
+            int startMinute = start.Minute;
+            if (startMinute < 10)
             {
-                returnstring = returnstring + "0" + minute1;
+                returnstring = returnstring + "0" + startMinute;
             }
             else
             {
-                returnstring = returnstring + minute1;
+                returnstring = returnstring + startMinute;
             }
 
 
             returnstring = returnstring + " - ";
 
-            int hour2 = end.Hour;
-            if (hour2 < 10)
+            int endHour = end.Hour;
+            if (endHour < 10)
             {
-                returnstring = returnstring + "0" + hour2;
+                returnstring = returnstring + "0" + endHour;
             }
             else
             {
-                returnstring = returnstring + hour2;
+                returnstring = returnstring + endHour;
             }
 
             returnstring = returnstring + ":";
 
-            int minute2 = end.Minute;
-            if (minute2 < 10)
+            int endMinute = end.Minute;
+            if (endMinute < 10)
             {
-                returnstring = returnstring + "0" + minute2;
+                returnstring = returnstring + "0" + endMinute;
             }
             else
             {
-                returnstring = returnstring + minute2;
+                returnstring = returnstring + endMinute;
             }
 
             return returnstring;
@@ -286,26 +286,26 @@ namespace common.Tools
             string returnstring = "";
             DateTime start = activity.GetActualStartTime(device);
 
-            int hour1 = start.Hour;
-            if (hour1 < 10)
+            int startHour = start.Hour;
+            if (startHour < 10)
             {
-                returnstring = returnstring + "0" + hour1;
+                returnstring = returnstring + "0" + startHour;
             }
             else
             {
-                returnstring = returnstring + hour1;
+                returnstring = returnstring + startHour;
             }
 
             returnstring = returnstring + ":";
 
-            int minute1 = start.Minute;
-            if (minute1 < 10)
+            int startMinute = start.Minute;
+            if (startMinute < 10)
             {
-                returnstring = returnstring + "0" + minute1;
+                returnstring = returnstring + "0" + startMinute;
             }
             else
             {
-                returnstring = returnstring + minute1;
+                returnstring = returnstring + startMinute;
             }
 
             return returnstring;
@@ -319,26 +319,26 @@ namespace common.Tools
             string returnstring = "";
             DateTime end = activity.GetActualEndTime(device);
 
-            int hour1 = end.Hour;
-            if (hour1 < 10)
+            int endHour = end.Hour;
+            if (endHour < 10)
             {
-                returnstring = returnstring + "0" + hour1;
+                returnstring = returnstring + "0" + endHour;
             }
             else
             {
-                returnstring = returnstring + hour1;
+                returnstring = returnstring + endHour;
             }
 
             returnstring = returnstring + ":";
 
-            int minute1 = end.Minute;
-            if (minute1 < 10)
+            int endMinute = end.Minute;
+            if (endMinute < 10)
             {
-                returnstring = returnstring + "0" + minute1;
+                returnstring = returnstring + "0" + endMinute;
             }
             else
             {
-                returnstring = returnstring + minute1;
+                returnstring = returnstring + endMinute;
             }
 
             return returnstring;

@@ -24,8 +24,7 @@ namespace common.WebSync
 			var client = GetClient(sessionId, timeout);
             HttpRequestHeaders headers = client.DefaultRequestHeaders;
             AddIdTokenHeaders(headers, sessionId, device);
-            var response = await client.SendAsync(request);
-			return response;
+            return await client.SendAsync(request);
 		}
 
 		internal static async Task<HttpResponseMessage> PostAsyncWithAccessToken(CurrentDevice device, string uri, Object content, Guid? sessionId = null, double timeout = defaultTimeout)
@@ -34,8 +33,7 @@ namespace common.WebSync
 			var client = GetClient(sessionId, timeout);
 			HttpRequestHeaders headers = client.DefaultRequestHeaders;
 			AddIdTokenHeaders(headers, sessionId, device);
-			var response = await client.PostAsync(uri, new StringContent(JsonConvert.SerializeObject(content), Encoding.UTF8, "application/json"));
-			return response;
+			return await client.PostAsync(uri, new StringContent(JsonConvert.SerializeObject(content), Encoding.UTF8, "application/json"));
 		}
 
 		internal static async Task<HttpResponseMessage> PutAsyncWithAccessToken(CurrentDevice device, string uri, Object content, Guid? sessionId = null, double timeout = defaultTimeout)
@@ -43,8 +41,7 @@ namespace common.WebSync
 			var client = GetClient(sessionId, timeout);
 			HttpRequestHeaders headers = client.DefaultRequestHeaders;
 			AddIdTokenHeaders(headers, sessionId, device);
-			var response = await client.PutAsync(uri, new StringContent(JsonConvert.SerializeObject(content), Encoding.UTF8, "application/json"));
-			return response;
+			return await client.PutAsync(uri, new StringContent(JsonConvert.SerializeObject(content), Encoding.UTF8, "application/json"));
 		}
 
 		private static HttpClient GetClient(Guid? sessionId, double timeout = defaultTimeout)
@@ -74,8 +71,7 @@ namespace common.WebSync
         internal static async Task<HttpResponseMessage> PingAsync(HttpRequestMessage request, Guid? sessionId, int timeoutMilliseconds)
         {
 			var client = GetClient(sessionId, timeoutMilliseconds);
-			var response = await client.SendAsync(request);
-            return response;
+			return await client.SendAsync(request);
         }
 
         internal static string ApiHost(string host)
@@ -86,8 +82,7 @@ namespace common.WebSync
         internal static async Task<HttpResponseMessage> PostAsync(string uri, Object content, Guid? sessionId = null, int timeout = defaultTimeout)
         {
 			var client = GetClient(sessionId, timeout);
-			var response = await client.PostAsync(uri, new StringContent(JsonConvert.SerializeObject(content), Encoding.UTF8, "application/json"));
-			return response;
+			return await client.PostAsync(uri, new StringContent(JsonConvert.SerializeObject(content), Encoding.UTF8, "application/json"));
 		}
 
     }

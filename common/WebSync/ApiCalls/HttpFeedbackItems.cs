@@ -64,7 +64,7 @@ namespace common.WebSync.ApiCalls {
                     null,
                     30000);
 
-                if ((int)response.StatusCode == 200) {
+                if (response.StatusCode == System.Net.HttpStatusCode.OK) {
                     Console.WriteLine("WebApiManager - Feedback item was successfully transferred to backend");
                     item.TransferredToBackend = true;
                 } else {

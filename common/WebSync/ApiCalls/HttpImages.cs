@@ -160,9 +160,9 @@ namespace common.WebSync.ApiCalls {
         public async Task<List<DaltavioIcon>> GetAllProfileIcons()
         {
             // The id is used only for the null check; the request does not depend on the profile.
-            string iconSpecialId = device.ProfileManager.GetCurrentProfileId();
+            string profileId = device.ProfileManager.GetCurrentProfileId();
 
-            if (iconSpecialId == null)
+            if (profileId == null)
             {
                 Console.WriteLine("HttpIcons - No current profile id. Aborting Get all icons");
                 return null;

@@ -154,7 +154,7 @@ namespace common.WebSync.ApiCalls {
 
 
 
-                if ((int)response.StatusCode == 200) {
+                if (response.StatusCode == System.Net.HttpStatusCode.OK) {
                     Console.WriteLine("WebPortalHandler - Question was successfully transferred to backend");
                     question.TransferredToBackend = true;
                     return true;

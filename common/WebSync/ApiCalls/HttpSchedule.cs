@@ -179,9 +179,7 @@ namespace common.WebSync.ApiCalls
                 return null;
             }
 
-            List<DaltavioActivity> schedule = JsonConverter.WebJsonToSchedule(scheduleAsJson);
-
-            return schedule;
+            return JsonConverter.WebJsonToSchedule(scheduleAsJson);
         }
 
         private int getScheduleCallCount = 1;
