@@ -9,7 +9,7 @@ namespace galsarex.Storage
         public abstract void SaveAccessToken(string accessToken);
         public abstract string LoadAccessToken();
         
-        public abstract void SaveRefreshToken(string idToken);
+        public abstract void SaveRefreshToken(string refreshToken);
         public abstract string LoadRefreshToken();
 
         public abstract void SaveDeviceToken(string token);

@@ -26,12 +26,8 @@ namespace galsarex.android.Main.Storage
             return Helpers.Settings.RefreshToken;
         }
 
-        /// <summary>
-        /// The parameter is named idToken, but the value is stored as the refresh token and comes
-        /// back from LoadRefreshToken.
-        /// </summary>
-        public override void SaveRefreshToken(string idToken) {
-            Helpers.Settings.RefreshToken = idToken;
+        public override void SaveRefreshToken(string refreshToken) {
+            Helpers.Settings.RefreshToken = refreshToken;
         }
 
         public override void SaveDeviceToken(string token)
