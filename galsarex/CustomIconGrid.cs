@@ -133,8 +133,8 @@ namespace galsarex {
             if(activity.HasIconEmoji()) {
                 // With Width 60 the margin is 10 on every side, which leaves a 40 wide emoji
                 // inside the disc.
-                double                              verticalMargin      = Width / 6;
-                iconImage.Margin                    = new Thickness(verticalMargin);
+                double                              emojiMargin         = Width / 6;
+                iconImage.Margin                    = new Thickness(emojiMargin);
             }
 
             // No disc is drawn for transparent emoji icons.

@@ -74,7 +74,7 @@ namespace galsarex {
             backbutton.Content                                      = backButtonImage;
             TapGestureRecognizer                                    tap                     = new TapGestureRecognizer {
             };
-            tap.Tapped                                                  += (object a, EventArgs b) => {
+            tap.Tapped                                                  += (object sender, EventArgs e) => {
                 OnBackButtonClicked();
             };
             backbutton.GestureRecognizers.Add(tap);

@@ -207,8 +207,7 @@ namespace galsarex.Core
 
         private async Task<bool> UpdateAllDaltavioActivities(common.Core.DaltavioActivity updatedActivity)
         {
-            var success = await HttpAddActivity.UpdateActivity(updatedActivity);
-            return success;
+            return await HttpAddActivity.UpdateActivity(updatedActivity);
         }
 
         /// <summary>

@@ -28,8 +28,7 @@ namespace galsarex.Core
 
             // A time already in the past gives a negative span; returning false makes the timer
             // run once.
-            var ts = dateTime - DateTime.Now;
-            Device.StartTimer(ts, wrapperClosure);
+            Device.StartTimer(dateTime - DateTime.Now, wrapperClosure);
         }
     }
 }

@@ -66,8 +66,7 @@ namespace galsarex.Core
             Task.Run (async () =>
             {
                 // Download profile settings
-                var profileSettings = await Phone.Instance.ProfileManager.GetCurrentProfileSettings();
-                return profileSettings;
+                return await Phone.Instance.ProfileManager.GetCurrentProfileSettings();
             });
         }
 

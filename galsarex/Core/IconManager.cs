@@ -37,24 +37,24 @@ namespace galsarex.Core
         /// </summary>
         public ImageSource AssignImage(DaltavioIcon icon)
         {
-            var imagePath = icon.IconId;
+            var iconId = icon.IconId;
 
             // Load the image path for the derived image's path.
-            var fetchedImagePath = Phone.Instance.IconPathManager.FetchIconPath(imagePath);
+            var fetchedImagePath = Phone.Instance.IconPathManager.FetchIconPath(iconId);
 
-            if (Phone.Instance.IconPathManager.IconStoredLocally(imagePath))
+            if (Phone.Instance.IconPathManager.IconStoredLocally(iconId))
             {
                 return ImageSource.FromFile(fetchedImagePath);
             }
 
             // Try load image to see if it exists
-            var imageterino = Storage.RepositoryPhone.Instance.LoadImageAsBytes(imagePath);
+            var imageBytes = Storage.RepositoryPhone.Instance.LoadImageAsBytes(iconId);
 
-            if(imageterino != null)
+            if(imageBytes != null)
             {
                 Console.WriteLine("IconManager - user icon was stored locally and loaded");
                 return ImageSource.FromStream(() => {
-                    return new System.IO.MemoryStream(imageterino);
+                    return new System.IO.MemoryStream(imageBytes);
                 });
             }
             else
@@ -67,12 +67,12 @@ namespace galsarex.Core
             var url = icon.Url;
             if (icon.Url == null || icon.Url.Equals(""))
             {
-                Console.WriteLine("IconManager - iconId " + imagePath + " was not stored locally, and does not carry an URL. Default icon returned (should never happen)");
+                Console.WriteLine("IconManager - iconId " + iconId + " was not stored locally, and does not carry an URL. Default icon returned (should never happen)");
             }
             else
             {
                 Task.Run(
-                    async () => await Phone.Instance.WebApiManager.GetImage(url, imagePath, 15 /* Timeout in seconds */)
+                    async () => await Phone.Instance.WebApiManager.GetImage(url, iconId, 15 /* Timeout in seconds */)
                 );
             }
 
@@ -86,33 +86,33 @@ namespace galsarex.Core
         // Extra method to handle local and remote images
         public Tuple<ImageSource, String> GetImageAndId(DaltavioIcon icon, Boolean compressed)
         {
-            var imagePath = icon.IconId;
+            var iconId = icon.IconId;
 
             // Load the image path for the derived image's path.
             string fetchedImagePath;
             if (compressed)
             {
-                fetchedImagePath = Phone.Instance.IconPathManager.FetchIconPathCompressed(imagePath);
+                fetchedImagePath = Phone.Instance.IconPathManager.FetchIconPathCompressed(iconId);
             }
             else
             {
-                fetchedImagePath = Phone.Instance.IconPathManager.FetchIconPath(imagePath);
+                fetchedImagePath = Phone.Instance.IconPathManager.FetchIconPath(iconId);
             }
 
-            if (Phone.Instance.IconPathManager.IconStoredLocally(imagePath))
+            if (Phone.Instance.IconPathManager.IconStoredLocally(iconId))
             {
-                return Tuple.Create(ImageSource.FromFile(fetchedImagePath), imagePath);
+                return Tuple.Create(ImageSource.FromFile(fetchedImagePath), iconId);
             }
 
             // Try load image to see if it exists
-            var imageterino = Storage.RepositoryPhone.Instance.LoadImageAsBytes(imagePath);
+            var imageBytes = Storage.RepositoryPhone.Instance.LoadImageAsBytes(iconId);
 
-            if (imageterino != null)
+            if (imageBytes != null)
             {
                 Console.WriteLine("IconManager - user icon was stored locally and loaded");
                 return Tuple.Create<ImageSource, String>(ImageSource.FromStream(() => {
-                    return new System.IO.MemoryStream(imageterino);
-                }), imagePath);
+                    return new System.IO.MemoryStream(imageBytes);
+                }), iconId);
             }
             else
             {
@@ -122,12 +122,12 @@ namespace galsarex.Core
             var url = icon.Url;
             if (icon.Url == null || icon.Url.Equals(""))
             {
-                Console.WriteLine("IconManager - iconId " + imagePath + " was not stored locally, and does not carry an URL. Default icon returned (should never happen)");
+                Console.WriteLine("IconManager - iconId " + iconId + " was not stored locally, and does not carry an URL. Default icon returned (should never happen)");
             }
             else
             {
                 Task.Run(
-                    async () => await Phone.Instance.WebApiManager.GetImage(url, imagePath, 15 /* Timeout in seconds */)
+                    async () => await Phone.Instance.WebApiManager.GetImage(url, iconId, 15 /* Timeout in seconds */)
                 );
             }
 

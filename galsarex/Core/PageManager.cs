@@ -62,7 +62,7 @@ namespace galsarex.Core
                 // The blue bar applies on Android only; other platforms keep a white bar.
                 if (Phone.Instance.IsAndroid())
                 {
-                    barColor = Color.FromHex(("428DFF"));
+                    barColor = Color.FromHex("428DFF");
                 }
                 
                 mainNavigationPage = new NavigationPage(appPage) 

@@ -102,7 +102,7 @@ namespace galsarex.HttpCalls
 			};
 			
 
-			var content = new
+			return new
 			{
 				ActivityId = activity.ActivityId,
 				OriginalActivityId = activity.OriginalActivityId,
@@ -129,7 +129,6 @@ namespace galsarex.HttpCalls
 				Icon = activity.Icon,
 				ActivitySchedule = schedule,
 			};
-            return content;
 		}
     }
 }

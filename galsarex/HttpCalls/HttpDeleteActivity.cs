@@ -37,14 +37,14 @@ namespace galsarex.HttpCalls
             foreach(var repeatActivity in repeatingActivities)
             {
                 var result = await DeleteRepeatingActivity(repeatActivity);
-                if(result == false)
+                if(!result)
                 {
                     totalSuccess = false;
                 }
             }
             // Runs even when singleActivities is empty, in which case an empty JSON array is sent.
             var resultNoRepeats = await DeleteActivitiesWithoutRepeats(singleActivities);
-            if (resultNoRepeats == false)
+            if (!resultNoRepeats)
             {
                 totalSuccess = false;
             }

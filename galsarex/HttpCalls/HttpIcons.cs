@@ -153,14 +153,13 @@ namespace galsarex.HttpCalls
                 // failed result instead of registering an icon.
                 response.EnsureSuccessStatusCode();
                 httpClient.Dispose();
-                string sd = response.Content.ReadAsStringAsync().Result;
-                Console.WriteLine("HttpIcon - UploadImage - Response was " + sd);
-                var uploadImageResponse = JsonConvert.DeserializeObject<UploadImageResponse>(sd);
+                string responseBody = response.Content.ReadAsStringAsync().Result;
+                Console.WriteLine("HttpIcon - UploadImage - Response was " + responseBody);
+                var uploadImageResponse = JsonConvert.DeserializeObject<UploadImageResponse>(responseBody);
                 Console.WriteLine("HttpIcon - UploadImage - Response with id " + uploadImageResponse.Id + " and url " + uploadImageResponse.Url);
                 // The icon record is posted only after the image exists remotely, because its id
                 // and url come from this response.
-                var uploadImageResult = await UploadUserIcon(uploadImageResponse);
-                return uploadImageResult;
+                return await UploadUserIcon(uploadImageResponse);
             }
             catch (Exception e)
             {

@@ -89,10 +89,9 @@ namespace galsarex.HttpCalls
         {
             DateTime time = DateTime.Today;
             time = time.AddHours(startHour);
-            var dayOfYear = time.AddMinutes(startMinutes);
-            DateTime universalTime = dayOfYear.ToUniversalTime();
-            var epochStartTime = TimeFormatter.DateTimeToEpcochMS(universalTime);
-            return epochStartTime;
+            var localStartTime = time.AddMinutes(startMinutes);
+            DateTime universalTime = localStartTime.ToUniversalTime();
+            return TimeFormatter.DateTimeToEpcochMS(universalTime);
         }
         
         private class PremadeScheduleModel

@@ -32,8 +32,7 @@ namespace galsarex.Signup
         {
             // Phone, address, zipcode and city are always sent as "" from this overload, whatever
             // the model holds.
-            var response = await PostSignup(model.Firstname, model.Lastname, model.Name, model.Password, model.ConfirmPassword, model.Email, "", "", "", "");
-            return response;
+            return await PostSignup(model.Firstname, model.Lastname, model.Name, model.Password, model.ConfirmPassword, model.Email, "", "", "", "");
         }
         public async Task<SignupResponse> PostSignup(string firstName, string lastName, string daltavioUserName, string password, string confirmPassword, string email, string phone, string address, string zipcode, string city)
         {
@@ -68,8 +67,7 @@ namespace galsarex.Signup
                 30000
                 );
 
-                var resultStringAsyncTask = result.Content.ReadAsStringAsync();
-                var resultString = await resultStringAsyncTask;
+                var resultString = await result.Content.ReadAsStringAsync();
                 Console.WriteLine("HttpWebSignup - Response was " + resultString);
                 // A response with this text is an existing email; any other error status is an
                 // unknown error.

@@ -56,9 +56,7 @@ namespace galsarex.Signup
 
         public async Task<HttpWebSignup.SignupResponse> AttemptSignup()
         {
-            var response = await HttpWebSignup.Instance().PostSignup(SignupUserModel);
-                
-            return response;
+            return await HttpWebSignup.Instance().PostSignup(SignupUserModel);
         }
 
         /// <summary>

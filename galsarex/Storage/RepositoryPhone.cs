@@ -130,8 +130,7 @@ namespace galsarex.Storage
                 var jsonFeedbackItems = Storage.Load(KeyFeedbackItems);
                 if (jsonFeedbackItems != null)
                 {
-                    var feedbackItems = JsonConvert.DeserializeObject<List<FeedbackItem>>(jsonFeedbackItems);
-                    return feedbackItems;
+                    return JsonConvert.DeserializeObject<List<FeedbackItem>>(jsonFeedbackItems);
                 }
             }
 
@@ -159,8 +158,7 @@ namespace galsarex.Storage
                 var jsonQuestions = Storage.Load(KeyQuestions);
                 if (jsonQuestions != null)
                 {
-                    var questions = JsonConvert.DeserializeObject<List<DaltavioQuestion>>(jsonQuestions);
-                    return questions;
+                    return JsonConvert.DeserializeObject<List<DaltavioQuestion>>(jsonQuestions);
                 }
             }
 
@@ -174,13 +172,12 @@ namespace galsarex.Storage
         public void SaveProfiles(List<Profile> profiles)
         {
             var jsonProfiles = "[";
-            // Despite its name, "first" is true once an element has been written, and then the
-            // next element is preceded by a comma. Two profiles give "[{...},{...}]" and an empty
-            // list gives "[]".
-            var first = false;
+            // Once an element has been written, the next element is preceded by a comma. Two
+            // profiles give "[{...},{...}]" and an empty list gives "[]".
+            var elementWritten = false;
             foreach (var profile in profiles)
             {
-                if (first)
+                if (elementWritten)
                 {
                     jsonProfiles += ",";
                 }
@@ -191,7 +188,7 @@ namespace galsarex.Storage
                 jsonProfiles += JsonConverter.SerializeString("ProfileName", profile.ProfileName);
 
                 jsonProfiles += "}";
-                first = true;
+                elementWritten = true;
             }
 
             jsonProfiles += "]";
@@ -391,8 +388,7 @@ namespace galsarex.Storage
             }
             try
             {
-                var time = TimeFormatter.StringToDateTime(timeAsString);
-                return time;
+                return TimeFormatter.StringToDateTime(timeAsString);
             }
             catch
             {
@@ -421,8 +417,7 @@ namespace galsarex.Storage
             }
             try
             {
-                var userSettings = JsonConvert.DeserializeObject<common.Storage.UserSettings>(userSettingsAsJson);
-                return userSettings;
+                return JsonConvert.DeserializeObject<common.Storage.UserSettings>(userSettingsAsJson);
             }
             catch (Exception e)
             {
@@ -460,8 +455,7 @@ namespace galsarex.Storage
             if (Application.Current.Properties.ContainsKey(KeyUserIcons))
             {
                 var daltavioIconsAsJson = Application.Current.Properties[KeyUserIcons] as string;
-                var daltavioIcons = JsonConvert.DeserializeObject<List<DaltavioIcon>>(daltavioIconsAsJson);
-                return daltavioIcons;
+                return JsonConvert.DeserializeObject<List<DaltavioIcon>>(daltavioIconsAsJson);
             }
 
             return new List<DaltavioIcon>();

@@ -30,8 +30,8 @@ namespace galsarex.Tools
         private static async Task VisitFacebookIOS()
         {
             // The profile is opened only after the parental gate succeeds.
-            var didLogin = await ParentalGate.LaunchParentalGate(Xamarin.Forms.Application.Current.MainPage);
-            if (didLogin)
+            var parentalConfirmation = await ParentalGate.LaunchParentalGate(Xamarin.Forms.Application.Current.MainPage);
+            if (parentalConfirmation)
             {
                 var facebookString = "fb://profile/000000000000000";
                 Xamarin.Forms.Device.OpenUri(new Uri(facebookString));

@@ -32,9 +32,7 @@ namespace galsarex.Tools
 
             ParentalQuestion parental = CreateParentalQuestion();
 
-            string questionLabel = parental.Question;
-
-            labelHeader = labelHeader + "\n\n" + questionLabel;
+            labelHeader = labelHeader + "\n\n" + parental.Question;
 
             // Cancel or dismissing the sheet returns a value that is not the correct answer, so
             // the gate fails.
@@ -56,12 +54,12 @@ namespace galsarex.Tools
             Random r = new Random();
             // Random.Next excludes its upper bound, so each number is 5 to 8 and the sum is 10 to
             // 16.
-            int num1 = r.Next(5, 9);
-            int num2 = r.Next(5, 9);
+            int firstNumber = r.Next(5, 9);
+            int secondNumber = r.Next(5, 9);
 
-            int summedNumber = num1 + num2;
+            int summedNumber = firstNumber + secondNumber;
 
-            question.Question = num1.ToString() + " + " + num2.ToString() + " =";
+            question.Question = firstNumber.ToString() + " + " + secondNumber.ToString() + " =";
             question.CorrectAnswer = summedNumber.ToString();
 
             question.Answers = CreateAnswers(summedNumber);
@@ -73,11 +71,11 @@ namespace galsarex.Tools
         {
             Random r = new Random();
             // 0 to 4 wrong answers go below the correct one; the rest go above it.
-            int answersAboveCorrect = r.Next(0, AnswerCount);
-            int answersBelowCorrect = AnswerCount - answersAboveCorrect;
+            int lowerAnswerCount = r.Next(0, AnswerCount);
+            int remainingAnswerCount = AnswerCount - lowerAnswerCount;
 
-            Console.WriteLine("Lower answer count " + answersAboveCorrect);
-            Console.WriteLine("Higher answer count " + answersBelowCorrect);
+            Console.WriteLine("Lower answer count " + lowerAnswerCount);
+            Console.WriteLine("Higher answer count " + remainingAnswerCount);
 
             string[] answers = new string[AnswerCount];
             
@@ -86,7 +84,7 @@ namespace galsarex.Tools
 
             // Fills from the correct answer downwards, each step 1 or 2, so the values rise from
             // left to right. Example: correct 12 with two lower values could give 9, 11.
-            for (int totalIndex = answersAboveCorrect - 1; totalIndex >= 0; totalIndex--)
+            for (int totalIndex = lowerAnswerCount - 1; totalIndex >= 0; totalIndex--)
             {
                 int numberReducer = r.Next(1, 3);
                 lastLowerNumber = lastLowerNumber - numberReducer;
@@ -97,17 +95,17 @@ namespace galsarex.Tools
             }
 
             Console.WriteLine("ansers size is " + answers.Length);
-            answers[answersAboveCorrect] = correctAnswer.ToString();
+            answers[lowerAnswerCount] = correctAnswer.ToString();
             Console.WriteLine("ansers size is " + answers.Length);
 
             // Slots after the correct answer grow upwards by 1 or 2 each. Example: correct at
             // index 2 fills indices 3 and 4, as 13 and 15.
-            for (int totalIndex = answersAboveCorrect+1; totalIndex < (answersAboveCorrect+answersBelowCorrect); totalIndex++) { 
-                int numberReducer = r.Next(1, 3);
+            for (int totalIndex = lowerAnswerCount+1; totalIndex < (lowerAnswerCount+remainingAnswerCount); totalIndex++) { 
+                int numberIncreaser = r.Next(1, 3);
 
                 Console.WriteLine("Higher index " + totalIndex);
 
-                lastHigherNumber = lastHigherNumber + numberReducer;
+                lastHigherNumber = lastHigherNumber + numberIncreaser;
 
                 answers[totalIndex] = lastHigherNumber.ToString();
             }

@@ -13,7 +13,7 @@ namespace galsarex.Tools
             Authorized,
             Denied,
             Unknown
-        };
+        }
 
         public abstract class PermissionChecker
         {
