@@ -69,8 +69,6 @@ namespace galsarex.UI
             questionView.IsVisible = false;
 		    bannerView.IsVisible = true;
 
-            DateTime dt = DateTime.Now;
-
 			AppGrid.Children.Add(menuView);
 		    AppGrid.Children.Add(earlyStartEndActivityView);
             AppGrid.Children.Add(questionView);

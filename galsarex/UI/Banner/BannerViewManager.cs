@@ -112,10 +112,10 @@ namespace galsarex.UI.Banner
             {
                 await bannerGrid.TranslateTo(0, -bannerGrid.Height, moveDurationMilliSeconds, Easing.SinInOut);
 
-                var time2 = TimeSpan.FromMilliseconds(moveDurationMilliSeconds);
+                var time = TimeSpan.FromMilliseconds(moveDurationMilliSeconds);
 
                 // Waits another move duration after the slide up before allowing the next banner.
-                Device.StartTimer(time2, () =>
+                Device.StartTimer(time, () =>
                 {
                     IsActive = false;
                     return false;

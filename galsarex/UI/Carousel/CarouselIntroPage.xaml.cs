@@ -37,7 +37,7 @@ namespace galsarex.UI.Carousel
         {
             Console.WriteLine("CarouselIntroPage - Setup carousel view");
 
-            ButtonCarouselTryForFree.Text = @AppResource.Phone_Carousel_TryAMonthForFree;
+            ButtonCarouselTryForFree.Text = AppResource.Phone_Carousel_TryAMonthForFree;
 
             // Four walkthrough pages; the indicator logic below handles positions 0 to 3 only, so
             // adding a page needs a fifth indicator.
@@ -251,7 +251,7 @@ namespace galsarex.UI.Carousel
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                ButtonCarouselTryForFree.Text = @AppResource.Phone_Carousel_TryAMonthForFree;
+                ButtonCarouselTryForFree.Text = AppResource.Phone_Carousel_TryAMonthForFree;
                 LoadingIndicator.IsVisible = false;
                 LoadingIndicator.IsRunning = false;
             });

@@ -37,8 +37,7 @@ namespace galsarex.UI.EarlyStartEnd
 
             earlyStart = true;
 
-            string prompt = translation.AppResource.EarlyStartEndActivity_EarlyStartPrompt;
-            LabelEarlyStartEndActivity.Text = prompt;
+            LabelEarlyStartEndActivity.Text = translation.AppResource.EarlyStartEndActivity_EarlyStartPrompt;
         }
 
         public void SetEarlyEnd ()
@@ -47,8 +46,7 @@ namespace galsarex.UI.EarlyStartEnd
 
             earlyStart = false;
 
-            string prompt = translation.AppResource.EarlyStartEndActivity_EarlyEndPrompt;
-            LabelEarlyStartEndActivity.Text = prompt;
+            LabelEarlyStartEndActivity.Text = translation.AppResource.EarlyStartEndActivity_EarlyEndPrompt;
         }
            
 

@@ -84,7 +84,7 @@ namespace galsarex.UI.EditActivity
 			editActivityDateView = new EditActivityDateView(this, StartDateLabel);
 			DateViewGrid.Children.Add(editActivityDateView);
 			
-			StartTimePicker.Unfocused += (a, b) =>
+			StartTimePicker.Unfocused += (sender, e) =>
 			{
 				Console.WriteLine("EditActivityView - StartTimePicker unfocused ");
 				AdjustTextAlignments();
@@ -92,7 +92,7 @@ namespace galsarex.UI.EditActivity
 				UpdateStartTime(StartTimePicker.Time);
 			};
 
-			EndTimePicker.Unfocused += (a, b) =>
+			EndTimePicker.Unfocused += (sender, e) =>
 			{
 				Console.WriteLine("EditActivityView - EndTimePicker unfocused");
 				AdjustTextAlignments();
@@ -100,22 +100,22 @@ namespace galsarex.UI.EditActivity
 				UpdateEndTime(EndTimePicker.Time);
 			};
 
-			ActivityTitleEntry.Focused += (a, b) =>
+			ActivityTitleEntry.Focused += (sender, e) =>
 			{
 				ActivityTitleFrame.BorderColor = Color.FromHex("#428DFF");
 			};
 
-			ActivityTitleEntry.Unfocused += (a, b) =>
+			ActivityTitleEntry.Unfocused += (sender, e) =>
 			{
 				ActivityTitleFrame.BorderColor = Color.LightGray;
 			};
 
-			ActivityDescriptionEditor.Focused += (a, b) =>
+			ActivityDescriptionEditor.Focused += (sender, e) =>
 			{
 				ActivityDescriptionFrame.BorderColor = Color.FromHex("#428DFF");
 			};
 			
-			ActivityDescriptionEditor.Unfocused += (a, b) =>
+			ActivityDescriptionEditor.Unfocused += (sender, e) =>
 			{
 				ActivityDescriptionFrame.BorderColor = Color.LightGray;
 			};
@@ -139,8 +139,7 @@ namespace galsarex.UI.EditActivity
 			Task.Run(async () =>
 			{
 				// Update ProfileSeetings
-				ProfileSettings loadedSettings = await Phone.Instance.ProfileManager.GetCurrentProfileSettings();
-				profileSettings = loadedSettings;
+				profileSettings = await Phone.Instance.ProfileManager.GetCurrentProfileSettings();
 				return profileSettings;
 			});
 		}
@@ -360,8 +359,7 @@ namespace galsarex.UI.EditActivity
 				}
 				// Any leading "#" is removed first. int.Parse with HexNumber does not accept the
 				// prefix and throws on it, and it also throws on a non-hex string.
-				int decInt = int.Parse(hex, NumberStyles.HexNumber);
-				progressBarColor = decInt;
+				progressBarColor = int.Parse(hex, NumberStyles.HexNumber);
 
 				IconGrid.SetBackgroundColor(hex);
 				UpdatePickIconFrame();
@@ -656,15 +654,13 @@ namespace galsarex.UI.EditActivity
 				// DisplayActionSheet returns null when the sheet is dismissed, and the Cancel text
 				// when Cancel is picked. Cancel matches no option, so the repeat setting stays as
 				// it was.
-				var result = await Application.Current.MainPage.DisplayActionSheet(
+				string userChoice = await Application.Current.MainPage.DisplayActionSheet(
 					translation.AppResource.Phone_EditActivity_RepeatHeader,
 					translation.AppResource.General_Cancel,
 					null,
 					options);
 				
 				AdjustTextAlignments();
-
-				string userChoice = result;
 
 				if (userChoice == null)
 				{
@@ -881,13 +877,11 @@ namespace galsarex.UI.EditActivity
 
 			string[] options = new string[] { option1, option2 };
 
-			var result = await Application.Current.MainPage.DisplayActionSheet(
+			var userChoice = await Application.Current.MainPage.DisplayActionSheet(
 				headerText,
 				translation.AppResource.General_Cancel,
 				null,
 				options);
-
-			var userChoice = result;
 
 			// A dismissal gives null and Cancel gives its text. Either saves nothing, and the
 			// activity object gets its stored values back; the view still closes afterwards.

@@ -131,9 +131,7 @@ namespace galsarex.UI.EditActivity
         private int CalculateColorsPerHorizontalStack()
         {
             float width = Phone.Instance.Width;
-            int count = (int)Math.Floor(width/colorWidth);
-
-            return count;
+            return (int)Math.Floor(width/colorWidth);
         }
 
      

@@ -109,7 +109,7 @@ namespace galsarex.UI.IconNavigation
 				cropShape = ImageCropper.CropShapeType.Rectangle;
 			}
 
-			var t = new ImageCropper()
+			var imageCropper = new ImageCropper()
 			{
 				SelectSourceTitle = AppResource.Phone_IconEditor_Dialogue_Header,
 				TakePhotoTitle = AppResource.Phone_IconEditor_Dialogue_TakePhoto,
@@ -158,7 +158,7 @@ namespace galsarex.UI.IconNavigation
 			};
 
 			//Opens the Crop Modal.
-			t.Show(AppPage.Instance);
+			imageCropper.Show(AppPage.Instance);
 		}
 
 		/// <summary>

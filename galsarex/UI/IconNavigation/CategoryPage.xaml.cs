@@ -83,9 +83,9 @@ namespace galsarex.UI.IconNavigation
             doneRefreshingImages = false;
 
             StackLayout horizontalStack = null;
-            // The gap term uses a literal 2, the same value as stackSpacing. Example: width 360
-            // and 6 icons per row give 360 - (330 + 10) = 20, so each side margin is 10.
-            float totalHorizontalMargines = Phone.Instance.Width - (rowIconsCount * iconWidth + (rowIconsCount - 1) * 2);
+            // Example: width 360 and 6 icons per row give 360 - (330 + 10) = 20, so each side
+            // margin is 10.
+            float totalHorizontalMargines = Phone.Instance.Width - (rowIconsCount * iconWidth + (rowIconsCount - 1) * stackSpacing);
             float horizontalMargin = totalHorizontalMargines / 2;
 
             bool isFirstRow = true;
@@ -104,10 +104,8 @@ namespace galsarex.UI.IconNavigation
                     horizontalStack.Orientation = StackOrientation.Horizontal;
                     horizontalStack.Spacing = stackSpacing;
 
-                    // The non-short-circuit & gives the same result as && here because both
-                    // operands are plain bools. Only the first row of a standard category gets a
-                    // 25 top margin.
-                    if(!isUserCategory & isFirstRow)
+                    // Only the first row of a standard category gets a 25 top margin.
+                    if(!isUserCategory && isFirstRow)
                     {
                         horizontalStack.Margin = new Thickness(horizontalMargin, 25, horizontalMargin, 0);
                     }
@@ -142,12 +140,10 @@ namespace galsarex.UI.IconNavigation
         {
             float deviceWidth = Phone.Instance.Width;
            
-            // A row holds as many icons as fit with the 2 between them, so the margin in
-            // CreateIconImages is never negative. A width under 55 gives 0 icons per row, and
+            // A row holds as many icons as fit with the stackSpacing between them, so the margin
+            // in CreateIconImages is never negative. A width under 55 gives 0 icons per row, and
             // then no row is ever created.
-            int maxIconsPerRow = (int)Math.Floor( (deviceWidth + 2) / (iconWidth + 2));
-
-            return maxIconsPerRow;
+            return (int)Math.Floor( (deviceWidth + stackSpacing) / (iconWidth + stackSpacing));
         }
 
         protected override void OnAppearing()

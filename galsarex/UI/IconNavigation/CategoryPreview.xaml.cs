@@ -79,21 +79,21 @@ namespace galsarex.UI.IconNavigation
 
 			foreach (var icon in iconCategory.Icons)
 			{
-				IconImage tone = new IconImage(icon, true, isUserCategory);
+				IconImage iconImage = new IconImage(icon, true, isUserCategory);
 
-				iconsPreviews.Add(tone);
+				iconsPreviews.Add(iconImage);
 
 				//We add a StackLayout here instead of the icon itself as Xamaring (for some reason) forces the icon to have a set height
 				if (Phone.Instance.IsIPhone() && isUserCategory)
 				{
-					StackLayout previewToneStackLayout = new StackLayout();
-					previewToneStackLayout.Children.Add(tone);
+					StackLayout previewIconStackLayout = new StackLayout();
+					previewIconStackLayout.Children.Add(iconImage);
 
-					IconsStackLayout.Children.Add(previewToneStackLayout);
+					IconsStackLayout.Children.Add(previewIconStackLayout);
 				}
 				else
 				{
-					IconsStackLayout.Children.Add(tone);
+					IconsStackLayout.Children.Add(iconImage);
 				}
 
 				iconCounter += 1;
@@ -129,9 +129,9 @@ namespace galsarex.UI.IconNavigation
 
 			bool newDone = true;
 
-			foreach (var toneImage in iconsPreviews)
+			foreach (var iconImage in iconsPreviews)
 			{
-				var done = toneImage.Prepare();
+				var done = iconImage.Prepare();
 				if (!done) { newDone = false; }
 			}
 
@@ -151,9 +151,9 @@ namespace galsarex.UI.IconNavigation
 
 			bool newDone = true;
 
-			foreach (var toneImage in iconsPreviews)
+			foreach (var iconImage in iconsPreviews)
 			{
-				var done = toneImage.Refresh();
+				var done = iconImage.Refresh();
 				if (!done) { newDone = false; }
 			}
 

@@ -172,15 +172,15 @@ namespace galsarex.UI.IconNavigation
                 return false;
             }
 
-            System.Collections.Generic.HashSet<string> iconIds = new System.Collections.Generic.HashSet<string>();
-            foreach (DaltavioIcon s in Icons)
+            HashSet<string> iconIds = new HashSet<string>();
+            foreach (DaltavioIcon icon in Icons)
             {
-                _ = iconIds.Add(s.IconId);
+                iconIds.Add(icon.IconId);
             }
 
-            foreach (DaltavioIcon s in other.Icons)
+            foreach (DaltavioIcon icon in other.Icons)
             {
-                if (!iconIds.Contains(s.IconId))
+                if (!iconIds.Contains(icon.IconId))
                 {
                     return false;
                 }

@@ -50,8 +50,6 @@ namespace galsarex.UI.Menu {
             // Set before any child view is built so static callers can already reach this menu.
             instance = this;
 
-            DateTime start = DateTime.Now;
-
             SetupMenuHeight();
             SetupAddActivityButton();
 
@@ -275,8 +273,6 @@ namespace galsarex.UI.Menu {
                   return buttonSize;
               })
             );
-
-            DateTime start = DateTime.Now;
 
             editActivityView = new EditActivityView(this);
             editActivityView.IsVisible = false;

@@ -113,8 +113,8 @@ namespace galsarex.UI.ResetPassword
         {
             try
             {
-                var m = new MailAddress(mail);
-                return (m.Address == mail);
+                var mailAddress = new MailAddress(mail);
+                return (mailAddress.Address == mail);
             }
             catch
             {

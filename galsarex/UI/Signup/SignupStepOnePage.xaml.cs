@@ -68,15 +68,15 @@ namespace galsarex.UI.Signup
             // being non-null.
             if (MailMissing(email))
             {
-                string missingCommon = AppResource.Phone_SignupView_MissingMail;
-                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(missingTitle, missingCommon, missingCancel);
+                string missingMail = AppResource.Phone_SignupView_MissingMail;
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(missingTitle, missingMail, missingCancel);
                 return;
             }
 
             if (!ValidMail(email))
             {
-                string missingValid = AppResource.Phone_SignupView_InvalidMail;
-                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(missingTitle, missingValid, missingCancel);
+                string invalidMail = AppResource.Phone_SignupView_InvalidMail;
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(missingTitle, invalidMail, missingCancel);
                 return;
             }
 
@@ -89,8 +89,8 @@ namespace galsarex.UI.Signup
 
             if (InvadlidPassword(password))
             {
-                string nokpassword = AppResource.Phone_Signup_PasswordMustBeSixCharacters;
-                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(missingTitle, nokpassword, missingCancel);
+                string passwordTooShort = AppResource.Phone_Signup_PasswordMustBeSixCharacters;
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(missingTitle, passwordTooShort, missingCancel);
                 return;
             }
 
@@ -137,8 +137,7 @@ namespace galsarex.UI.Signup
 
                 // DisplayAlert returns true for the accept button and false for cancel; on cancel
                 // the page stays where it is.
-                bool approveEntry = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(weirdTitle,weirdContent,weirdAccept,missingCancel);
-                aproove = approveEntry;
+                aproove = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(weirdTitle,weirdContent,weirdAccept,missingCancel);
             }
 
             if (aproove)
@@ -161,9 +160,9 @@ namespace galsarex.UI.Signup
             try
             {
                 // MailAddress throws on a malformed address, and the catch turns that into false.
-                MailAddress m = new MailAddress(mail);
+                MailAddress mailAddress = new MailAddress(mail);
 
-                return (m.Address == mail);
+                return (mailAddress.Address == mail);
             }
             catch
             {
@@ -178,17 +177,17 @@ namespace galsarex.UI.Signup
             // most once.
             string[] illegalCharacters =  {" ","!","\"","#","'","&","%","<","=",">","|","[","]","\\","/",".cmo",".ocm","+"};
 
-            List<string> featuredCharacters = new List<string>();
+            List<string> foundCharacters = new List<string>();
             
-            foreach (string row in illegalCharacters)
+            foreach (string illegalCharacter in illegalCharacters)
             {
-                if (mail.Contains(row))
+                if (mail.Contains(illegalCharacter))
                 {
-                    featuredCharacters.Add(row);
+                    foundCharacters.Add(illegalCharacter);
                 }
             }
 
-            return featuredCharacters;
+            return foundCharacters;
         }
 
         bool PasswordMissing(string password)

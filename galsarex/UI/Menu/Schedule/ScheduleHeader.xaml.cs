@@ -45,12 +45,12 @@ namespace galsarex.UI.Menu.Schedule
 
             SetupDateLabels();
 
-            DummyDatePicker.Unfocused += new EventHandler<FocusEventArgs>((a, b) =>{
+            DummyDatePicker.Unfocused += new EventHandler<FocusEventArgs>((sender, e) =>{
 
                 AdjustAlignments();
             });
 
-            DummyDatePicker.DateSelected += new EventHandler<DateChangedEventArgs>((a, b) =>
+            DummyDatePicker.DateSelected += new EventHandler<DateChangedEventArgs>((sender, e) =>
             {
                 var date = DummyDatePicker.Date;
 
@@ -378,11 +378,11 @@ namespace galsarex.UI.Menu.Schedule
 
             foreach (var child in DateButtonsGrid.Children)
             {
-                var childTest = child as DaltavioImage;
+                var ball = child as DaltavioImage;
 
-                if (childTest != null)
+                if (ball != null)
                 {
-                    toBeRemoved.Add(childTest);
+                    toBeRemoved.Add(ball);
                 }
             }
 

@@ -256,11 +256,11 @@ namespace galsarex.UI.Menu.Schedule
 			editLabel.HorizontalOptions = LayoutOptions.Center;
 
 			TapGestureRecognizer deleteTapper = new TapGestureRecognizer();
-			deleteTapper.Tapped += ((a, b) => OnDeleteActivityClicked());
+			deleteTapper.Tapped += ((sender, e) => OnDeleteActivityClicked());
 			iconDeleteImage.GestureRecognizers.Add(deleteTapper);
 
 			TapGestureRecognizer editTapper = new TapGestureRecognizer();
-			editTapper.Tapped += ((a, b) => OnEditActivityClicked());
+			editTapper.Tapped += ((sender, e) => OnEditActivityClicked());
 			iconEditImage.GestureRecognizers.Add (editTapper);
 
 			stackDelete.Children.Add (iconDeleteImage);
@@ -286,7 +286,7 @@ namespace galsarex.UI.Menu.Schedule
 			this.ScheduleItem = this;
 			// Opacity follows the swipe distance: ScrollX 50 gives 0.5 and 100 or more gives full
 			// opacity.
-			this.Scrolled += (se, e) => {
+			this.Scrolled += (sender, e) => {
 				sidecarFrame.FadeTo(ScrollX/100, 250);
 			};
 

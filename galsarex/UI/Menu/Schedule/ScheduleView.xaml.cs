@@ -40,7 +40,7 @@ namespace galsarex.UI.Menu.Schedule
             ScheduleGrid.Children.Add(this.ScheduleHeader);
 
             // The header collapses or expands according to the scroll offset.
-            ScheduleScrollView.Scrolled += (a, b) =>
+            ScheduleScrollView.Scrolled += (sender, e) =>
             {
                 ScheduleHeader.OnScrolled(ScheduleScrollView.ScrollY);
             };
@@ -48,7 +48,7 @@ namespace galsarex.UI.Menu.Schedule
 
             #region focus events
             // when gets focus (always called after view has appeared) - can be used to stop animations when out of view.
-            this.Focused += (a, b) =>
+            this.Focused += (sender, e) =>
             {
                 System.Console.WriteLine("ScheduleView - Focused at " + DateTime.Now);
                 Device.BeginInvokeOnMainThread(() =>

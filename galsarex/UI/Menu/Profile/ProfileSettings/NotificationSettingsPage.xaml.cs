@@ -101,7 +101,7 @@ namespace galsarex.UI.Menu.Profile.ProfileSettings
             // Turning "deactivate all" off while every activity switch is already off would leave
             // nothing on, so the switch is forced back on. That assignment raises Toggled again
             // with true, which runs the save branch below once more.
-            if (e.Value == false && SwitchAllowActivityDoneBannerNotifications.IsToggled == false && SwitchAllowActivityHalfwayBannerNotifications.IsToggled == false && SwitchAllowActivityReminderBannerNotifications.IsToggled == false && SwitchAllowActivityStartedBannerNotifications.IsToggled == false) {
+            if (!e.Value && !SwitchAllowActivityDoneBannerNotifications.IsToggled && !SwitchAllowActivityHalfwayBannerNotifications.IsToggled && !SwitchAllowActivityReminderBannerNotifications.IsToggled && !SwitchAllowActivityStartedBannerNotifications.IsToggled) {
                 SwitchDeactivateAllBannerNotifications.IsToggled = true;
                 return;
             }
@@ -109,7 +109,7 @@ namespace galsarex.UI.Menu.Profile.ProfileSettings
 
             // Settings are saved before the switches change, so the handlers those switch changes
             // raise load settings that already hold false.
-            if (e.Value == true) {
+            if (e.Value) {
                 // Save in user settings
                 common.Storage.UserSettings settings = RepositoryPhone.Instance.LoadUserSettings();
                 settings.AllowActivityDoneBannerNotifications = false;
@@ -207,7 +207,7 @@ namespace galsarex.UI.Menu.Profile.ProfileSettings
         */
         private void UpdateSwitchDeactivateAllBannerNotifications()
         {
-            if (SwitchAllowActivityDoneBannerNotifications.IsToggled == true || SwitchAllowActivityHalfwayBannerNotifications.IsToggled == true || SwitchAllowActivityReminderBannerNotifications.IsToggled == true || SwitchAllowActivityStartedBannerNotifications.IsToggled == true)
+            if (SwitchAllowActivityDoneBannerNotifications.IsToggled || SwitchAllowActivityHalfwayBannerNotifications.IsToggled || SwitchAllowActivityReminderBannerNotifications.IsToggled || SwitchAllowActivityStartedBannerNotifications.IsToggled)
             {
                 SwitchDeactivateAllBannerNotifications.IsToggled = false;
             }
