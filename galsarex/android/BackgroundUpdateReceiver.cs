@@ -22,7 +22,7 @@ namespace galsarex.android
 
             // Checked and set here on the main thread, where every registered receiver gets the
             // broadcast in turn, so only one of them starts the update.
-            if (UpdateInProgress == true)
+            if (UpdateInProgress)
             {
                 Console.WriteLine("BackgroundUpdateReceiver - Aborting background update as another is already in the progress");
 

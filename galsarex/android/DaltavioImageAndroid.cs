@@ -33,9 +33,9 @@ namespace galsarex.android
                 return base.DrawChild(canvas, child, drawingTime);
             }
 
-            if(daltavioImage.Resize == true)
+            if(daltavioImage.Resize)
             {
-                float scaleBy = (float)Width / (float)Height / (float)((Xamarin.Forms.VisualElement)Xamarin.Forms.Application.Current.MainPage).Width * (float)((Xamarin.Forms.VisualElement)Xamarin.Forms.Application.Current.MainPage).Height;
+                float scaleBy = (float)Width / (float)Height / (float)Xamarin.Forms.Application.Current.MainPage.Width * (float)Xamarin.Forms.Application.Current.MainPage.Height;
 
                 if(scaleBy > 0.995f && scaleBy < 1.005f)
                 {
@@ -63,7 +63,7 @@ namespace galsarex.android
             }
 
 
-            if (daltavioImage.Circular == false)
+            if (!daltavioImage.Circular)
             {
                 return base.DrawChild(canvas, child, drawingTime);
             }

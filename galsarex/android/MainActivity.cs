@@ -91,13 +91,13 @@ namespace galsarex.android
 
         public override void OnBackPressed()
         {
-            if (galsarex.Core.PageManager.DisableAndroidHardwareBackButton == true)
+            if (galsarex.Core.PageManager.DisableAndroidHardwareBackButton)
             {
                 Console.WriteLine("MainActivity - On backbutton pressed. Currently disabled");
                 return;
             }
 
-            if(galsarex.UI.EditActivity.EditActivityView.EditActivityShown == true)
+            if(galsarex.UI.EditActivity.EditActivityView.EditActivityShown)
             {
                 galsarex.UI.EditActivity.EditActivityView.OnAndroidBackbuttonTapped();
                 return;

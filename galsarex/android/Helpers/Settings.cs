@@ -85,8 +85,7 @@ namespace galsarex.android.Helpers
         /// </summary>
         public static string GetValue(string key)
         {
-            string val = AppSettings.GetValueOrDefault(key, string.Empty);
-            return val;
+            return AppSettings.GetValueOrDefault(key, string.Empty);
         }
 
         /// <summary>

@@ -22,8 +22,7 @@ namespace galsarex.android.Main.BackgroundJob
             var jobServiceClass = Class.FromType(typeof(T));
             var serviceComponent = new ComponentName(Application.Context, jobServiceClass);
 
-            var jobInfoBuilder = new JobInfo.Builder(jobId, serviceComponent);
-            return jobInfoBuilder;
+            return new JobInfo.Builder(jobId, serviceComponent);
         }
     
     }

@@ -18,8 +18,8 @@ namespace galsarex.android.Main.CustomViews
             // Applied only when a new element is attached, not when one is detached.
             if (e.NewElement != null)
             {
-                var x = ImageConverter.GetDrawable(Resources, Resource.Drawable.background_square_blue);
-                ViewGroup.SetBackground(x);
+                var background = ImageConverter.GetDrawable(Resources, Resource.Drawable.background_square_blue);
+                ViewGroup.SetBackground(background);
             }
         }
     }

@@ -24,10 +24,10 @@ namespace galsarex.android.Main.CustomViews
         {
             base.OnElementChanged(e);
 
-            var androidScrollView = e.NewElement as DaltavioScheduleItemScrollView;
-            if (androidScrollView != null)
+            var scrollView = e.NewElement as DaltavioScheduleItemScrollView;
+            if (scrollView != null)
             {
-                daltavioScheduleItemScrollView = androidScrollView;
+                daltavioScheduleItemScrollView = scrollView;
             }
         }
 

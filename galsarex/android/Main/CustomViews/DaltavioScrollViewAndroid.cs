@@ -25,10 +25,10 @@ namespace galsarex.android.Main.CustomViews
         {
             base.OnElementChanged(e);
 
-            var androidScrollView = e.NewElement as DaltavioScrollView;
-            if (androidScrollView != null && androidScrollView.ScheduleView != null)
+            var scrollView = e.NewElement as DaltavioScrollView;
+            if (scrollView != null && scrollView.ScheduleView != null)
             {
-                scheduleView = androidScrollView.ScheduleView;
+                scheduleView = scrollView.ScheduleView;
             }
         }
 

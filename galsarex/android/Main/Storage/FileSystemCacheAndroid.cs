@@ -33,8 +33,7 @@ namespace galsarex.android.Main.Storage
             {
                 // A missing file reads as an empty string and decodes to an empty array, not null.
                 string b64 = GetDefaultSharedPreferences(context).GetString(filename, "");
-                byte[] bytes = Android.Util.Base64.Decode(b64, Android.Util.Base64Flags.Default);
-                return bytes;
+                return Android.Util.Base64.Decode(b64, Android.Util.Base64Flags.Default);
             }
         }
 

@@ -136,13 +136,13 @@ namespace galsarex.android.shared.BluetoothSync
             MessageReceived.Invoke(keyAndMessage[1]);
         }
 
-        public void OnDataChanged(DataEventBuffer p0)
+        public void OnDataChanged(DataEventBuffer dataEvents)
         {
-            System.Console.WriteLine($"Communicator: Data changed ({p0.Count} data events)");
+            System.Console.WriteLine($"Communicator: Data changed ({dataEvents.Count} data events)");
 
-            for (int i = 0; i < p0.Count; i++)
+            for (int i = 0; i < dataEvents.Count; i++)
             {
-                var dataEvent = p0.Get(i).JavaCast<IDataEvent>();
+                var dataEvent = dataEvents.Get(i).JavaCast<IDataEvent>();
                 // Only changed items on the shared path are handled; deletions and other paths are
                 // ignored.
                 if (dataEvent.Type == DataEvent.TypeChanged && dataEvent.DataItem.Uri.Path == path)

@@ -15,8 +15,7 @@ namespace galsarex.android.shared.BluetoothSync
         /// </summary>
         public static string LoginInformationToJson(LoginInformation loginInformation)
         {
-            string json = JsonConvert.SerializeObject(loginInformation);
-            return json;
+            return JsonConvert.SerializeObject(loginInformation);
         }
 
         /// <summary>
@@ -24,8 +23,7 @@ namespace galsarex.android.shared.BluetoothSync
         /// </summary>
         public static LoginInformation JsonToLoginInformation(string json)
         {
-            LoginInformation loginInformation = JsonConvert.DeserializeObject<LoginInformation>(json);
-            return loginInformation;
+            return JsonConvert.DeserializeObject<LoginInformation>(json);
         }
     }
 }
